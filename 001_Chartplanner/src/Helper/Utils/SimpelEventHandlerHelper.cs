@@ -1,0 +1,10 @@
+namespace Chartplanner.Helper.Utils
+{
+    public class SimpelEventHandlerHelper
+    {
+        /// <summary>
+        /// A parameterless event handler signature.
+        /// </summary>
+        public delegate void SimpleEventHandler();
+    }
+}

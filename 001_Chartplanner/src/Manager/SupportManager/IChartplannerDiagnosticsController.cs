@@ -1,0 +1,10 @@
+namespace Chartplanner.Manager.SupportManager
+{
+    public interface IChartplannerDiagnosticsController
+    {
+        /// <summary>
+        /// Each call returns a new value-type snapshot.
+        /// </summary>
+        ChartplannerDiagnostics Get();
+    }
+}

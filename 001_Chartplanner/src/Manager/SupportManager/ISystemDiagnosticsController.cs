@@ -1,0 +1,12 @@
+namespace Chartplanner.Manager.SupportManager
+{
+    public interface ISystemDiagnosticsController
+    {
+        /// <summary>
+        /// Gives access to the memory figures used in diagnostics.
+        /// </summary>
+        IRamController RamController { get; }
+
+        IOSController OSController { get; }
+    }
+}

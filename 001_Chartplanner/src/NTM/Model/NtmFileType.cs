@@ -1,0 +1,8 @@
+namespace Chartplanner.NTM.Model
+{
+    public enum NtmFileType
+    {
+        Tracing,
+        WeeklyEdition
+    }
+}

@@ -1,0 +1,14 @@
+namespace Chartplanner.NTM
+{
+    public enum NtmMode
+    {
+        /// <summary>
+        /// None is the default value, 0.
+        /// </summary>
+        None,
+        Corrections,
+        Cumulative,
+        TandP,
+        Search
+    }
+}

@@ -1,0 +1,143 @@
+using System.Linq;
+using Chartplanner.Rtz.Common;
+using Chartplanner.Rtz.Common.Models;
+using Chartplanner.Rtz.V1_1.Models;
+
+namespace Chartplanner.Rtz.V1_1
+{
+    /// <summary>
+    /// Converter for RTZ version 1.1 files.
+    /// </summary>
+    public class Converter : RtzConverter
+    {
+        /// <summary>
+        /// Initializes a new instance of the Converter for version 1.1.
+        /// </summary>
+        public Converter() : base(RtzVersion.V1_1)
+        {
+        }
+
+        /// <summary>
+        /// Creates a v1.1 route model.
+        /// </summary>
+        protected override IRtzRoute CreateRoute(string routeName)
+        {
+            // Each factory method below returns v1.1 model types. The v1.1 serializer and the
+            // interface setters cast to these concrete types, so returning a type from another
+            // version would fail there.
+            return new Models.Route(routeName);
+        }
+
+        /// <summary>
+        /// Creates a v1.1 waypoint model.
+        /// </summary>
+        protected override IWaypoint CreateWaypoint(int id, decimal latitude, decimal longitude)
+        {
+            // The id is cast unchecked to uint, so a negative id wraps to a large value. For
+            // example, -1 becomes 4294967295.
+            return new Waypoint((uint)id, new Position(latitude, longitude));
+        }
+
+        /// <summary>
+        /// Creates a v1.1 leg model.
+        /// </summary>
+        protected override ILeg CreateLeg(GeometryType geometryType)
+        {
+            return new Leg
+            {
+                GeometryType = geometryType
+            };
+        }
+
+        /// <summary>
+        /// Creates a v1.1 route info model.
+        /// </summary>
+        protected override IRouteInfo CreateRouteInfo()
+        {
+            return new Models.RouteInfo();
+        }
+
+        /// <summary>
+        /// Creates a v1.1 waypoints model.
+        /// </summary>
+        protected override IWaypoints CreateWaypoints()
+        {
+            return new Models.Waypoints();
+        }
+
+        /// <summary>
+        /// Creates a v1.1 schedules model.
+        /// </summary>
+        protected override Common.Models.ISchedules CreateSchedules()
+        {
+            return new Models.Schedules();
+        }
+
+        /// <summary>
+        /// Creates a v1.1 default waypoint model.
+        /// </summary>
+        protected override IDefaultWaypoint CreateDefaultWaypoint()
+        {
+            return new Models.DefaultWaypoint();
+        }
+
+        /// <summary>
+        /// Creates a v1.1 schedule model.
+        /// </summary>
+        protected override Common.Models.ISchedule CreateSchedule(uint id, string name)
+        {
+            return new Models.Schedule(id, name);
+        }
+
+        /// <summary>
+        /// Creates a v1.1 manual model.
+        /// </summary>
+        protected override Common.Models.IManual CreateManual()
+        {
+            return new Models.Manual();
+        }
+
+        /// <summary>
+        /// Creates a v1.1 calculated model.
+        /// </summary>
+        protected override Common.Models.ICalculated CreateCalculated()
+        {
+            return new Models.Calculated();
+        }
+
+        /// <summary>
+        /// Copies extensions from v1.2 model to v1.1 model (same format, just cast).
+        /// </summary>
+        protected override Chartplanner.Rtz.Common.Models.IExtensions CopyExtensions(Chartplanner.Rtz.Common.Models.IExtensions sourceExtensions)
+        {
+            // A null source gives null rather than an empty Extensions object, so the extensions
+            // element is left out on output.
+            if (sourceExtensions == null)
+            {
+                return null;
+            }
+
+            // A non-null source always gives a non-null result. The list stays empty unless the
+            // source is a v1.2 Extensions with a non-null list.
+            Models.Extensions v1_1Extensions = new Models.Extensions();
+            Chartplanner.Rtz.V1_2.Models.Extensions sourceExt = sourceExtensions as Chartplanner.Rtz.V1_2.Models.Extensions;
+            
+            if (sourceExt != null && sourceExt.ExtensionList != null)
+            {
+                // Extensions are compatible between versions, just copy them
+                v1_1Extensions.ExtensionList = new System.Collections.Generic.List<Models.Extension>(
+                    sourceExt.ExtensionList.Cast<Models.Extension>());
+            }
+
+            return v1_1Extensions;
+        }
+
+        /// <summary>
+        /// Creates a v1.1 schedule element model.
+        /// </summary>
+        protected override IScheduleElement CreateScheduleElement()
+        {
+            return new Models.ScheduleElement();
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace Chartplanner.Services.EncUpdateService.Controller
+{
+}

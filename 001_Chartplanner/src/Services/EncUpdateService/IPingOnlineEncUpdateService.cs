@@ -1,0 +1,10 @@
+namespace Chartplanner.Services.EncUpdateService
+{
+    /// <summary>
+    /// Reports whether the online ENC update service can be reached.
+    /// </summary>
+    public interface IPingOnlineEncUpdateService
+    {
+        bool IsOnline();
+    }
+}

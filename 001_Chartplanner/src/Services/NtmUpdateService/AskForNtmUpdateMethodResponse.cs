@@ -1,0 +1,9 @@
+using Chartplanner.Manager;
+
+namespace Chartplanner.Services.NtmUpdateService
+{
+    public class AskForNtmUpdateMethodResponse
+    {
+        public NtmCommunicationOption CommunicationOption { get; set; }
+    }
+}

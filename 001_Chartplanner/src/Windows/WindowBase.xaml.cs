@@ -10,6 +10,17 @@ namespace Chartplanner.Windows
     /// </summary>
     public class WindowBase : Window
     {
+        /// <summary>
+        /// Takes the "WindowBase" style of the application resources, whose title bar replaces the
+        /// system one: the window closes through its own close button and moves by dragging.
+        /// </summary>
+        public WindowBase()
+        {
+            SetResourceReference(StyleProperty, "WindowBase");
+            CommandBindings.Add(new CommandBinding(SystemCommands.CloseWindowCommand, (s, e) => Close()));
+            MouseLeftButtonDown += (s, e) => DragMove();
+        }
+
         public static readonly DependencyProperty IconResourceProperty =
             DependencyProperty.Register("IconResource", typeof(IconResource), typeof(WindowBase));
 

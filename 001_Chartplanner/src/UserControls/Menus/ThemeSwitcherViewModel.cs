@@ -58,6 +58,7 @@ namespace Chartplanner.UserControls.Menus
                     _selectedTheme = value;
                     RaisePropertyChanged(nameof(SelectedTheme));
                     AppTheme.SetTheme(value.DisplayMode);
+                    GlobalSettingsManager.SaveSetting(s => s.UserSettingTheme = value.DisplayMode.ToString());
                 }
             }
         }

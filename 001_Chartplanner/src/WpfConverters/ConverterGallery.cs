@@ -54,10 +54,10 @@ namespace Chartplanner.WpfConverters
       public object Convert(object value, Type targetType, object parameter, CultureInfo info)
       {
          // A value that is neither null nor a BackgroundTaskStatus throws on this cast. True means
-         // the spinner rotates, and only InProgress produces true.
+         // the spinner rotates, and only Running produces true.
          BackgroundTaskStatus? taskStatus = (BackgroundTaskStatus?)value;
 
-         if (taskStatus.HasValue  && taskStatus == BackgroundTaskStatus.InProgress)
+         if (taskStatus.HasValue  && taskStatus == BackgroundTaskStatus.Running)
          {
             return true;
          }

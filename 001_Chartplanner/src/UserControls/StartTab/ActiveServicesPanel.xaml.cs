@@ -32,11 +32,8 @@ namespace Chartplanner.UserControls.StartTab
             set { SetValue(TitleProperty, value); }
         }
 
-        /// <summary>
-        /// Title is registered under the name "ItemsSource" instead of its own name.
-        /// </summary>
         public static readonly DependencyProperty TitleProperty =
-            DependencyProperty.Register("ItemsSource", typeof(string), typeof(UserControl));
+            DependencyProperty.Register(nameof(Title), typeof(string), typeof(ActiveServicesPanel));
 
         public int CardsWidth
         {

@@ -20,11 +20,8 @@ namespace Chartplanner.UserControls.StartTab
             set { SetValue(CardsProperty, value); }
         }
 
-        /// <summary>
-        /// The owner type given here is UserControlStartTab rather than this panel.
-        /// </summary>
         internal static readonly DependencyProperty CardsProperty = DependencyProperty.Register(
-            nameof(Cards), typeof(IEnumerable), typeof(UserControlStartTab));
+            nameof(Cards), typeof(IEnumerable), typeof(InActiveServicesPanel));
         #region Properties
 
         public string Title
@@ -33,11 +30,8 @@ namespace Chartplanner.UserControls.StartTab
             set { SetValue(TitleProperty, value); }
         }
 
-        /// <summary>
-        /// Title is registered under the name "ItemsSource" and owned by UserControlStartTab.
-        /// </summary>
         public static readonly DependencyProperty TitleProperty =
-            DependencyProperty.Register("ItemsSource", typeof(string), typeof(UserControlStartTab));
+            DependencyProperty.Register(nameof(Title), typeof(string), typeof(InActiveServicesPanel));
         #endregion
 
 

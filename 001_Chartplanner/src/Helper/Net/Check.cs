@@ -15,12 +15,12 @@ namespace Chartplanner.Helper.Net
       /// Recursively requires public instance properties and fields to be non-null. Strings must
       /// also be non-blank unless that check is turned off.
       /// </summary>
-      public static void HasNullProperties(object argument, String argumentName, bool stringIsNotNullOrEmptyValidation = true)
+      public static void HasNullProperties(object argument, string argumentName, bool stringIsNotNullOrEmptyValidation = true)
       {
         HasNullProperties(argument, argumentName, stringIsNotNullOrEmptyValidation, new HashSet<object>());
       }
 
-      private static void HasNullProperties(object argument, String argumentName, bool stringIsNotNullOrEmptyValidation, ISet<object> validatedObjects)
+      private static void HasNullProperties(object argument, string argumentName, bool stringIsNotNullOrEmptyValidation, ISet<object> validatedObjects)
       {
        
         // Guards against cycles: an object that has already been checked is skipped.
@@ -86,29 +86,29 @@ namespace Chartplanner.Helper.Net
       {
         if (argument == Guid.Empty)
         {
-          throw new ArgumentException(String.Format("\"{0}\" Cannot be empty Guid.", argumentName), argumentName);
+          throw new ArgumentException(string.Format("\"{0}\" Cannot be empty Guid.", argumentName), argumentName);
         }
       }
 
-      public static void IsNotEmpty(String argument, String argumentName)
+      public static void IsNotEmpty(string argument, string argumentName)
       {
         // Null, empty and whitespace-only strings are all rejected.
-        if (String.IsNullOrEmpty((argument ?? string.Empty).Trim()))
+        if (string.IsNullOrEmpty((argument ?? string.Empty).Trim()))
         {
-          throw new ArgumentException(String.Format("\"{0}\" Cannot be empty.", argumentName), argumentName);
+          throw new ArgumentException(string.Format("\"{0}\" Cannot be empty.", argumentName), argumentName);
         }
       }
 
-      public static void IsNotOutOfLength(String argument, int length, String argumentName)
+      public static void IsNotOutOfLength(string argument, int length, string argumentName)
       {
         // Length is measured after trimming, so surrounding spaces do not count toward the limit.
         if (argument.Trim().Length > length)
         {
-          throw new ArgumentException(String.Format("\"{0}\" no more than {1} characters.", argumentName, length), argumentName);
+          throw new ArgumentException(string.Format("\"{0}\" no more than {1} characters.", argumentName, length), argumentName);
         }
       }
 
-      public static void IsNotNull(object argument, String argumentName, String message = "")
+      public static void IsNotNull(object argument, string argumentName, string message = "")
       {
         if (argument == null)
         {
@@ -116,7 +116,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegative(int argument, String argumentName)
+      public static void IsNotNegative(int argument, string argumentName)
       {
         if (argument < 0)
         {
@@ -124,7 +124,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegativeOrZero(int argument, String argumentName)
+      public static void IsNotNegativeOrZero(int argument, string argumentName)
       {
         if (argument <= 0)
         {
@@ -132,7 +132,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotZero(int argument, String argumentName)
+      public static void IsNotZero(int argument, string argumentName)
       {
         if (argument == 0)
         {
@@ -140,7 +140,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegative(long argument, String argumentName)
+      public static void IsNotNegative(long argument, string argumentName)
       {
         if (argument < 0)
         {
@@ -148,7 +148,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegativeOrZero(long argument, String argumentName)
+      public static void IsNotNegativeOrZero(long argument, string argumentName)
       {
         if (argument <= 0)
         {
@@ -156,7 +156,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegative(float argument, String argumentName)
+      public static void IsNotNegative(float argument, string argumentName)
       {
         if (argument < 0)
         {
@@ -164,7 +164,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegativeOrZero(float argument, String argumentName)
+      public static void IsNotNegativeOrZero(float argument, string argumentName)
       {
         if (argument <= 0)
         {
@@ -172,7 +172,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegative(decimal argument, String argumentName)
+      public static void IsNotNegative(decimal argument, string argumentName)
       {
         if (argument < 0)
         {
@@ -180,7 +180,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegativeOrZero(decimal argument, String argumentName)
+      public static void IsNotNegativeOrZero(decimal argument, string argumentName)
       {
         if (argument <= 0)
         {
@@ -188,7 +188,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotInvalidDate(DateTime argument, String argumentName)
+      public static void IsNotInvalidDate(DateTime argument, string argumentName)
       {
         // Only dates from 1900 through the end of 9999 pass.
         var min = new DateTime(1900, 1, 1);
@@ -200,7 +200,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotInPast(DateTime argument, String argumentName)
+      public static void IsNotInPast(DateTime argument, string argumentName)
       {
         // Compared with local time when called. A value equal to now passes.
         if (argument < DateTime.Now)
@@ -209,7 +209,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotInFuture(DateTime argument, String argumentName)
+      public static void IsNotInFuture(DateTime argument, string argumentName)
       {
         // Compared with local time. A value equal to now passes.
         if (argument > DateTime.Now)
@@ -219,7 +219,7 @@ namespace Chartplanner.Helper.Net
       }
 
 
-      public static void IsNotDateTimeMin(DateTime argument, String argumentName)
+      public static void IsNotDateTimeMin(DateTime argument, string argumentName)
       {
         if (DateTime.MinValue == argument)
         {
@@ -227,7 +227,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotDateTimeMax(DateTime argument, String argumentName)
+      public static void IsNotDateTimeMax(DateTime argument, string argumentName)
       {
         if (DateTime.MaxValue == argument)
         {
@@ -235,7 +235,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegative(TimeSpan argument, String argumentName)
+      public static void IsNotNegative(TimeSpan argument, string argumentName)
       {
         if (argument < TimeSpan.Zero)
         {
@@ -243,7 +243,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotNegativeOrZero(TimeSpan argument, String argumentName)
+      public static void IsNotNegativeOrZero(TimeSpan argument, string argumentName)
       {
         if (argument <= TimeSpan.Zero)
         {
@@ -251,7 +251,7 @@ namespace Chartplanner.Helper.Net
         }
       }
 
-      public static void IsNotEmpty<T>(ICollection<T> argument, String argumentName)
+      public static void IsNotEmpty<T>(ICollection<T> argument, string argumentName)
       {
         IsNotNull(argument, argumentName, "Collection cannot be Null");
         // An empty collection is rejected after the null check.
@@ -267,7 +267,7 @@ namespace Chartplanner.Helper.Net
         if (argument < min || argument > max)
         {
           throw new ArgumentOutOfRangeException(argumentName,
-                                                String.Format("{0} Must be in this interval \"{1}\"-\"{2}\".", argumentName, min, max));
+                                                string.Format("{0} Must be in this interval \"{1}\"-\"{2}\".", argumentName, min, max));
         }
       }
 

@@ -2,12 +2,12 @@ using System.IO;
 
 namespace Chartplanner.Helper.Net
 {
-  public class FileExtensions
+  public static class FileExtensions
   {
     /// <summary>
     /// Deletes the file at path only if it exists, so calling it again does nothing.
     /// </summary>
-    public static void DeleteIfExists(string path)
+    public static void DeleteIfExists(this string path)
     {
       if (File.Exists(path))
       {

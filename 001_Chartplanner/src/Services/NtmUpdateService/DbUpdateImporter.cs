@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Chartplanner.BackgroundTasks;
-using Chartplanner.Helper.Net.Check;
+using static Chartplanner.Helper.Net.Check;
 using Chartplanner.Manager.CatalogManager.Controller;
 using Dalmefen.Helpers.Diagnostics;
 using DalmefenUpdateSystems;

@@ -4,7 +4,7 @@ using System.Linq;
 using Dalmefen.Helpers.Diagnostics;
 using Dalmefen.Helpers.Utils.Zip;
 using Chartplanner.BackgroundTasks;
-using Chartplanner.Helper.Net.Check;
+using static Chartplanner.Helper.Net.Check;
 using Chartplanner.License;
 using Chartplanner.Manager;
 using Chartplanner.Manager.ApplicationManager;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Chartplanner.BackgroundTasks;
 using Chartplanner.Helper.Net;
-using Chartplanner.Helper.Net.Check;
+using static Chartplanner.Helper.Net.Check;
 using Chartplanner.Helper.Utils;
 using Chartplanner.Manager;
 using Chartplanner.Manager.ApplicationManager;

@@ -5,7 +5,7 @@ namespace Chartplanner.Helper.Net.HashSet
 {
     public static class HashSetUtils
     {
-        public static System.Collections.Generic.HashSet<T> ToHashSet<T>(this IEnumerable<T> source)
+        public static System.Collections.Generic.HashSet<T> ToHashSet<T>(IEnumerable<T> source)
         {
             return new System.Collections.Generic.HashSet<T>(source);
         }

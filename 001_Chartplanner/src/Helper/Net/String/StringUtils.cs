@@ -40,7 +40,7 @@ namespace Chartplanner.Helper.Net.String
             return Encoding.UTF8.GetBytes(str);
         }
 
-        public static string ByteArrayToHexString(byte[] bytes)
+        public static string ByteArrayToHexString(this byte[] bytes)
         {
             var hexString = "";
             foreach (var byteToBeConverted in bytes)
@@ -57,7 +57,7 @@ namespace Chartplanner.Helper.Net.String
         /// Input length must be even; a trailing odd character makes Substring throw. Non-hex
         /// characters throw FormatException.
         /// </summary>
-        public static byte[] HexStringToByteArray(string hexString)
+        public static byte[] HexStringToByteArray(this string hexString)
         {
             int stringLength = hexString.Length;
             byte[] bytes = new byte[stringLength / 2];

@@ -10,7 +10,6 @@ using System.Text;
 using System.Threading;
 using Chartplanner.Helper.Utils;
 using Chartplanner.Windows;
-using Dalmefen.Helpers.Diagnostics;
 using Dalmefen.IsolatedStorage;
 
 namespace Chartplanner.Storage

@@ -228,4 +228,37 @@ namespace Chartplanner.Annotations {
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, Inherited = true)]
     public sealed class RazorSectionAttribute : Attribute {
     }
+
+    /// <summary>
+    ///   The marked element's value is never null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field)]
+    public sealed class NotNullAttribute : Attribute {
+    }
+
+    /// <summary>
+    ///   The marked method raises PropertyChanged for the property whose name it is handed.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute {
+        public NotifyPropertyChangedInvocatorAttribute() { }
+        public NotifyPropertyChangedInvocatorAttribute(string parameterName) {
+            ParameterName = parameterName;
+        }
+
+        public string ParameterName { get; private set; }
+    }
+
+    /// <summary>
+    ///   The marked parameter is a path to a file or folder, relative to BasePath when it is given.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public class PathReferenceAttribute : Attribute {
+        public PathReferenceAttribute() { }
+        public PathReferenceAttribute([PathReference] string basePath) {
+            BasePath = basePath;
+        }
+
+        public string BasePath { get; private set; }
+    }
 }

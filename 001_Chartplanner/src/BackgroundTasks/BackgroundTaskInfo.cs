@@ -14,6 +14,7 @@ namespace Chartplanner.BackgroundTasks
 		int Id { get; }
 		string Name { get; }
 		bool IsSystemTask { get; }
+		DateTime StartTimeUtc { get; }
 		BackgroundTaskStatus Status { get; }
 		DateTime? EstimatedTimeWhenReady { get; }
 		DateTime? EndTimeUtc { get; }

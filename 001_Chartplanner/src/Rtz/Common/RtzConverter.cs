@@ -574,9 +574,7 @@ public abstract class RtzConverter
 
         if (originalRtz.Extensions != null)
         {
-            // The imported extensions object is assigned as is rather than passed through
-            // CopyExtensions.
-            rtzWaypoint.Extensions = originalRtz.Extensions;
+            rtzWaypoint.Extensions = CopyExtensions(originalRtz.Extensions);
         }
     }
 

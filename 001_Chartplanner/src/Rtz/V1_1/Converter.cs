@@ -106,7 +106,7 @@ namespace Chartplanner.Rtz.V1_1
         }
 
         /// <summary>
-        /// Copies extensions from v1.2 model to v1.1 model (same format, just cast).
+        /// Copies extensions from a v1.1 model; extensions of another version are dropped.
         /// </summary>
         protected override Chartplanner.Rtz.Common.Models.IExtensions CopyExtensions(Chartplanner.Rtz.Common.Models.IExtensions sourceExtensions)
         {
@@ -118,9 +118,9 @@ namespace Chartplanner.Rtz.V1_1
             }
 
             // A non-null source always gives a non-null result. The list stays empty unless the
-            // source is a v1.2 Extensions with a non-null list.
+            // source is a v1.1 Extensions with a non-null list.
             Models.Extensions v1_1Extensions = new Models.Extensions();
-            Chartplanner.Rtz.V1_2.Models.Extensions sourceExt = sourceExtensions as Chartplanner.Rtz.V1_2.Models.Extensions;
+            Models.Extensions sourceExt = sourceExtensions as Models.Extensions;
             
             if (sourceExt != null && sourceExt.ExtensionList != null)
             {

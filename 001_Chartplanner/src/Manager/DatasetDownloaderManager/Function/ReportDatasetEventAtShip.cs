@@ -2,7 +2,6 @@ using System;
 using System.Net;
 using System.Text;
 using System.Web.Script.Serialization;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 using Chartplanner.Manager.Logmanager;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function

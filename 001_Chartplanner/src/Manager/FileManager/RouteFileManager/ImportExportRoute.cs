@@ -108,7 +108,7 @@ namespace Chartplanner.Manager.FileManager.RouteFileManager
                     new Helper.Utils.OpenFileDialogRequest
                     {
                         Filter =
-                            "Route files (*.rtz, *.rou, *.rt3, *.rtu, *.rtx, *.txt, *.csv, *.bod)|*.rtz;*.rou;*.rt3;*.rtu;*.rtx;*.txt;*.csv:*.bod" +
+                            "Route files (*.rtz, *.rou, *.rt3, *.rtu, *.rtx, *.txt, *.csv, *.bod)|*.rtz;*.rou;*.rt3;*.rtu;*.rtx;*.txt;*.csv;*.bod" +
                             "|RTZ (*.rtz)|*.rtz" +
                             "|Admiralty e-Navigator (*.rtx)|*.rtx" +
                             "|Furuno (*.txt)|*.txt" +

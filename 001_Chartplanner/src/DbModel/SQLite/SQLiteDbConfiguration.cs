@@ -35,6 +35,11 @@ namespace Chartplanner.DbModel.SQLite
                 return SQLiteProviderFactory.Instance;
             }
 
+            if (type == typeof(IDbProviderFactoryResolver))
+            {
+                return SQLiteProviderFactoryResolver.Instance;
+            }
+
             // Any other service is delegated to the SQLite provider factory, which may return
             // null.
             return SQLiteProviderFactory.Instance.GetService(type);
@@ -52,9 +57,22 @@ namespace Chartplanner.DbModel.SQLite
     }
 
     /// <summary>
+    /// Names the factory of a connection; System.Data.SQLite's SQLiteConnection names none itself.
+    /// </summary>
+    internal class SQLiteProviderFactoryResolver : IDbProviderFactoryResolver
+    {
+        public static readonly SQLiteProviderFactoryResolver Instance = new SQLiteProviderFactoryResolver();
+
+        public DbProviderFactory ResolveProviderFactory(DbConnection connection)
+        {
+            return connection is SQLiteConnection ? SQLiteFactory.Instance : DbProviderFactories.GetFactory(connection);
+        }
+    }
+
+    /// <summary>
     /// Registers the SQLite resolver when Entity Framework creates this configuration.
     /// </summary>
-    internal class SQLiteDbConfiguration : DbConfiguration
+    public class SQLiteDbConfiguration : DbConfiguration
     {
         public SQLiteDbConfiguration()
         {

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Chartplanner.GetHoldingsServiceReference;
-using Chartplanner.MainWindowNS;
 using Chartplanner.Manager;
 using Chartplanner.Manager.UserInteraction;
 using Chartplanner.Model;
+using PublicationType = Chartplanner.GetHoldingsServiceReference.PublicationType;
 
 namespace Chartplanner.Services.HoldingsService
 {

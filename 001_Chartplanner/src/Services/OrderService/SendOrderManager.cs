@@ -19,7 +19,7 @@ namespace Chartplanner.Services.OrderService
 		        OrderReference = response.OrderReference,
 		        FleetManagerEmail = response.FleetManagerEmail,
 		        OrderType = response.OrderType,
-		        Publications = request.Publications,
+		        Publications = response.Publications,
                 EncValidity = response.EncValidity,
                 ArcsValidity = response.ArcsValidity,
                 AdpValidity = response.AdpValidity,

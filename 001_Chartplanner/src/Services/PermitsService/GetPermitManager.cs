@@ -7,7 +7,7 @@ using Chartplanner.Manager.FileManager.PermitFileManager.PermitFileFactory;
 using Chartplanner.PermitServiceReference;
 using Chartplanner.Utils.IO;
 
-using Dalmefen.Shared.Net;
+using DateTimeHelpers = Dalmefen.Shared.Net.DateTimeHelpers;
 
 namespace Chartplanner.Services.PermitsService
 {
@@ -38,7 +38,7 @@ namespace Chartplanner.Services.PermitsService
                     break;
                 case PermitType.eNP:
                     saveFileName = License.LicenseFactory.Manager.CurrentLicense.ShipName + "-e-NP_Permits";
-                    fileExtension = "..enp";
+                    fileExtension = ".enp";
                     break;
                 case PermitType.ADP: 
                     saveFileName = License.LicenseFactory.Manager.CurrentLicense.ShipName + "-ADP Permits";

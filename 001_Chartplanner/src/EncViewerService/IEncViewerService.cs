@@ -6,8 +6,8 @@ namespace Chartplanner.EncViewerService {
     [System.Runtime.Serialization.DataContractAttribute(Name="SetInstallationIdResponseResult", Namespace="http://schemas.datacontract.org/2004/07/Dalmefen.Contracts.EncViewerService")]
     public enum SetInstallationIdResponseResult : int {
         
-        [System.Runtime.Serialization.EnumMemberAttribute()]
-        Success = 0,
+        [System.Runtime.Serialization.EnumMemberAttribute(Value="Success")]
+        InstallationIdSetSuccessfully = 0,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         NoCPContract = 1,

@@ -5,7 +5,7 @@ namespace ENCX
     /// </summary>
     public enum GeoLineType
     {
-        GL_GreatCircle,
-        GL_Rhumb
+        glt_GREAT_CIRCLE,
+        glt_RHUMB_LINE
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Chartplanner.Helper.Utils.ExtensionMethods;
 using Chartplanner.Helper.Utils.Registery;
 using Microsoft.Win32;
 using System.Diagnostics;

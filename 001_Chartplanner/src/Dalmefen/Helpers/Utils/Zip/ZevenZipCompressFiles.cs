@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Chartplanner.BackgroundTasks;
@@ -29,9 +30,20 @@ namespace Dalmefen.Helpers.Utils.Zip
                                                          .GetExecutingAssembly()
                                                          .Location
                                                     );
-                // 7z.exe must sit in the same folder as the executing assembly's file.
-                return root + @"\7z.exe";
+                // 7z.exe sits in the same folder as the executing assembly's file; where it does
+                // not ship (Linux), the system's 7z (or Debian's 7zz) on the PATH is used.
+                string sevenZipExe = root + @"\7z.exe";
+                return File.Exists(sevenZipExe) ? sevenZipExe : FindOnPath("7z") ?? FindOnPath("7zz") ?? sevenZipExe;
             }
+        }
+
+        private static string FindOnPath(string name)
+        {
+            return (Environment.GetEnvironmentVariable("PATH") ?? string.Empty)
+                .Split(Path.PathSeparator)
+                .Where(dir => dir.Length > 0)
+                .Select(dir => Path.Combine(dir, name))
+                .FirstOrDefault(File.Exists);
         }
 
         public void Extract(string zippedArchiveFile, string destinationDir,

@@ -44,6 +44,7 @@ namespace ChartplannerMapping
         private readonly PopupManager _popupManager;
         private readonly MapView _mapView;
         private IMainModel _mainModel;
+        private IRoute _boundRoute;
 
         private readonly Diagnostics _diagnostics = new Diagnostics();
         private readonly DrawingVisual _appWorkspaceVisual = new DrawingVisual();
@@ -362,6 +363,9 @@ namespace ChartplannerMapping
 
             ResetCursor();
 
+            // The map starts fully zoomed out; this gives the map view its size.
+            ZoomLevel = MinZoomLevel;
+
             var sencManager = EncViewerLibrary.GetSencManager();
             sencManager.EncsInstalled += OnEncsInstalled;
             sencManager.PermitsInstalled += OnPermitsInstalled;
@@ -453,7 +457,7 @@ namespace ChartplannerMapping
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void OnSizeChanged(object sender, SizeChangedEventArgs e)
+        private void OnSizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
         {
             // Sizes are pushed to the map view before the design-mode check, so the view gets
             // dimensions even in the designer.
@@ -975,7 +979,7 @@ namespace ChartplannerMapping
         /// </summary>
         public void Dispose()
         {
-            _mainModel.Route.Legs.CollectionChanged -= MappingEventManager.InvokeLegsCollectionChanged;
+            ((INotifyCollectionChanged)_mainModel.Route.Legs).CollectionChanged -= MappingEventManager.InvokeLegsCollectionChanged;
             _mainModel.Route.Waypoints.CollectionChanged -= MappingEventManager.InvokeWaypointsCollectionChanged;
             _mainModel.Route.Waypoints.CollectionChanged -= OnRouteChanged;
             DataContextChanged -= OnDataContextChanged;
@@ -995,11 +999,15 @@ namespace ChartplannerMapping
         /// </summary>
         private void BindRouteViewModelEvents()
         {
-            // Removing a handler that was never added is a no-op, so this is valid on the first
-            // bind too.
-            _mainModel.Route.Legs.CollectionChanged -= MappingEventManager.InvokeLegsCollectionChanged;
-            _mainModel.Route.Waypoints.CollectionChanged -= MappingEventManager.InvokeWaypointsCollectionChanged;
-            _mainModel.Route.Waypoints.CollectionChanged -= OnRouteChanged;
+            // The handlers are detached from the route bound before, which the model may already
+            // have replaced.
+            if (_boundRoute != null)
+            {
+                ((INotifyCollectionChanged)_boundRoute.Legs).CollectionChanged -= MappingEventManager.InvokeLegsCollectionChanged;
+                _boundRoute.Waypoints.CollectionChanged -= MappingEventManager.InvokeWaypointsCollectionChanged;
+                _boundRoute.Waypoints.CollectionChanged -= OnRouteChanged;
+            }
+            _boundRoute = _mainModel.Route;
 
             // Reset has to come before Add; otherwise listeners would append the new route's legs
             // to whatever they still hold from the previous route.
@@ -1009,7 +1017,7 @@ namespace ChartplannerMapping
             MappingEventManager.InvokeWaypointsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             MappingEventManager.InvokeWaypointsCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, _mainModel.Route.Waypoints, 0));
 
-            _mainModel.Route.Legs.CollectionChanged += MappingEventManager.InvokeLegsCollectionChanged;
+            ((INotifyCollectionChanged)_mainModel.Route.Legs).CollectionChanged += MappingEventManager.InvokeLegsCollectionChanged;
             _mainModel.Route.Waypoints.CollectionChanged += MappingEventManager.InvokeWaypointsCollectionChanged;
             _mainModel.Route.Waypoints.CollectionChanged += OnRouteChanged;
 

@@ -1,5 +1,4 @@
 using Chartplanner.EncViewer;
-using Chartplanner.Helper.Structs;
 using Chartplanner.Mapping.Data;
 using Chartplanner.Mapping.Debugging;
 using Chartplanner.Mapping.EventArguments;
@@ -198,7 +197,7 @@ namespace Chartplanner.Mapping
             }
 
             // Adds the highlight flag and keeps the visual's other state flags.
-            LastHitMappingVisual.State |= VisualState.Highlighted;
+            LastHitMappingVisual.State |= ChartplannerMapping.Visuals.VisualState.Highlighted;
 
             if (!ReferenceEquals(LastHitMappingVisual, lastHitMappingVisual))
             {

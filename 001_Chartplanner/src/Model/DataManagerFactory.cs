@@ -1,7 +1,6 @@
 namespace Chartplanner.Model
 {
     using Chartplanner.Helper.Utils;
-    using Chartplanner.Dossier;
 
     /// <summary>
     /// Creates an instance of the <see cref="IDataManager"/>

@@ -193,7 +193,7 @@ namespace Chartplanner.Model {
 
             for (int i = 0; i < item.ChildNodes.Count; i++) {
                 if (item.ChildNodes[i].Name.ToLower() == "scale") {
-                    Scale = float.Parse(item.ChildNodes[i].InnerText.Replace(".", ","));
+                    Scale = float.Parse(item.ChildNodes[i].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 } else if (item.ChildNodes[i].Name.ToLower() == "icon") {
                     for (int j = 0; j < item.ChildNodes[i].ChildNodes.Count; j++) {
                         if (item.ChildNodes[i].ChildNodes[j].Name.ToLower() == "href") {
@@ -205,12 +205,12 @@ namespace Chartplanner.Model {
                             Uri = completePath;
                         }
                     }
-                } else if (item.ChildNodes[i].Name.ToLower() == "hotSpot") {
+                } else if (item.ChildNodes[i].Name.ToLower() == "hotspot") {
+                    double x = 0;
+                    double y = 0;
+                    string xUnits = "fraction";
+                    string yUnits = "fraction";
                     for (int j = 0; j < item.ChildNodes[i].Attributes.Count; j++) {
-                        double x = 0;
-                        double y = 0;
-                        string xUnits = "fraction";
-                        string yUnits = "fraction";
                         if (item.ChildNodes[i].Attributes[j].Name.ToLower() == "x") {
                             x = double.Parse(item.ChildNodes[i].Attributes[j].Value,
                                 System.Globalization.CultureInfo.InvariantCulture);
@@ -241,8 +241,6 @@ namespace Chartplanner.Model {
 
                         HotSpot = new System.Windows.Point(x, y);
                     }
-
-                    Scale = float.Parse(item.ChildNodes[i].InnerText.Replace(".", ","));
                 }
             }
         }
@@ -314,7 +312,7 @@ namespace Chartplanner.Model {
 
             for (int i = 0; i < item.ChildNodes.Count; i++) {
                 if (item.ChildNodes[i].Name.ToLower() == "scale") {
-                    Scale = float.Parse(item.ChildNodes[i].InnerText.Replace(".", ","));
+                    Scale = float.Parse(item.ChildNodes[i].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -334,7 +332,7 @@ namespace Chartplanner.Model {
 
             for (int i = 0; i < item.ChildNodes.Count; i++) {
                 if (item.ChildNodes[i].Name.ToLower() == "width") {
-                    Width = float.Parse(item.ChildNodes[i].InnerText.Replace(".", ","));
+                    Width = float.Parse(item.ChildNodes[i].InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }

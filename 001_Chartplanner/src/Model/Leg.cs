@@ -347,7 +347,7 @@ namespace Chartplanner.Model
 
 
             // The leg type comes from the start waypoint only.
-            if (From.LegType == LegType.Rhumbline)
+            if (From.LegType == LegType.RhumbLine)
             {
                 // Difference in meridional parts, used to find the constant rhumb-line course.
                 var mer = Math.Log(

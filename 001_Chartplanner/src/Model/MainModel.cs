@@ -1,10 +1,6 @@
-using Chartplanner.CatalogModel;
-using Chartplanner.CatalogModel.Layers;
 using Chartplanner.CpModel.Undoable;
 using Chartplanner.EncViewer.RouteChecks;
-using Chartplanner.Hardware;
 using Chartplanner.License;
-using Chartplanner.License.Modules;
 using Chartplanner.Manager;
 using Chartplanner.Manager.CatalogUpdateManager.Repository;
 using Chartplanner.Manager.FileManager.RouteFileManager;
@@ -14,8 +10,6 @@ using Chartplanner.Mapping.Debugging;
 using Chartplanner.Services.EncUpdateService;
 using Chartplanner.Services.EncUpdateService.Controller;
 using Chartplanner.Services.OrderService;
-using Chartplanner.Services.StockManager;
-using Chartplanner.Services.UpdateService;
 using Chartplanner.Windows;
 using Chartplanner.WpfUtils;
 using System;
@@ -336,7 +330,7 @@ namespace Chartplanner.Model
         {
             // Track ships exist only when the distributor setting is on; otherwise this is always
             // null. The list is fetched once and cached in the field.
-            get { return GlobalSettingsManager.GetSetting<bool>(s => s.DistributorChartplanner) ? _trackShips ?? (_trackShips = EncTrackManager.GetAvailibleTrackShips.Get()) : null; }
+            get { return GlobalSettingsManager.GetSetting<bool>(s => s.DistributorChartplanner) ? _trackShips ?? (_trackShips = Manager.EncTrackManager.GetAvailibleTrackShips.Get()) : null; }
             set
             {
                 if (_trackShips == value) return;
@@ -348,7 +342,7 @@ namespace Chartplanner.Model
         public void LoadTrackShipRoute()
         {
             IRoute route = Model.Route.Create();
-            List<Waypoint> waypoints = EncTrackManager.GetShipsRoute.Get(TrackShipId, TrackShipRouteFrom, TrackShipRouteTo);
+            List<Waypoint> waypoints = Manager.EncTrackManager.GetShipsRoute.Get(TrackShipId, TrackShipRouteFrom, TrackShipRouteTo);
 
             // An empty track leaves the current route and undo history untouched.
             if (waypoints.Count == 0)
@@ -379,7 +373,7 @@ namespace Chartplanner.Model
         {
             // get "used cellcodes" for ship
             int countNotFound = 0;
-            List<String> cellCodes = EncTrackManager.GetEncTrackShipCellCodes.Get(TrackShipId, TrackShipRouteFrom, TrackShipRouteTo);
+            List<String> cellCodes = Manager.EncTrackManager.GetEncTrackShipCellCodes.Get(TrackShipId, TrackShipRouteFrom, TrackShipRouteTo);
 
             // No codes means no message and no undo entry.
             if (cellCodes.Count == 0)

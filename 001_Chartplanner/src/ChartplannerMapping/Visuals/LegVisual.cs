@@ -145,14 +145,14 @@ namespace ChartplannerMapping.Visuals
             }
 
             foreach (var intermediatePoint in calculatedLeg.Route.IntermediatePoints)
-                pathFigure.Segments.Add(new LineSegment(intermediatePoint, true));
+                pathFigure.Segments.Add(new System.Windows.Media.LineSegment(intermediatePoint, true));
 
-            pathFigure.Segments.Add(new LineSegment(calculatedLeg.Route.Waypoint, true));
+            pathFigure.Segments.Add(new System.Windows.Media.LineSegment(calculatedLeg.Route.Waypoint, true));
 
             // With an error on the current turn, the path ends at the waypoint, because no valid
             // turn exit exists.
             if (!isCurrentTurnError)
-                pathFigure.Segments.Add(new LineSegment(calculatedLeg.Route.EndPoint, true));
+                pathFigure.Segments.Add(new System.Windows.Media.LineSegment(calculatedLeg.Route.EndPoint, true));
 
 
             var pathGeometry = new PathGeometry();

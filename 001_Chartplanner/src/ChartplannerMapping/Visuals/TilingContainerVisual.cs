@@ -167,7 +167,7 @@ namespace ChartplannerMapping.Visuals
                         }
                         if (re_use_target == null)
                         {
-                            var tile = new Tile(_tilingZoomLevel, i, j, x, TileProvider.TileSize);
+                            var tile = new Tile(_tilingZoomLevel, i, j, x, TileProvider.TileSize, null);
                             newTiles.Add(tile);
                         }
                         else

@@ -29,6 +29,8 @@ namespace ChartplannerMapping.Visuals
 
         public override Rect Bounds => _bounds;
 
+        internal override Geometry[] ProjectedCoverage => new Geometry[0];
+
         public WaypointConnectionVisual(ILeg leg, LegsManager legsManager)
         {
             _leg = leg;

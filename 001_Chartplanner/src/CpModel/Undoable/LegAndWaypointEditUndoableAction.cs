@@ -68,6 +68,12 @@ namespace Chartplanner.CpModel.Undoable
 
         public override void Undo(IMainModel model)
         {
+            // Without a leg nothing was snapshotted, so there is nothing to restore.
+            if (_leg == null)
+            {
+                return;
+            }
+
             _route.ETD = _oldEtd;
 
             _waypoint.Name = _oldWaypoint.Name;

@@ -147,7 +147,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 		{
 			// Legs starting at a Turn point are checked as great circles; all others as rhumb
 			// lines.
-			var routeType = leg.From.LegType == Model.Enums.LegStartpointType.Turn ? GeoLineType.glt_GREAT_CIRCLE : GeoLineType.glt_RHUMB_LINE;
+			var routeType = leg.From.LegType == LegType.GreatCircle ? GeoLineType.glt_GREAT_CIRCLE : GeoLineType.glt_RHUMB_LINE;
 			var geoPoints = new GeoPoints();
 
 			geoPoints.AddLatLon(leg.From.Position.Y, leg.From.Position.X);

@@ -31,7 +31,7 @@ namespace Chartplanner.Manager.EncTrackManager
                         // gets a rhumb leg and the default speed from the current vessel settings.
                         double x = (double)reader["X"];
                         double y = (double)reader["Y"];
-                        waypoints.Add(new Waypoint(new Point(x, y), LegType.Rhumb, VesselSettingsManager.GetSetting(v => v.DefaultSpeed)));
+                        waypoints.Add(new Waypoint(new Point(x, y), LegType.RhumbLine, VesselSettingsManager.GetSetting(v => v.DefaultSpeed)));
                     }
                 }
             }

@@ -1,4 +1,3 @@
-using Chartplanner.Manager.WebBrowser;
 using Chartplanner.Storage;
 using System;
 using System.Net;
@@ -16,7 +15,6 @@ namespace Chartplanner.Mapping.Functions
 			// opens. A non-OK HTTP status is treated like a failed request.
 			uri = TransformUri.Transform(uri).OriginalString;
 
-			var window = new BrowserWindow();
 			try
 			{
 				using (var response = WebRequest.Create(uri).GetResponse())
@@ -57,8 +55,11 @@ namespace Chartplanner.Mapping.Functions
 				return;
 			}
 
+			var window = new BrowserWindow();
 			window.browser.Navigate(uri);
 			window.ShowDialog();
+			// A plain close only hides the browser window.
+			window.Close(true);
 		}
 	}
 }

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Media;
 using ChartplannerMapping.UserControls;
 using ChartplannerMapping.Visuals;
-using Chartplanner.Global;
 using Chartplanner.Storage;
 using Dalmefen.Helpers.Utils.Zip;
 using Chartplanner.Manager;

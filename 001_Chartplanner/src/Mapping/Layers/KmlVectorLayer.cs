@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Media;
 using ChartplannerMapping.UserControls;
 using ChartplannerMapping.Visuals;
-using Chartplanner.Global;
 using Chartplanner.Storage;
 using Dalmefen.Helpers.Utils.Zip;
 using Chartplanner.Manager;

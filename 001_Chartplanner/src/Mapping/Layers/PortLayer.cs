@@ -5,13 +5,11 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using ChartplannerMapping.Visuals;
-using Chartplanner.Global;
 using Chartplanner.Mapping.Data;
 using Chartplanner.Mapping.EventArguments;
 using Chartplanner.Mapping.HitTesting.HitTestables;
 using Chartplanner.Mapping.HitTesting.Interfaces;
 using Chartplanner.Mapping.Visuals.ContainerVisuals;
-using Chartplanner.Misc;
 using Chartplanner.Model;
 
 #endregion

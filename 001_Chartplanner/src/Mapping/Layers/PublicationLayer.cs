@@ -280,7 +280,7 @@ namespace Chartplanner.Mapping.Layers
             foreach (var visual in CoverageVisualIndex[publication])
             {
                 // Every flag except Highlighted is dropped.
-                visual.State = visual.State.HasFlag(VisualState.Highlighted) ? VisualState.Highlighted : VisualState.Normal;
+                visual.State = visual.State.HasFlag(VisualState.Highlighted) ? VisualState.Highlighted : VisualState.None;
                 // A highlighted visual stays in its current container only while its type and at
                 // least one of its layers are enabled. Otherwise it goes back to its layer
                 // quadtree.
@@ -298,7 +298,7 @@ namespace Chartplanner.Mapping.Layers
         /// </summary>
         private void UpdateVisualState(Publication publication, PublicationVisual visual)
         {
-            VisualState state = publication.IsSelected ? VisualState.Selected : VisualState.Normal;
+            VisualState state = publication.IsSelected ? VisualState.Selected : VisualState.None;
 
             if (!publication.IsSelected && publication.Permit != null)
             {
@@ -361,7 +361,7 @@ namespace Chartplanner.Mapping.Layers
                 {
                     // Unlike UpdateVisualState, this rebuild keeps only Highlighted from the old
                     // state, so an Attention flag is dropped.
-                    VisualState state = visual.State.HasFlag(VisualState.Highlighted) ? VisualState.Highlighted : VisualState.Normal;
+                    VisualState state = visual.State.HasFlag(VisualState.Highlighted) ? VisualState.Highlighted : VisualState.None;
 
                     if (!publication.IsSelected && publication.Permit != null)
                     {
@@ -575,7 +575,7 @@ namespace Chartplanner.Mapping.Layers
                 case Functions.VisualState.Attention:
                     container = AttentionVisuals;
                     break;
-                case Functions.VisualState.Normal:
+                case Functions.VisualState.None:
                     throw new NotImplementedException();
             }
 
@@ -615,7 +615,7 @@ namespace Chartplanner.Mapping.Layers
                     case Functions.VisualState.Selected:
                         visual.State &= ~VisualState.Selected;
                         break;
-                    case Functions.VisualState.Normal:
+                    case Functions.VisualState.None:
                         throw new NotImplementedException();
                 }
 

@@ -3,7 +3,6 @@ namespace Chartplanner.Mapping.Layers
     using System;
     using System.Collections.Specialized;
 
-    using Chartplanner.Common;
     using Chartplanner.Mapping.Data;
     using Chartplanner.Mapping.Debugging;
     using Chartplanner.Mapping.EventArguments;

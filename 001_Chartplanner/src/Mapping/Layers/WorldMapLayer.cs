@@ -3,7 +3,6 @@
 using ChartplannerMapping.TileProviders;
 using ChartplannerMapping.Visuals;
 using Chartplanner.Resources.Themes;
-using Chartplanner.Global;
 using Chartplanner.Mapping.Data;
 
 #endregion

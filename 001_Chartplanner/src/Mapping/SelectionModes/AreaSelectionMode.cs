@@ -28,8 +28,8 @@ namespace Chartplanner.Mapping.SelectionModes
             var rect = new Rect(mousePosition, _mouseData.DragPosition);
 
             var areaHitTestTarget = _mouseData.DragMode == ChartplannerMapping.MappingControl.DragModeEnum.Left
-                ? HitTestTarget.Layers
-                : HitTestTarget.Route;
+                ? HitTestTarget.Normal
+                : HitTestTarget.Selected;
             _layerContainer.AreaHitTest(areaHitTestTarget, rect);
             _mappingEventManager.InvokeDrawArea(rect);
         }

@@ -75,6 +75,12 @@ namespace Chartplanner.Mapping.Windows
             }
             set
             {
+                // The starting waypoint has no incoming leg to take the speed.
+                if (this.IncomingLeg == null)
+                {
+                    return;
+                }
+
                 // This compares against the waypoint's own speed, while the getter reads and the
                 // action writes the incoming leg's From waypoint.
                 if (_waypoint.Speed == value)

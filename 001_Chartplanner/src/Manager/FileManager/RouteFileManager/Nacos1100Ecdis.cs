@@ -107,7 +107,7 @@ namespace Chartplanner.Manager.FileManager.RouteFileManager
             var position = new Point(longitude, latitude);
             // The file's leg type is not read; every leg is imported as a rhumb line, with speed
             // taken from the vessel settings.
-            var legType = (LegType)Interpolator.LegTypes.RhumbLine;
+            var legType = LegType.RhumbLine;
             var speed = VesselSettingsManager.GetSetting<int>(_ => _.DefaultSpeed);
 
             return new Waypoint(position, legType, speed);

@@ -17,12 +17,12 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
     /// </summary>
     internal class PublicationAreaHitTestable : IAreaHitTestable
     {
-        private readonly PublicationLayer _publicationLayer;
+        private readonly Layers.PublicationLayer _publicationLayer;
         private readonly MappingEventManager _mappingEventManager;
 
         private HashSet<Publication> _hitList = new HashSet<Publication>();
 
-        public PublicationAreaHitTestable(PublicationLayer publicationLayer, MappingEventManager mappingEventManager)
+        public PublicationAreaHitTestable(Layers.PublicationLayer publicationLayer, MappingEventManager mappingEventManager)
         {
             _publicationLayer = publicationLayer;
             _mappingEventManager = mappingEventManager;

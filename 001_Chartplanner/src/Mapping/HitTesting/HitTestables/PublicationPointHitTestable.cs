@@ -17,11 +17,11 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
     /// </summary>
     internal class PublicationPointHitTestable : IPointHitTestable
     {
-        private readonly PublicationLayer _publicationLayer;
+        private readonly Layers.PublicationLayer _publicationLayer;
         private readonly MappingEventManager _mappingEventManager;
         private readonly LayerContainer _layerContainer;
 
-        public PublicationPointHitTestable(PublicationLayer publicationLayer, MappingEventManager mappingEventManager, LayerContainer layerContainer)
+        public PublicationPointHitTestable(Layers.PublicationLayer publicationLayer, MappingEventManager mappingEventManager, LayerContainer layerContainer)
         {
             _publicationLayer = publicationLayer;
             _mappingEventManager = mappingEventManager;

@@ -128,9 +128,9 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 		}
 
 		/// <summary>
-		/// Returns a visual to the container that fits it: selected, or permit-holding,
-		/// publications go to the selected container, and all others go back to their layer's
-		/// coverage container. Attention is cleared together with Highlighted.
+		/// Returns a visual to the container that fits it: selected publications go to the
+		/// selected container, permit-holding ones to the excluded container, and all others go
+		/// back to their layer's coverage container. Attention is cleared together with Highlighted.
 		/// </summary>
 		private void Unhighlight(Publication publication)
 		{
@@ -142,7 +142,7 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 				if (publication.IsSelected)
 					_publicationLayer.SelectedVisuals.AddMappingVisualChild(v);
 				else if (publication.Permit != null)
-					_publicationLayer.SelectedVisuals.AddMappingVisualChild(v);
+					_publicationLayer.ExcludedVisuals.AddMappingVisualChild(v);
 				else
 					_publicationLayer.CoverageVisuals[v.Coverage.Layer].AddMappingVisualChild(v);
 			}

@@ -21,7 +21,7 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 		/// </summary>
 		public void HitTest(Point point, HitTestResultCallback hitTestResultCallback)
 		{
-			_routeLayer.ResetStatus(VisualState.Highlighted);
+			_routeLayer.ResetStatus(Functions.VisualState.Highlighted);
 			VisualTreeHelper.HitTest(_routeLayer.GetMappingContainerVisual(), null, hitTestResultCallback, new PointHitTestParameters(point - _routeLayer.GetMappingContainerVisual().Offset));
 		}
 	}

@@ -7,6 +7,7 @@ namespace Chartplanner.Manager.FormatManager.Enums
         /// </summary>
         ENC,
         AVCS,
-        AIO
+        AIO,
+        CM93
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Chartplanner.Helper.Utils.Common;
+using Chartplanner.Manager.Settings;
+using Chartplanner.Storage;
 using Xunit;
 
 namespace Chartplanner.Tests
@@ -34,6 +36,33 @@ namespace Chartplanner.Tests
             {
                 secondary.Cleanup();
                 primary.Cleanup();
+            }
+        }
+
+        // At start the settings migration replaces the deprecated sync service address and the old
+        // disk-task count; other values stay.
+        [Fact]
+        public void StartMigratesDeprecatedGlobalSettings()
+        {
+            IO.OverrideStorageRootForTest();
+            try
+            {
+                GlobalSettingsManager.SaveSetting(s =>
+                {
+                    s.DatemadirectWcfRestService = Defines.DeprecatedDatemadirectWcfRestService;
+                    s.MaxNumOfParallelTasksForDiskAccess = 70;
+                    s.RetryPermissionMinutes = 3;
+                });
+
+                GlobalSettingsManager.Migrate();
+
+                Assert.Equal(Defines.DefaultDatemadirectWcfRestService, GlobalSettingsManager.GetSetting(s => s.DatemadirectWcfRestService));
+                Assert.Equal(11, GlobalSettingsManager.GetSetting(s => s.MaxNumOfParallelTasksForDiskAccess));
+                Assert.Equal(3, GlobalSettingsManager.GetSetting(s => s.RetryPermissionMinutes));
+            }
+            finally
+            {
+                IO.CleanupStorageRootForTest();
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
@@ -105,10 +106,7 @@ namespace Chartplanner.Storage
 
                         if (pathsInConfigFile.Count > 1)
                         {
-                            var chooseDataPathWindow = new ChooseDataPathWindow(pathsInConfigFile);
-                            if (!chooseDataPathWindow.ShowDialog().Value)
-                                throw new DataPathException("No datapath was selected");
-                            storagePath = chooseDataPathWindow.SelectedPath;
+                            storagePath = ChooseDataPath(pathsInConfigFile);
                         }
 
                         if (!Directory.Exists(storagePath))
@@ -126,6 +124,16 @@ namespace Chartplanner.Storage
 
                 return _staticStorageRootPath;
             }
+        }
+
+        // A method of its own, so the window's assembly is loaded only when a choice is asked.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static String ChooseDataPath(System.Collections.Generic.List<String> pathsInConfigFile)
+        {
+            var chooseDataPathWindow = new ChooseDataPathWindow(pathsInConfigFile);
+            if (!chooseDataPathWindow.ShowDialog().Value)
+                throw new DataPathException("No datapath was selected");
+            return chooseDataPathWindow.SelectedPath;
         }
 
         public static void CreateRepairScripts(string dir)

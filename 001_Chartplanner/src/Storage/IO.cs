@@ -105,10 +105,7 @@ namespace Chartplanner.Storage
 
                         if (pathsInConfigFile.Count > 1)
                         {
-                            var chooseDataPathWindow = new ChooseDataPathWindow(pathsInConfigFile);
-                            if (!chooseDataPathWindow.ShowDialog().Value)
-                                throw new DataPathException("No datapath was selected");
-                            storagePath = chooseDataPathWindow.SelectedPath;
+                            storagePath = ChooseDataPath(pathsInConfigFile);
                         }
 
                         if (!Directory.Exists(storagePath))
@@ -126,6 +123,15 @@ namespace Chartplanner.Storage
 
                 return _staticStorageRootPath;
             }
+        }
+
+        // A method of its own, so that reading the path names no window type (WPF) unless asked.
+        private static String ChooseDataPath(System.Collections.Generic.List<String> pathsInConfigFile)
+        {
+            var chooseDataPathWindow = new ChooseDataPathWindow(pathsInConfigFile);
+            if (!chooseDataPathWindow.ShowDialog().Value)
+                throw new DataPathException("No datapath was selected");
+            return chooseDataPathWindow.SelectedPath;
         }
 
         public static void CreateRepairScripts(string dir)

@@ -42,7 +42,7 @@ namespace Chartplanner.Mapping.Debugging
 
         public static void TrackMethodCalls()
         {
-            if (ApplicationDebugMode.DebugMode == ApplicationDebugMode.Debug &&
+            if (ApplicationDebugMode.DebugMode == DebugMode.InDebug &&
             Manager.Settings.GlobalSettingsManager.GetSetting<bool>(s => s.DoPerformanceDebugging))
             {
                 // Frame 1 is the method that called TrackMethodCalls, which is why the call has to
@@ -78,7 +78,7 @@ namespace Chartplanner.Mapping.Debugging
 
         internal static void UserActionStarted(string callingMethodName)
         {
-            if (ApplicationDebugMode.DebugMode == ApplicationDebugMode.Debug &&
+            if (ApplicationDebugMode.DebugMode == DebugMode.InDebug &&
             Manager.Settings.GlobalSettingsManager.GetSetting<bool>(s => s.DoPerformanceDebugging))
             {
                 // Starting an action throws away records left from the previous one, even if it
@@ -90,7 +90,7 @@ namespace Chartplanner.Mapping.Debugging
 
         internal static void UserActionEnded()
         {
-            if (ApplicationDebugMode.DebugMode == ApplicationDebugMode.Debug &&
+            if (ApplicationDebugMode.DebugMode == DebugMode.InDebug &&
             Manager.Settings.GlobalSettingsManager.GetSetting<bool>(s => s.DoPerformanceDebugging))
             {
                 CallsWithinUserAction.Clear();

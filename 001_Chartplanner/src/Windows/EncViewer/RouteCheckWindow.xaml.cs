@@ -20,7 +20,7 @@ namespace Chartplanner.Windows.EncViewer
         /// Opened from the map: the view model it creates decides whether the progress window or
         /// the result window is shown.
         /// </summary>
-        public RouteCheckWindow(IMainModel mainModel, LayerContainer layerContainer, S57Draw s57Draw, MapView mapView)
+        internal RouteCheckWindow(IMainModel mainModel, LayerContainer layerContainer, S57Draw s57Draw, MapView mapView)
             : this(null)
         {
             _viewModel = new RouteCheckViewModel(mainModel, this, layerContainer, s57Draw, mapView);

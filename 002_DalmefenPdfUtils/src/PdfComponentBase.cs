@@ -41,6 +41,8 @@ public class PdfComponentBase
                 // PDFsharp allows this font setting only before fonts are first used, so a late
                 // change throws and is ignored.
                 GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+                // Where no Windows fonts serve a family (any other OS), the font folders do.
+                GlobalFontSettings.FallbackFontResolver = new FontFolderResolver();
             }
             catch (SynchronizationLockException)
             {

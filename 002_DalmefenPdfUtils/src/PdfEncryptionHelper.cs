@@ -72,7 +72,9 @@ public class PdfEncryptionHelper : PdfComponentBase
         try
         {
             using var pdfDocument = PdfReader.Open(pdfFile, PdfDocumentOpenMode.Import);
-            return pdfDocument.SecuritySettings.IsEncrypted;
+            // SecuritySettings.IsEncrypted tells only whether saving will encrypt; a file's own
+            // /Encrypt dictionary is read into the security handler.
+            return pdfDocument.SecurityHandler.Elements.ContainsKey("/Filter");
         }
         catch (PdfReaderException)
         {

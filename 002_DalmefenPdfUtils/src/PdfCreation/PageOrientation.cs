@@ -1,0 +1,7 @@
+namespace Dalmefen.PdfUtils.PdfCreation;
+
+public enum PageOrientation
+{
+    Portrait,
+    Landscape
+}

@@ -1,0 +1,6 @@
+namespace Dalmefen.PdfUtils.PdfCreation.Styles;
+
+public enum Alignment
+{
+    Center
+}

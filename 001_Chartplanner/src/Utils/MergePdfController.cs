@@ -58,6 +58,13 @@ namespace Chartplanner.Utils
 
         private static void MergePdfFiles(string outputFilePath, List<string> inputFilePaths, PdfInformation pdfInformation)
         {
+            // The merge helper needs two files or more; a week with a single file prints that file.
+            if (inputFilePaths.Count == 1)
+            {
+                File.Copy(inputFilePaths[0], outputFilePath, true);
+                return;
+            }
+
             var result = new PdfMergeHelper().MergePdfFiles(outputFilePath, inputFilePaths, pdfInformation);
 
             // A failed merge is rethrown with the helper's exception as the inner exception.

@@ -57,7 +57,8 @@ public class DocumentOperation
 
     /// <summary>
     /// Draws pages of another file beneath the content of the target pages: the n-th target page
-    /// gets the n-th of SourcePages, and once those run out the RepeatSourcePages in turn.
+    /// gets the n-th of SourcePages, and once those run out the RepeatSourcePages in turn. A larger
+    /// source page is shrunk to fit; each is centred on its target.
     /// </summary>
     public DocumentOperation UnderlayFile(LayerConfiguration configuration)
     {
@@ -77,7 +78,10 @@ public class DocumentOperation
 
             form.PageNumber = i < sources.Count ? sources[i] : repeat[(i - sources.Count) % repeat.Count];
             using var gfx = XGraphics.FromPdfPage(_document.Pages[targets[i] - 1], XGraphicsPdfPageOptions.Prepend);
-            gfx.DrawImage(form, 0, 0, form.PointWidth, form.PointHeight);
+            var scale = Math.Min(1, Math.Min(gfx.PageSize.Width / form.PointWidth, gfx.PageSize.Height / form.PointHeight));
+            var width = form.PointWidth * scale;
+            var height = form.PointHeight * scale;
+            gfx.DrawImage(form, (gfx.PageSize.Width - width) / 2, (gfx.PageSize.Height - height) / 2, width, height);
         }
 
         return this;

@@ -42,6 +42,19 @@ public sealed class PdfUtilsTests : IDisposable
     }
 
     [Fact]
+    public void MergePdfFiles_ThrowsForFewerThanTwoOrMissingFiles()
+    {
+        var helper = new PdfMergeHelper();
+        var alpha = _pdfs.WithPages("a.pdf", "Alpha");
+
+        Assert.Throws<InvalidOperationException>(() =>
+            helper.MergePdfFiles(_pdfs.PathOf("m.pdf"), new List<string> { alpha }));
+        var missing = Assert.Throws<InvalidOperationException>(() =>
+            helper.MergePdfFiles(_pdfs.PathOf("m.pdf"), new List<string> { alpha, _pdfs.PathOf("gone.pdf") }));
+        Assert.Contains("gone.pdf", missing.Message);
+    }
+
+    [Fact]
     public void CorruptFile_IsRefusedByValidatorAndReportedByMerge()
     {
         var corrupt = _pdfs.PathOf("corrupt.pdf");
@@ -124,8 +137,12 @@ public sealed class PdfUtilsTests : IDisposable
             Assert.Single(pdf.GetPage(1).GetImages());
         }
 
-        using var document = PdfReader.Open(pdfFile, PdfDocumentOpenMode.Import);
-        Assert.True(document.AcroForm!.Fields["Ship"]!.ReadOnly);
+        using (var document = PdfReader.Open(pdfFile, PdfDocumentOpenMode.Import))
+        {
+            Assert.True(document.AcroForm!.Fields["Ship"]!.ReadOnly);
+        }
+
+        Assert.Empty(helper.GetAllAcroFieldsWithTheirValues(_pdfs.WithPages("plain.pdf", "Alpha")));
     }
 
     [Fact]
@@ -184,6 +201,10 @@ public sealed class PdfUtilsTests : IDisposable
         Assert.Equal(new[] { "Nordic Star", "Prepared Name Date", "Jansen 2024-03-01", "Total 120.5 NM",
             "Id Course", "7 70.00", "8 80.00" }, PageLines(pdfFile));
         using var pdf = PigDocument.Open(pdfFile);
+        var words = pdf.GetPage(1).GetWords().ToList();
+        // The row span of "Prepared" pushes the next row's first cell under "Name".
+        Assert.Equal(words.Single(w => w.Text == "Name").BoundingBox.Left,
+            words.Single(w => w.Text == "Jansen").BoundingBox.Left, 1);
         Assert.True(pdf.GetPage(2).Width > pdf.GetPage(2).Height);
     }
 

@@ -4,7 +4,7 @@ using System.Windows;
 
 namespace Microsoft.Xaml.Behaviors
 {
-    public abstract class Behavior<T> where T : DependencyObject
+    public abstract class Behavior<T> where T : class
     {
         protected T AssociatedObject { get; private set; }
 

@@ -125,3 +125,39 @@ namespace Chartplanner.Tests
         }
     }
 }
+
+namespace Chartplanner.Tests
+{
+    using Chartplanner.Manager.TestManager;
+    using Newtonsoft.Json.Linq;
+
+    [Collection("Database")]
+    [Trait("Category", "Database")]
+    public class DatabaseDumpTests : DatabaseTestBase
+    {
+        // /Dump: the publications with their parts, corrections and outfits as dump.json.
+        [Fact]
+        public void DumpHoldsPublicationsWithPartsCorrectionsAndOutfits()
+        {
+            DatabaseMigrator.Migrate();
+            Scalar(@"insert into Publication (Publication, Type, Edition, Cancelled) values ('2182', 'PAPER', '3', 0);
+                     insert into Part (Part, Edition, PublicationId, Coverage) values ('A', '1', 1, X'020000000040000000400000404000008040');
+                     insert into NtmCorrection (Notice, Week, Year, Corrected, PublicationId, Inforce, NtmCorrectionType) values ('1234', 5, 2021, 0, 1, 1, 1);
+                     insert into NtmCorrectionGraphic (NtmCorrectionId, Type, Url) values (1, 'tracing', '202105/t.pdf');
+                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 1);");
+            DatabaseConnectionManager.ResetEntities();
+
+            new CreateDatabaseOuput(IO.StorageRootPath).CreateJsonFromDatabase();
+
+            var publication = JArray.Parse(File.ReadAllText(Path.Combine(IO.StorageRootPath, "dump.json"))).Single();
+            Assert.Equal("2182", (string)publication["PublicationName"]);
+            Assert.Equal("POLYGON ((2 2, 4 3))", (string)publication["Parts"][0]["Polygon"]);
+            Assert.Equal("1234", (string)publication["NtmCorrection"][0]["Notice"]);
+            Assert.Equal("tracing", (string)publication["NtmCorrection"][0]["NtmCorrectionGraphic"][0]["Type"]);
+            Assert.Equal("2182~1234~2021~5", (string)publication["NtmCorrection"][0]["HashKey"]);
+            Assert.Equal("Bridge", (string)publication["NtmOutfit"][0]["Name"]);
+            Assert.Equal(1, (int)publication["OpenCorrections"]);
+        }
+    }
+}

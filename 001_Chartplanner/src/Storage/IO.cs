@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.AccessControl;
 using System.Security.Cryptography;
 using System.Security.Principal;
@@ -125,7 +126,8 @@ namespace Chartplanner.Storage
             }
         }
 
-        // A method of its own, so that reading the path names no window type (WPF) unless asked.
+        // A method of its own, so the window's assembly is loaded only when a choice is asked.
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private static String ChooseDataPath(System.Collections.Generic.List<String> pathsInConfigFile)
         {
             var chooseDataPathWindow = new ChooseDataPathWindow(pathsInConfigFile);

@@ -19,6 +19,7 @@ namespace Chartplanner.Tests
         static DatabaseTestBase()
         {
             WpfTypesForReflection.Install();
+            EntityFrameworkUnderMono.Patch();
             // The runner shadow-copies the managed assemblies only; System.Data.SQLite looks for its
             // native engine beside its own copy.
             var engine = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SQLite.Interop.dll");

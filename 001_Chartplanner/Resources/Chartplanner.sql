@@ -8,11 +8,12 @@ PRAGMA page_size = 1024;
 
 CREATE TABLE CpSettings (
     Id integer PRIMARY KEY AUTOINCREMENT,
-    EncType nvarchar(10) NULL,
+    EncType nvarchar(10) NOT NULL DEFAULT ('AVCS'),
     LastUpdate datetime NULL
 );
--- One row; EncType stays empty until the user picks a catalog supplier ('AVCS' or 'Primar').
-INSERT INTO CpSettings (EncType, LastUpdate) VALUES (NULL, NULL);
+-- One row. EncType is the catalog supplier, 'AVCS' or 'Primar'; a full catalog of the other one
+-- switches it. The catalog update reads it before anything else, so it starts as 'AVCS'.
+INSERT INTO CpSettings (EncType, LastUpdate) VALUES ('AVCS', NULL);
 
 CREATE TABLE Publication (
     Id integer PRIMARY KEY AUTOINCREMENT,

@@ -121,7 +121,7 @@ namespace Chartplanner.Tests
 
             BackupDatabaseController.RestoreIfBackupExists();
 
-            Assert.IsType<DBNull>(Scalar("select EncType from CpSettings"));
+            Assert.Equal("AVCS", Scalar("select EncType from CpSettings"));
             Assert.False(File.Exists(Path.ChangeExtension(DatabaseConnectionManager.DatabaseFullFileName, ".backup")));
         }
     }

@@ -575,7 +575,7 @@ namespace Chartplanner.Mapping.Layers
                 case Functions.VisualState.Attention:
                     container = AttentionVisuals;
                     break;
-                case Functions.VisualState.None:
+                case Functions.VisualState.Normal:
                     throw new NotImplementedException();
             }
 
@@ -615,7 +615,7 @@ namespace Chartplanner.Mapping.Layers
                     case Functions.VisualState.Selected:
                         visual.State &= ~VisualState.Selected;
                         break;
-                    case Functions.VisualState.None:
+                    case Functions.VisualState.Normal:
                         throw new NotImplementedException();
                 }
 

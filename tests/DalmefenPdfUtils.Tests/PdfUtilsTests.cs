@@ -78,7 +78,7 @@ public sealed class PdfUtilsTests : IDisposable
 
         new PdfCreator().CreatePdfFileWithText(pdfFile, "Notice 1234\r\nLight altered\nBuoy moved", 11);
 
-        var lines = new PdfTextReader().GetAllText(pdfFile).Split(Environment.NewLine);
+        var lines = new PdfTextReader().GetAllText(pdfFile).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
         Assert.Equal(new[] { "Notice 1234", "Light altered", "Buoy moved", "" }, lines);
     }
 
@@ -210,6 +210,6 @@ public sealed class PdfUtilsTests : IDisposable
 
     private static string[] PageLines(string pdfFile)
     {
-        return new PdfTextReader().GetAllText(pdfFile).Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        return new PdfTextReader().GetAllText(pdfFile).Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
     }
 }

@@ -6,10 +6,10 @@ namespace QuestPDF.Helpers;
 /// </summary>
 public class PageSize
 {
-    public float Width { get; }
-    public float Height { get; }
+    internal float Width { get; }
+    internal float Height { get; }
 
-    public PageSize(float width, float height)
+    internal PageSize(float width, float height)
     {
         Width = width;
         Height = height;

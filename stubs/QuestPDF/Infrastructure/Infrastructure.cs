@@ -5,9 +5,7 @@ namespace QuestPDF.Infrastructure;
 
 public enum LicenseType
 {
-    Community,
-    Professional,
-    Enterprise
+    Professional
 }
 
 /// <summary>
@@ -27,9 +25,9 @@ public class DocumentMetadata
 /// </summary>
 public class TextStyle
 {
-    public string? FontFamily { get; internal set; }
-    public float? FontSize { get; internal set; }
-    public string? FontColor { get; internal set; }
+    internal string? FontFamily { get; set; }
+    internal float? FontSize { get; set; }
+    internal string? FontColor { get; set; }
 
     internal TextStyle Copy() => (TextStyle)MemberwiseClone();
 

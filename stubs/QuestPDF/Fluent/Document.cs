@@ -37,11 +37,17 @@ public class Document
         using var pdf = new PdfSharp.Pdf.PdfDocument();
         if (_metadata != null)
         {
-            pdf.Info.Author = _metadata.Author ?? "";
-            pdf.Info.Creator = _metadata.Creator ?? "";
-            pdf.Info.Title = _metadata.Title ?? "";
-            pdf.Info.Subject = _metadata.Subject ?? "";
-            pdf.Info.Keywords = _metadata.Keywords ?? "";
+            foreach (var (key, value) in new[]
+                     {
+                         ("/Author", _metadata.Author), ("/Creator", _metadata.Creator), ("/Title", _metadata.Title),
+                         ("/Subject", _metadata.Subject), ("/Keywords", _metadata.Keywords)
+                     })
+            {
+                if (value != null)
+                {
+                    pdf.Info.Elements.SetString(key, value);
+                }
+            }
         }
 
         foreach (var page in _pages)

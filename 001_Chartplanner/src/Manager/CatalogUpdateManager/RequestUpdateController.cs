@@ -34,7 +34,13 @@ namespace Chartplanner.Manager.CatalogUpdateManager
             }
             else
             {
+                // The dialog runs the update it offers itself; the catalog date tells whether it did.
+                var lastCatalogUpdate = ApplicationInformation.LastCatalogUpdate;
                 new CatalogUpdateTaskSelection().ShowDialog();
+                if (ApplicationInformation.LastCatalogUpdate != lastCatalogUpdate)
+                    OnUpdateDone(this, EventArgs.Empty);
+                else
+                    OnNotUpdated(this, "The catalog was not updated");
             }
 
             return null;

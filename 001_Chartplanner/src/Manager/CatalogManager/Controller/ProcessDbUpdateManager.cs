@@ -34,7 +34,11 @@ namespace Chartplanner.Manager.CatalogManager.Controller
                         {
                             catalogUpdateBytes = webClient.DownloadWithRetries(
                                 uri,
-                                progressReader: progressReader);
+                                WebRetryMode.AutoRetryPeriodThenAskUser,
+                                "Downloading the catalog update",
+                                cancellationToken,
+                                pauseToken,
+                                progressReader);
                         }
 
                         var cpUpdateFile = new TempPathFactory().TempPathController.GetTempFileName() + ".cpupdate";
@@ -104,6 +108,8 @@ namespace Chartplanner.Manager.CatalogManager.Controller
                 var logMessage = "Connection failure";
                 new LoggingFactory().Controller.CpLogger.Log(logMessage);
 
+                // The caller's catch lets this failure pass, so the marker is cleared here.
+                CatalogUpdateFactory.UpdateIsRunningMarker = false;
                 this.NotUpdated?.Invoke(this, logMessage);
 
                 throw new Exception("Cannot connect to the internet. Please check your connection");

@@ -67,7 +67,9 @@ namespace Chartplanner.Manager.CatalogManager.Repository
             // Blocked stored publications are deleted. A stored cancelled publication that the
             // feed reinstates is replaced. Others are updated only when they differ. New unblocked
             // ones are inserted.
-            var dbTransactionHelper = new DatabaseTransactionHelper(DatabaseConnectionManager.Entities.Database);
+            // Disposed (committed) also when an update fails, so the shared context keeps no open
+            // transaction.
+            using var dbTransactionHelper = new DatabaseTransactionHelper(DatabaseConnectionManager.Entities.Database);
             dbTransactionHelper.BeginTransaction();
 
             var processCount = 0;
@@ -110,8 +112,6 @@ namespace Chartplanner.Manager.CatalogManager.Repository
                     progressReporter.SetPercentageCompleted((100 * ++processCount) / publicationsToUpdate.Count);
                 }
             }
-
-            dbTransactionHelper.CommitTransaction();
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace Chartplanner.ExternalSoftware.AdpSdkManager
                     "We will now ask UKHO to activate ADP." + Environment.NewLine + Environment.NewLine +
                     "Is this your main ADP computer ?" + Environment.NewLine +
                     "If you reply NO then this computer will be registered as the backup ADP computer.",
-                    allowCancel: true);
+                    showCancel: true);
 
                 if (dialogResult == DialogResultEnum.Cancel) return;
                 bool isMain = dialogResult == DialogResultEnum.Yes;

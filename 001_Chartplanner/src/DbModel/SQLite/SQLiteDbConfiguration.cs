@@ -72,7 +72,7 @@ namespace Chartplanner.DbModel.SQLite
     /// <summary>
     /// Registers the SQLite resolver when Entity Framework creates this configuration.
     /// </summary>
-    public class SQLiteDbConfiguration : DbConfiguration
+    internal class SQLiteDbConfiguration : DbConfiguration
     {
         public SQLiteDbConfiguration()
         {

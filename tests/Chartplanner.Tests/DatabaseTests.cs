@@ -162,3 +162,49 @@ namespace Chartplanner.Tests
         }
     }
 }
+
+namespace Chartplanner.Tests
+{
+    using Chartplanner.DbModel;
+
+    [Collection("Database")]
+    [Trait("Category", "Database")]
+    public class OutfitTests : DatabaseTestBase
+    {
+        // "< All active outfits >": the publications of every active outfit, once each, with their
+        // corrections.
+        [Fact]
+        public void ActiveOutfitCombinesThePublicationsOfTheActiveOutfits()
+        {
+            DatabaseMigrator.Migrate();
+            Scalar(@"insert into Publication (Publication, Type) values ('2182', 'PAPER'), ('1610', 'PAPER'), ('5011', 'PAPER');
+                     insert into NtmCorrection (Notice, Week, Year, PublicationId) values ('1234', 5, 2021, 1);
+                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1), ('Spare', 1), ('Old', 0);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 1), (2, 1), (2, 2), (3, 3);");
+
+            var publications = new ActiveOutfit().Publication.OrderBy(p => p.PublicationName).ToList();
+
+            Assert.Equal(new[] { "1610", "2182" }, publications.Select(p => p.PublicationName));
+            Assert.Equal("1234", publications[1].NtmCorrection.Single().Notice);
+        }
+
+        // Publications added or removed through an outfit's bindable list are stored.
+        [Fact]
+        public void PublicationProxyChangesAreStored()
+        {
+            DatabaseMigrator.Migrate();
+            Scalar(@"insert into Publication (Publication, Type) values ('2182', 'PAPER'), ('1610', 'PAPER');
+                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 2);");
+            var entities = DatabaseConnectionManager.Entities;
+            var outfit = entities.NtmOutfit.Single();
+
+            outfit.PublicationProxy.Add(entities.Publication.Single(p => p.PublicationName == "2182"));
+            outfit.RemovePublicationProxyEventListerners();
+            outfit.PublicationProxy.Remove(outfit.PublicationProxy.Single(p => p.PublicationName == "1610"));
+            entities.SaveChanges();
+
+            Assert.Equal(1L, Scalar("select PublicationId from NtmOutfitItem"));
+        }
+    }
+}

@@ -24,12 +24,9 @@ namespace Chartplanner.DbModel
 
         public virtual DbSet<Publication> Publication { get; set; }
         public virtual DbSet<Part> Part { get; set; }
-        public virtual DbSet<PublicationReplacedBy> PublicationReplacedBy { get; set; }
         public virtual DbSet<NtmCorrection> NtmCorrection { get; set; }
-        public virtual DbSet<NtmCorrectionGraphic> NtmCorrectionGraphic { get; set; }
         public virtual DbSet<NtmOutfit> NtmOutfit { get; set; }
         public virtual DbSet<ContextualLayer> ContextualLayer { get; set; }
-        public virtual DbSet<ContextualLayerPart> ContextualLayerPart { get; set; }
         public virtual DbSet<WmsLayer> WmsLayer { get; set; }
         public virtual DbSet<CpSettings> CpSettings { get; set; }
         public virtual DbSet<TSS> TSS { get; set; }

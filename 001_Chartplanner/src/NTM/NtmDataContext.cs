@@ -12,7 +12,6 @@ using Chartplanner.Model;
 using Chartplanner.NTM.Repository;
 using Chartplanner.WpfUtils;
 using Chartplanner.NTM;
-using Chartplanner.NTM.NtmPdf;
 using Chartplanner.Windows;
 using System.ComponentModel;
 using Chartplanner.Manager.Logmanager;
@@ -422,8 +421,7 @@ namespace Chartplanner.NTM
 
         private bool _isInitialized { get; set; }
         /// <summary>
-        /// Runs once per instance. _isInitialized is never set to true in this method, so the guard
-        /// only holds if it is set elsewhere.
+        /// Runs once per instance.
         /// </summary>
         public void Initialize()
         {
@@ -469,6 +467,7 @@ namespace Chartplanner.NTM
                 var xyz = Outfit.CurrentOutfit;
                 new LoggingFactory().Controller.CpLogger.Log("CP-853 NtmDataContext Initialize 10");
                 var xyz2 = Outfit.CurrentOutfitTandPCorrections;
+                _isInitialized = true;
                 new LoggingFactory().Controller.CpLogger.Log("CP-853 NtmDataContext Initialize end");
         }
 
@@ -545,8 +544,7 @@ namespace Chartplanner.NTM
                 }
             }
 
-            // The name raised here matches no property on this class.
-            RaisePropertyChanged("notice");
+            RaisePropertyChanged(nameof(AvailableNtmWeeks));
         }
         
         public void EditOutfit(IMainModel mainModel)

@@ -241,7 +241,7 @@ namespace Chartplanner.NTM
         }
 
         public string WeeklyFile
-            => Path.Combine(NtmLocations.FullNtmFolderPath, string.Empty + Year + Week, @"weekly.xml");
+            => Path.Combine(NtmLocations.FullNtmFolderPath, YearWeek.ToString(CultureInfo.InvariantCulture), @"weekly.xml");
 
         public void ResetOpenCorrections()
         {

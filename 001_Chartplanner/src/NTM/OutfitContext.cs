@@ -74,7 +74,7 @@ namespace Chartplanner.NTM
         /// decides the instance that all contexts compare against.
         /// </summary>
         private static NtmOutfit _outfitPaper;
-        public static NtmOutfit OutfitActive = new ActiveOutfit();
+        public static ActiveOutfit OutfitActive = new ActiveOutfit();
 
         private NtmOutfit _currentOutfit;
         private NtmOutfit _selectedOutfit;
@@ -156,8 +156,8 @@ namespace Chartplanner.NTM
             {
                 if (_tandPCorrections == null && CurrentOutfit != null)
                 {
-                    var preliminary = (int)JJDCorrectionTypeEnum.Preliminary;
-                    var temporary = (int)JJDCorrectionTypeEnum.Temporary;
+                    var preliminary = (int)NtmCorrectionType.Preliminary;
+                    var temporary = (int)NtmCorrectionType.Temporary;
 
                     // Only preliminary and temporary notices are kept, gathered across every
                     // publication in the outfit.

@@ -13,9 +13,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Navigation;
 using Chartplanner.DbModel;
-using Chartplanner.DbModel.Enum;
 using Chartplanner.Manager;
-using Chartplanner.Manager.Ntm_Publication;
 using Chartplanner.Manager.UserInteraction;
 using Chartplanner.Resources.Themes;
 using Chartplanner.Storage;
@@ -894,6 +892,7 @@ namespace Chartplanner.NTM
             var file = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\dntmtestpage.pdf";
             if (File.Exists(file))
             {
+                RadPdfViewer.DocumentChanged += ShowPrintDialog;
                 WebBrowserNavigate(file);
             }
         }

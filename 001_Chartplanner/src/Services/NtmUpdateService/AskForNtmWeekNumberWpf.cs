@@ -1,4 +1,3 @@
-using Dalmefen.Helpers.Diagnostics;
 
 
 namespace Chartplanner.Services.NtmUpdateService

@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Chartplanner.BackgroundTasks;
 using static Chartplanner.Helper.Net.Check;
 using Chartplanner.Manager.CatalogManager.Controller;
-using Dalmefen.Helpers.Diagnostics;
-using DalmefenUpdateSystems;
 
 namespace Chartplanner.Services.NtmUpdateService
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Dalmefen.Helpers.Diagnostics;
 using Dalmefen.Helpers.Utils.Zip;
 using Chartplanner.BackgroundTasks;
 using static Chartplanner.Helper.Net.Check;
@@ -12,18 +11,9 @@ using Chartplanner.Manager.CatalogManager.Controller;
 using Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.Logmanager;
 using Chartplanner.Manager.UserInteraction;
-using Chartplanner.Manager.UserInteractionManagement;
 using Chartplanner.NTM;
-using Chartplanner.Services.Config;
-using Chartplanner.Services.CryptSigning;
-using Chartplanner.Services.DownloadService;
-using Chartplanner.Services.UpdateService.UpdateInfo;
-using Chartplanner.Services.UpdateWebservice;
 using Chartplanner.Storage;
 using Chartplanner.Storage.Locations;
-using Chartplanner.Storage.Setting;
-using DalmefenDomainConfiguration;
-using DalmefenUpdateSystems;
 
 namespace Chartplanner.Services.NtmUpdateService
 {

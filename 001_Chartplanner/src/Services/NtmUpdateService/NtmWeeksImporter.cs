@@ -10,11 +10,7 @@ using Chartplanner.Manager.ApplicationManager;
 using Chartplanner.Manager.DatabaseManager;
 using Chartplanner.NTM;
 using Chartplanner.Storage.Locations;
-using Chartplanner.Storage.Paths;
-using Dalmefen.Helpers.Database;
-using Dalmefen.Helpers.Diagnostics;
 using Dalmefen.Helpers.Utils.Zip;
-using Ties;
 
 namespace Chartplanner.Services.NtmUpdateService
 {

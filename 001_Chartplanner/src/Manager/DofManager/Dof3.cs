@@ -1,7 +1,6 @@
 using System;
 using Chartplanner.Manager.Settings;
 using Chartplanner.Model;
-using Chartplanner.Manager.CryptoStorageManager;
 
 namespace Chartplanner.Manager.DofManager
 {

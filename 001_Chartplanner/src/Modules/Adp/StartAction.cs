@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Chartplanner.BackgroundTasks;
 using Chartplanner.ExternalSoftware.AdpSdkManager;
 using Chartplanner.ExternalSoftware.AdpSdkManager.Windows;
-using Chartplanner.Helper.WpfHelpers;
 using Chartplanner.License;
 
 namespace Chartplanner.Modules.Adp

@@ -3,7 +3,6 @@ using System.Windows;
 using Chartplanner.ExternalSoftware.AdpSdkManager;
 using Chartplanner.Helper.Net.Enums;
 using Chartplanner.License;
-using Chartplanner.Services.AdpService;
 using Chartplanner.Windows.TaskSelection.TaskSelectionWindows;
 
 namespace Chartplanner.Modules.Adp

@@ -3,6 +3,7 @@ using Chartplanner.License;
 using Chartplanner.Model;
 using Chartplanner.Services.HoldingsService;
 using System.Threading.Tasks;
+using PublicationType = Chartplanner.GetHoldingsServiceReference.PublicationType;
 
 namespace Chartplanner.Modules.Arcs
 {

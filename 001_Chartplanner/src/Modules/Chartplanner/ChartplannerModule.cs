@@ -2,12 +2,9 @@ using Chartplanner.EncViewer;
 using Chartplanner.License;
 using Chartplanner.Helper.Net.Enums;
 using Chartplanner.Manager;
-using Chartplanner.Manager.DatasetDownloaderManager.InfoFile;
 using Chartplanner.Manager.Settings;
 using Chartplanner.Manager.UserInteraction;
 using Chartplanner.Model;
-using Chartplanner.Services.PublicationCatalogApi;
-using Chartplanner.Services.UpdateSoftwareservice;
 using System;
 using System.Reflection;
 

@@ -9,6 +9,7 @@ using Chartplanner.Manager.ChartplannerUpdateManager;
 using Chartplanner.Manager.Logmanager;
 using Chartplanner.Manager.Settings;
 using Chartplanner.Manager.UserInteraction;
+using ApplicationManager = Chartplanner.Manager.ApplicationManager;
 
 namespace Chartplanner.Modules.Chartplanner
 {

@@ -3,10 +3,7 @@ using Chartplanner.Helper.Net.Enums;
 using Chartplanner.License;
 using Chartplanner.ExternalSoftware.LorlavikSoftware;
 using Chartplanner.Manager.DatasetDownloaderManager;
-using Chartplanner.Manager.DatasetDownloaderManager.InfoFile;
 using Chartplanner.Manager.UserInteraction;
-using Chartplanner.Services.CatalogService;
-using Chartplanner.Services.Context;
 using System;
 
 namespace Chartplanner.Modules.DBookshelf

@@ -4,6 +4,7 @@ using Chartplanner.GetHoldingsServiceReference;
 using Chartplanner.License;
 using Chartplanner.Model;
 using Chartplanner.Services.HoldingsService;
+using PublicationType = Chartplanner.GetHoldingsServiceReference.PublicationType;
 
 namespace Chartplanner.Modules.Enp
 {

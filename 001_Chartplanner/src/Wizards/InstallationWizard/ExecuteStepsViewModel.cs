@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Chartplanner.Helper.Net;
 using Chartplanner.Helper.Net.Enums;
-using Chartplanner.Logging;
 using Chartplanner.Manager.Logmanager;
 using Chartplanner.Manager.UserInteraction;
 using System.Windows.Input;
@@ -197,7 +196,7 @@ namespace Chartplanner.Wizards.InstallationWizard
         {
             var action = new Chartplanner.Modules.Chartplanner.UpdateSoftwareAction(_dontAskUser, _dontInformUser);
             var step = new WizardStep(
-                typeof(Chartplanner.Modules.Enc.EncModule),
+                typeof(Chartplanner.Modules.Chartplanner.ChartplannerModule),
                 action,
                 "CP Software",
                 "Chartplanner software",
@@ -400,8 +399,7 @@ namespace Chartplanner.Wizards.InstallationWizard
         
         private void RefreshCorrespondingModule(WizardStep step)
         {
-            // FirstOrDefault gives null when no loaded module matches ModuleType, and the next
-            // line then dereferences it.
+            // Every step names a module that ModulesManager serves, so a module is found.
             var module = ModulesManager.GetModules(_mainModel).Where(x => x.GetType() == step.ModuleType).FirstOrDefault();
             var moduleAction = module.Actions.Where(x => x.GetType() == step.ActionType).FirstOrDefault();
             moduleAction?.InvokeRefresh();

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 using Chartplanner.Manager.Settings;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function

@@ -7,11 +7,7 @@ using System.Net;
 using System.Web.Script.Serialization;
 using Chartplanner.BackgroundTasks;
 using Chartplanner.Helper.Utils.Web;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
-using Chartplanner.Manager.DatasetDownloaderManager.Model;
-using Chartplanner.Manager.DataspaceManager;
 using Chartplanner.Manager.Logmanager;
-using Chartplanner.Manager.LogmanagerManager.Interfaces;
 using Dalmefen.Helpers.Utils.Exceptions;
 using Dalmefen.Shared.Net.DateTimeHelpers;
 

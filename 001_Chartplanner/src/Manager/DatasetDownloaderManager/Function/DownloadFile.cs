@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using Chartplanner.Helper.Utils.Web;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function
 {

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function
 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 using Dalmefen.Shared.Net.DateTimeHelpers;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function

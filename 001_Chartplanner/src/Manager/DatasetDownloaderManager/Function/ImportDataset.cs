@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Chartplanner.EncViewer;
-using Chartplanner.Manager.DatasetDownloaderManager.Interfaces;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function
 {

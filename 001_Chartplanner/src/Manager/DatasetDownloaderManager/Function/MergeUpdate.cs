@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using Chartplanner.BackgroundTasks;
 using Chartplanner.Helper.Net.Md5;
-using Chartplanner.Helper.Tasks;
 using Chartplanner.Manager.Settings;
 
 namespace Chartplanner.Manager.DatasetDownloaderManager.Function

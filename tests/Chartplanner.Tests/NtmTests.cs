@@ -130,3 +130,129 @@ namespace Chartplanner.Tests
         }
     }
 }
+
+// Waits for Services/NtmUpdateService/NtmImportUpdateManager.cs, NTM/Repos.cs and
+// Manager/DofManager to build (they need UserInteractionFactory, LicenseFactory,
+// ProcessChartplannerDbUpdate, IMainModel and the DOF writer). Remove this #if once they are off
+// NotBuilt.txt.
+#if NTM_IMPORT_BUILT
+namespace Chartplanner.Tests
+{
+    using System.Diagnostics;
+    using System.Runtime.Serialization.Json;
+    using Chartplanner.Helper.Net.Md5;
+    using Chartplanner.Manager.CatalogManager.DomainEntities;
+    using Chartplanner.Manager.DofManager;
+    using Chartplanner.Manager.TestManager;
+    using Chartplanner.NTM;
+    using Chartplanner.Services.NtmUpdateService;
+
+    /// <summary>
+    /// Importing an .ntm package (a 7z archive: a catalog update, the NTM week folders, the T&amp;P
+    /// list and a licence file) and the outfit sync's DOF file.
+    /// </summary>
+    [Collection("Database")]
+    [Trait("Category", "Database")]
+    public class NtmImportTests : DatabaseTestBase
+    {
+        public NtmImportTests()
+        {
+            DatabaseMigrator.Migrate();
+        }
+
+        private static void Write(string folder, string name, string content)
+        {
+            var file = Path.Combine(folder, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, content);
+        }
+
+        // 7z (or Debian's 7zz) from the PATH packs the folder's content.
+        private static string SevenZip(string folder, string archive)
+        {
+            var command = Environment.GetEnvironmentVariable("PATH").Split(Path.PathSeparator)
+                .SelectMany(dir => new[] { Path.Combine(dir, "7z"), Path.Combine(dir, "7zz") }).First(File.Exists);
+            using (var sevenZip = Process.Start(new ProcessStartInfo(command, $"a -t7z \"{archive}\" *") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                sevenZip.StandardOutput.ReadToEnd();
+                sevenZip.WaitForExit();
+            }
+            return archive;
+        }
+
+        private static string Package(string tandPDate, string licence = null)
+        {
+            var build = Path.Combine(IO.StorageRootPath, "build");
+            if (Directory.Exists(build))
+                Directory.Delete(build, true);
+            var dbupdate = Path.Combine(build, "catalog", "version6", "AVCS", "dbupdate");
+            Directory.CreateDirectory(Path.GetDirectoryName(dbupdate));
+            var date = new DateTime(2021, 4, 1, 0, 0, 0, DateTimeKind.Utc);
+            using (var stream = File.Create(dbupdate))
+                new DataContractJsonSerializer(typeof(ChartplannerUpdates)).WriteObject(stream, new ChartplannerUpdates
+                {
+                    FromDate = date, TillDate = date, EncType = "AVCS", FullCatalog = true,
+                    Publications = new[] { new Manager.CatalogManager.DomainEntities.Publication { Number = "2182", Type = "PAPER", Edition = "3", AuditDate = date, PublicationReplacedBy = new string[0] } },
+                    Ntms = new[] { new Ntm { Number = "1234", Week = 14, Year = 2021, Inforce = true, Type = "ChartUpdate", Publication = "2182", AuditDate = date, NtmGraphics = new NtmGraphic[0] } },
+                    ContextualLayers = new ContextualLayer[0],
+                    WmsLayers = new WmsLayer[0]
+                });
+            File.WriteAllText(dbupdate + ".md5", Md5.Create(dbupdate));
+
+            var package = Path.Combine(build, "package");
+            SevenZip(Path.Combine(build, "catalog"), Path.Combine(package, "catalog.cpupdate"));
+            Write(package, "NTM/202114/weekly.xml", "<weekly />");
+            Write(package, "NTM/tenp.xml", $"<tenp this_date=\"{tandPDate}\" />");
+            if (licence != null)
+                Write(package, "ship.cplf", licence);
+            return SevenZip(package, Path.Combine(build, "update.ntm"));
+        }
+
+        [Fact]
+        public void PackageBringsItsWeekTandPListAndCatalog()
+        {
+            new NtmImportUpdateManager().Import(Package("3 March 2021"));
+
+            Assert.Equal(new DateTime(2021, 3, 3), new TandPInforceListDate().Get());
+            DatabaseConnectionManager.ResetEntities();
+            Assert.Equal(202114, new NtmFactory().Repository.AvailableNtmWeeks.GetLastAvailableNtmYearWeekFromDiskInSync());
+        }
+
+        [Fact]
+        public void OlderTandPListDoesNotReplaceTheOneInPlace()
+        {
+            new NtmImportUpdateManager().Import(Package("3 March 2021"));
+            new NtmImportUpdateManager().Import(Package("1 March 2021"));
+
+            Assert.Equal(new DateTime(2021, 3, 3), new TandPInforceListDate().Get());
+        }
+
+        // The licence is taken first: one that does not verify stops the import.
+        [Fact]
+        public void PackageWithALicenceThatDoesNotVerifyIsNotImported()
+        {
+            Assert.ThrowsAny<Exception>(() => new NtmImportUpdateManager().Import(Package("3 March 2021", licence: "{\"Signature\":\"c2lnbmF0dXJl\"}")));
+
+            Assert.False(File.Exists(Path.Combine(NtmLocations.FullNtmFolderPath, "202114", "weekly.xml")));
+            Assert.False(File.Exists(NtmLocations.TandPInforceFile));
+        }
+
+        [Fact]
+        public void OutfitSyncDofIsReadBackAsTheOutfits()
+        {
+            var outfit = new NtmOutfit { Name = "Bridge", IsActive = true };
+            outfit.Publication.Add(new DbModel.Publication { PublicationName = "2182", Type = "PAPER" });
+            DatabaseConnectionManager.Entities.NtmOutfit.Add(outfit);
+            DatabaseConnectionManager.Entities.SaveChanges();
+            var dof = Path.Combine(IO.StorageRootPath, "sync.dof");
+
+            new NtmUpdateServiceFactory().WriteNtmDofFile.Write(new WriteNtmDofFileRequest { DofType = DofType.NtmSync, FileName = dof, Week = 14, Year = 2021 });
+
+            var read = ReadDofFile.ReadNtmOutfit(dof).Single();
+            Assert.Equal("Bridge", read.Name);
+            Assert.True(read.IsActive);
+            Assert.Equal("2182", read.Publication.Single().PublicationName);
+        }
+    }
+}
+#endif

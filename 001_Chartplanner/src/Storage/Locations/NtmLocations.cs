@@ -69,7 +69,7 @@ namespace Chartplanner.Storage.Locations
 
             foreach (var directory in currentWeeklyDirectories)
             {
-                directories.Add(directory.Substring(directory.LastIndexOf('\\') + 1));
+                directories.Add(Path.GetFileName(directory));
             }
 
             return directories;

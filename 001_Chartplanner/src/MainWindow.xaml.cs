@@ -329,7 +329,7 @@ namespace Chartplanner
         toggleButton.MouseEnter += PublicationLayerToggleButtonEnter;
         toggleButton.MouseLeave += PublicationLayerToggleButtonLeave;
         toggleButton.DataContext = wmsLayerLayer;
-        toggleButton.Style = (Style)FindResource("PublicationLayerToggleButton");
+        toggleButton.Style = (System.Windows.Style)FindResource("PublicationLayerToggleButton");
         toggleButton.Tag = wmsLayerLayer;
         toggleButton.Checked += WmsFlipIsChecked;
         toggleButton.Unchecked += WmsFlipIsChecked;
@@ -370,7 +370,7 @@ namespace Chartplanner
         toggleButton.MouseEnter += PublicationLayerToggleButtonEnter;
         toggleButton.MouseLeave += PublicationLayerToggleButtonLeave;
         toggleButton.DataContext = contextualLayerLayer;
-        toggleButton.Style = (Style)FindResource("PublicationLayerToggleButton");
+        toggleButton.Style = (System.Windows.Style)FindResource("PublicationLayerToggleButton");
         toggleButton.Tag = contextualLayerLayer;
         toggleButton.Checked += ContextualLayerFlipIsChecked;
         toggleButton.Unchecked += ContextualLayerFlipIsChecked;
@@ -969,7 +969,7 @@ namespace Chartplanner
     {
       OpenFileDialogRequest openFileDialogRequest = new OpenFileDialogRequest();
       openFileDialogRequest.Filter = "All supported formats|*.dof;*.ord;*.pmt;*.ncp;*.cpupdate;*.kml;*.kmz;*.ntm*;*.txt;*.xml;*.grb;*.cplf;*.rtz;*.rou;*.rt3;*.rtu;*.rtx;*.txt;*.csv;*.bod;|Chartplanner Files (*.dof)|*.dof|Caim order files (*.ord)|*.ord|Permit files (*.pmt, *.ncp)|*.pmt;*.ncp|Update files (*.cpupdate)|*.cpupdate|Kml files (*.kmz, *.kml)|*.kmz;*.kml|Ntm Files(*.ntm)|*.ntm*|Text files (*.txt)|*.txt|ChartCo PassageManager (*.xml)|*.xml|Grib files (*.grb)|*.grb|License file (*.cplf)|*.cplf|All files (*.*)|*.*";
-      if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(openFileDialogRequest, out var str) && !string.IsNullOrWhiteSpace(str))
+      if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(openFileDialogRequest, out string str) && !string.IsNullOrWhiteSpace(str))
       {
         ImportFileManager.OpenFile(str);
       }
@@ -1383,7 +1383,7 @@ namespace Chartplanner
       {
         Filter = "All supported formats|*.dof;*.ord;*.pmt;*.ncp;*.cpupdate;*.kml;*.kmz;*.ntm*;*.txt;*.xml;*.grb;*.cplf;*.rtz;*.rou;*.rt3;*.rtu;*.rtx;*.txt;*.csv;*.bod;|Chartplanner Files (*.dof)|*.dof|Caim order files (*.ord)|*.ord|Permit files (*.pmt, *.ncp)|*.pmt;*.ncp|Update files (*.cpupdate)|*.cpupdate|Kml files (*.kmz, *.kml)|*.kmz;*.kml|Ntm Files(*.ntm)|*.ntm*|Text files (*.txt)|*.txt|ChartCo PassageManager (*.xml)|*.xml|Grib files (*.grb)|*.grb|License file (*.cplf)|*.cplf|All files (*.*)|*.*"
       };
-      if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(openFileRequest, out var str) && !String.IsNullOrWhiteSpace(str))
+      if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(openFileRequest, out string str) && !String.IsNullOrWhiteSpace(str))
       {
         ImportFileManager.OpenFile(str);
       }

@@ -41,6 +41,70 @@ namespace Chartplanner.EncViewer
       EnsureSencFolderExists(new ManageENC.Manager());
     }
 
+    /// <summary>
+    /// Installs the permit of this viewer (the entry named by the licence's permit name) from a
+    /// downloaded permit zip into the SENC folder; problems reported by ManageENC are thrown
+    /// together once the install has finished.
+    /// </summary>
+    public void InstallPermit(string permitZipPath)
+    {
+      var exceptions = new List<Exception>();
+      var extractFolder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+      try
+      {
+        System.IO.Compression.ZipFile.ExtractToDirectory(permitZipPath, extractFolder);
+        var permitName = GetPermitName();
+        var permitFile = Directory.GetFiles(extractFolder, "*", SearchOption.AllDirectories)
+          .First(f => Path.GetFileNameWithoutExtension(f).Equals(permitName, StringComparison.OrdinalIgnoreCase));
+
+        var encManager = GetEncManager();
+        encManager.Message += info => OnInstallPermitMessage(info, exceptions);
+        encManager.Progress += OnInstallPermitProgress;
+        encManager.Finished += OnInstallPermitFinished;
+        encManager.InstallPermit(permitFile);
+      }
+      finally
+      {
+        if (Directory.Exists(extractFolder))
+        {
+          Directory.Delete(extractFolder, true);
+        }
+      }
+
+      ThrowIfProblems(exceptions);
+      PermitsInstalled?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>
+    /// Installs the charts of a completed dataset into the SENC folder, reporting the overall
+    /// progress to the dataset manager's progress reader.
+    /// </summary>
+    public void InstallEncs(string dataset, DatasetManagerFactory datasetManagerFactory)
+    {
+      var exceptions = new List<Exception>();
+      var encManager = GetEncManager();
+      encManager.Message += info => OnInstallEncsMessage(info, exceptions);
+      encManager.Progress += (progress, overall, description) => OnInstallEncsProgress(datasetManagerFactory, progress, overall, description);
+      encManager.Finished += OnInstallEncsFinished;
+      encManager.InstallTransmittal(datasetManagerFactory.Functions.GetPathTo.CompletedDatasetDirectory(dataset));
+
+      ThrowIfProblems(exceptions);
+      EncsInstalled?.Invoke(this, EventArgs.Empty);
+    }
+
+    private static void ThrowIfProblems(List<Exception> exceptions)
+    {
+      if (exceptions.Count == 1)
+      {
+        throw exceptions[0];
+      }
+
+      if (exceptions.Count > 1)
+      {
+        throw new AggregateException(exceptions);
+      }
+    }
+
     private void OnInstallPermitMessage(string info, List<Exception> exceptions)
     {
       // Messages starting with this prefix are treated as failures and collected for the caller;

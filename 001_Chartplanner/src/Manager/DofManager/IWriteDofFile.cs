@@ -20,10 +20,11 @@ namespace Chartplanner.Manager.DofManager
     public interface IWriteDofFile
     {
         /// <summary>
-        /// ntmYearWeek is nullable and sendDirectlyToShip defaults to false.
+        /// Everything after the publications is optional: no route, no NtM week, no update CD, no ADP
+        /// validity, and sendDirectlyToShip false.
         /// </summary>
         void Write(string outputFileName, DofType dofType, string reference, string encValidity, string arcsValidity,
-            IList<Publication> publications, IList<IWaypoint> waypoints, int? ntmYearWeek, string encUpdateCd, string adpValidity, bool sendDirectlyToShip = false);
+            IList<Publication> publications, IList<IWaypoint> waypoints = null, int? ntmYearWeek = null, string encUpdateCd = null, string adpValidity = null, bool sendDirectlyToShip = false);
 
         string GetDofContent(SendOrderRequest sendOrderRequest);
     }

@@ -41,7 +41,7 @@ namespace Chartplanner.Manager.DofManager
         public string GetDofContent(SendOrderRequest sendOrderRequest)
         {
             return AsDof(
-                sendOrderRequest.OrderType == OrderTypes.Upgrade ? DofType.Update : DofType.Order, 
+                sendOrderRequest.OrderType == OrderType.Quotation ? DofType.Quote : DofType.Order, 
                 sendOrderRequest.OrderReference, 
                 sendOrderRequest.EncValidity,
                 sendOrderRequest.ArcsValidity,

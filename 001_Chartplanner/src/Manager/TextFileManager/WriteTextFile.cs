@@ -12,7 +12,7 @@ namespace Chartplanner.Manager.TextFileManager
     public class WriteTextFile
     {
 
-        public static void Write(string fileName,List<Publication> publications, ReadOnlyObservableCollection<ILeg> legs, bool includeDescription)
+        public static void Write(string fileName,List<Publication> publications, ReadOnlyObservableCollection<ILeg> legs, bool includeDescription = false)
         {
             StringBuilder sb = new StringBuilder();
 

@@ -20,7 +20,7 @@ namespace Chartplanner.Services.OrderService
 
             var tempFile = new TempPathFactory().TempPathController.GetTempFileName();
             // Any order type other than Order is written as a quotation.
-            new WriteDofFileFactory().WriteDofFile.Write(tempFile, request.OrderType == OrderType.Order ? DofType.Order : DofType.Quotation, request.OrderReference, request.EncValidity, request.ArcsValidity, request.Publications, adpValidity: request.AdpValidity,  sendDirectlyToShip: request.SendDirectlyToShip);
+            new WriteDofFileFactory().WriteDofFile.Write(tempFile, request.OrderType == OrderType.Order ? DofType.Order : DofType.Quote, request.OrderReference, request.EncValidity, request.ArcsValidity, request.Publications, adpValidity: request.AdpValidity,  sendDirectlyToShip: request.SendDirectlyToShip);
 
             var chartType = GetChartType(request);
 

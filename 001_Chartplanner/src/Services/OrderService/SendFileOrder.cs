@@ -24,10 +24,10 @@ namespace Chartplanner.Services.OrderService
          if (!fileToSaveIn.RunSuccessful)
             return;
 
-         // Any order type other than Cpo is written as a Ktk dof.
+         // Any order type other than Order is written as a quotation.
          new WriteDofFileFactory().WriteDofFile.Write(
             fileToSaveIn.ChoosenFileName,
-            request.OrderType == OrderType.Cpo ? DofType.Cpo : DofType.Ktk,
+            request.OrderType == OrderType.Order ? DofType.Order : DofType.Quote,
             request.OrderReference,
             request.EncValidity,
             request.ArcsValidity,

@@ -80,7 +80,7 @@ namespace Chartplanner.Windows.StartTab
                 Filter = "Chartplanner license file|*.cplf"
             };
 
-            if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(options, out var licenceFile))
+            if (new IoFactory().Controller.OpenFileDialogController.ShowDialog(options, out string licenceFile))
             {
                 try
                 {

@@ -28,7 +28,7 @@ namespace Chartplanner.Manager.FileManager.FileProcessors
             catch (Exception ex)
             when(ex is LicenseFileTooOldException || ex is LicenseForAnotherVesselException || ex is LicenseSigningFailureException || ex is LicenseFileContentNotAsExpectedException || ex is NotSupportedException)
             {
-                new UserInteraction.UserInteractionFactory().Error.Show(ex);
+                new Chartplanner.Manager.UserInteractionFactory().Error.Show(ex);
             }
             finally
             {

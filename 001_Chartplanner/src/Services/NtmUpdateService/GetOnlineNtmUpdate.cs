@@ -205,7 +205,7 @@ namespace Chartplanner.Services.NtmUpdateService
                            ChartplannerDbUpdatedUntil =
                                ApplicationInformation.LastCatalogUpdate,
                            ChartplannerCatalogType =
-                               (new Manager.CatalogUpdateManager.Repository.EncCatalogTypeFactory().EncCatalogType.IsAvcs) ? ChartplannerCatalogVersion.Avcs : ChartplannerCatalogVersion.Encs
+                               (new Manager.CatalogUpdateManager.Repository.EncCatalogTypeFactory().EncCatalogType.IsAvcs) ? ChartplannerCatalogVersion.Avcs : ChartplannerCatalogVersion.Primar
                        };
         }
 

@@ -69,6 +69,26 @@ namespace Chartplanner.Tests
             Assert.Null(functions.GetNtmFiles.GetNtmSectionWeeklyPdf("Section_II", Week));
         }
 
+        // Print of notes: the week's note files merged into one document for the notes stylesheet;
+        // a note whose file is not there is left out.
+        [Fact]
+        public void NotesAreMergedIntoOneDocumentForTheirStylesheet()
+        {
+            File.WriteAllText(WeekFile("note1.xml"), "<note magentaNote=\"yes\">Caution</note>");
+            var notes = new[]
+            {
+                new NtmCorrectionGraphic { Type = "note", Url = Path.Combine("202105", "note1.xml") },
+                new NtmCorrectionGraphic { Type = "note", Url = Path.Combine("202105", "gone.xml") }
+            };
+            var merged = Path.Combine(NtmLocations.FullNtmFolderPath, "MergedNotes.xml");
+
+            Chartplanner.Utils.MergeDocumentsController.MergeNotes(notes, merged);
+
+            var document = System.Xml.Linq.XDocument.Load(merged);
+            Assert.Contains("stylesheets/cautionary_note.xsl", document.Nodes().OfType<System.Xml.Linq.XProcessingInstruction>().Single().Data);
+            Assert.Equal("Caution", document.Root.Elements("note").Single().Value);
+        }
+
         [Fact]
         public void TandPListDateIsReadFromItsRootAndOnlyInItsOwnForm()
         {
@@ -235,6 +255,16 @@ namespace Chartplanner.Tests
 
             Assert.False(File.Exists(Path.Combine(NtmLocations.FullNtmFolderPath, "202114", "weekly.xml")));
             Assert.False(File.Exists(NtmLocations.TandPInforceFile));
+        }
+
+        // The start imports the shipped Stylesheets.ntm while the stylesheet folder lacks the notes
+        // stylesheet with the magenta-note rule (BuildDefaultStorageDirectory.CopyDefaultFiles).
+        [Fact]
+        public void ShippedStylesheetsBringTheNotesStylesheetWithTheMagentaRule()
+        {
+            new NtmUpdateServiceFactory().NtmImportUpdateManagerSilent.Import(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Stylesheets.ntm"));
+
+            Assert.Contains("@magentaNote = &apos;yes&apos;", IO.FileRead(NtmLocations.StylesheetFolder + "\\cautionary_note.xsl"));
         }
 
         [Fact]

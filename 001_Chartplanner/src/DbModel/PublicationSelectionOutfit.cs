@@ -8,8 +8,8 @@ using Chartplanner.Model;
 namespace Chartplanner.DbModel
 {
     /// <summary>
-    /// Pseudo-outfit of the publications selected in the main model; it is not stored in the
-    /// database and follows the selection at every read.
+    /// Pseudo-outfit of the publications selected in the main model's working set (the publication
+    /// selection); it is not stored in the database and follows the selection at every read.
     /// </summary>
     [NotMapped]
     public class PublicationSelectionOutfit : NtmOutfit
@@ -21,13 +21,13 @@ namespace Chartplanner.DbModel
             _mainModel = mainModel;
         }
 
-        public override string Name => "< Selected publications >";
+        public override string Name => "< Publication selection >";
 
         public override ICollection<Publication> Publication
         {
             get
             {
-                var selectedIds = _mainModel.Publications.Where(p => p.IsSelected).Select(p => p.Id).ToList();
+                var selectedIds = _mainModel.WorkingSet.Where(p => p.IsSelected).Select(p => p.Id).ToList();
                 return DatabaseConnectionManager.Entities.Publication
                     .Where(p => selectedIds.Contains(p.Id))
                     .Include(p => p.NtmCorrection)

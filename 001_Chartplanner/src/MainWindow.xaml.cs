@@ -196,8 +196,8 @@ namespace Chartplanner
     public void Dispose()
     {
       MappingControl.PropertyChanged -= MappingControl_PropertyChanged;
-      // Removes the handler delegate that was passed in this call.
-      TabControlMain.SelectionChanged -= MappingControl.ReUpdatePublicationHitList;
+      // Removes the handler that the constructor subscribed.
+      TabControlMain.SelectionChanged -= TabControlMainSelectionChanged;
 
       _closingTimer.Stop();
       _closingTimer.Tick -= CloseLayersGrid;
@@ -457,6 +457,7 @@ namespace Chartplanner
         Height = 55,
         Template = (ControlTemplate)FindResource("PublicationLayerButtonBase")
       };
+      ret.Click += OnInformationLayerButtonClick;
       var childNodes = childNode.ChildNodes;
       for (int child = childNodes.Count, i = 0; i < child; i++)
       {

@@ -3,8 +3,8 @@ using System.Linq;
 using System.Windows;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
-using Chartplanner.Manager.UserInteraction;
 using DatabaseManager = Chartplanner.Manager.DatabaseManager;
+using Chartplanner.Manager.UserInteraction;
 
 namespace Chartplanner.Windows
 {

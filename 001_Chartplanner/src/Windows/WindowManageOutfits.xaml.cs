@@ -5,9 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
+using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.UserInteraction;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.NTM;
 using Chartplanner.Utils.IO;
 

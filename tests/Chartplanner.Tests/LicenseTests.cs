@@ -1,7 +1,3 @@
-// Waits for License/LicenseFactory.cs to build (it needs UserInteractionFactory, whose windows name
-// MainWindow, and EncViewer.EncViewerLibrary). Remove this #if once LicenseFactory.cs is off
-// NotBuilt.txt (the tests passed with it built against stand-ins for the missing classes).
-#if LICENSE_FACTORY_BUILT
 using System;
 using System.IO;
 using Chartplanner.License;
@@ -78,4 +74,3 @@ namespace Chartplanner.Tests
         }
     }
 }
-#endif

@@ -1,7 +1,3 @@
-// Waits for Helper/Utils/Web to build (IProgressReader comes with BackgroundTasks, and the retry
-// questions need UserInteractionFactory). Remove this #if once DownloadRetryHelper.cs is off
-// NotBuilt.txt (the test passed with it built against stand-ins for the missing classes).
-#if WEB_RETRY_BUILT
 using System;
 using System.Net;
 using Chartplanner.Helper.Utils.Web;
@@ -41,4 +37,3 @@ namespace Chartplanner.Tests
         }
     }
 }
-#endif

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Chartplanner.Helper.Utils.Common;
+using Chartplanner.Helper.Utils.Formatter;
+using Chartplanner.Manager.FormatManager.Enums;
 using Chartplanner.Manager.Settings;
 using Chartplanner.Storage;
 using Xunit;
@@ -64,6 +66,26 @@ namespace Chartplanner.Tests
             {
                 IO.CleanupStorageRootForTest();
             }
+        }
+
+        // Before a USB stick is formatted for an export, its volume label comes from the format and
+        // the stick's size is checked: at most 32 GB, at least 7 GB for AVCS and ENC, 1 GB for AIO.
+        [Fact]
+        public void UsbStickIsCheckedForTheChosenFormat()
+        {
+            const long gb = 1024L * 1024 * 1024;
+            var functions = new FormatMediaFactory().Functions;
+            Assert.Equal("M01X01", functions.GetVolumeLabel.Get(FormatEnum.ENC));
+            Assert.Equal("M01X01", functions.GetVolumeLabel.Get(FormatEnum.AVCS));
+            Assert.Equal("V01X01", functions.GetVolumeLabel.Get(FormatEnum.AIO));
+
+            functions.PrecheckUsb.Precheck(FormatEnum.ENC, "M01X01", 8 * gb);
+            functions.PrecheckUsb.Precheck(FormatEnum.AIO, "V01X01", 1 * gb);
+            Assert.ThrowsAny<Exception>(() => functions.PrecheckUsb.Precheck(FormatEnum.ENC, "M01X01", 6 * gb));
+            Assert.ThrowsAny<Exception>(() => functions.PrecheckUsb.Precheck(FormatEnum.AVCS, "M01X01", 6 * gb));
+            Assert.ThrowsAny<Exception>(() => functions.PrecheckUsb.Precheck(FormatEnum.AIO, "V01X01", gb / 2));
+            Assert.ThrowsAny<Exception>(() => functions.PrecheckUsb.Precheck(FormatEnum.AIO, "V01X01", 33 * gb));
+            Assert.Throws<ArgumentException>(() => functions.PrecheckUsb.Precheck(FormatEnum.AIO, "LABEL-TOO-LONG", 8 * gb));
         }
     }
 }

@@ -7,7 +7,6 @@ namespace Chartplanner.Manager.FormatManager.Enums
         /// </summary>
         ENC,
         AVCS,
-        AIO,
-        CM93
+        AIO
     }
 }

@@ -13,7 +13,7 @@ namespace Chartplanner.Manager.FormatManager.Functions
             switch (format)
             {
                 case FormatEnum.AVCS:
-                case FormatEnum.CM93:
+                case FormatEnum.ENC:
                     return "M01X01";
                 case FormatEnum.AIO:
                     return "V01X01";

@@ -25,9 +25,9 @@ namespace Chartplanner.Manager.FormatManager.Functions
                 throw new Exception("The USBDrive does not have enough storage size. The size of the drive should at least be 1GB.");
             }
 
-            // AVCS and CM93 both need at least 7 whole GiB; AIO needs at least 1.
+            // AVCS and ENC both need at least 7 whole GiB; AIO needs at least 1.
             if (format == FormatEnum.AVCS && sizeInGb < 7
-                || format == FormatEnum.CM93 && sizeInGb < 7)
+                || format == FormatEnum.ENC && sizeInGb < 7)
             {
                 throw new Exception($"The USBDrive does not have enough storage size. The size of the drive should at least be {7} GB.");
             }

@@ -1,8 +1,3 @@
-// Waits for Manager/CatalogManager to build: IProgressReader (BackgroundTasks/BackgroundTaskProgressReader.cs)
-// comes in with BackgroundTaskInfo, which needs UserInteractionFactory. Remove this #if once
-// ProcessChartplannerDbUpdate and SilentCatalogUpdate are off NotBuilt.txt (all four tests passed
-// with those files built against stand-ins for the missing classes).
-#if CATALOG_UPDATE_BUILT
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -162,4 +157,3 @@ namespace Chartplanner.Tests
         }
     }
 }
-#endif

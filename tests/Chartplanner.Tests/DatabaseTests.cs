@@ -26,6 +26,11 @@ namespace Chartplanner.Tests
             var beside = Path.Combine(Path.GetDirectoryName(typeof(SQLiteConnection).Assembly.Location), "SQLite.Interop.dll");
             if (File.Exists(engine) && !File.Exists(beside))
                 File.Copy(engine, beside);
+            // The seed database, which the program copies from beside its own assembly.
+            var seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DatabaseConnectionManager.DatabaseFileName);
+            var seedBeside = Path.Combine(Path.GetDirectoryName(typeof(DatabaseConnectionManager).Assembly.Location), DatabaseConnectionManager.DatabaseFileName);
+            if (File.Exists(seed) && !File.Exists(seedBeside))
+                File.Copy(seed, seedBeside);
         }
 
         protected DatabaseTestBase()
@@ -45,11 +50,8 @@ namespace Chartplanner.Tests
 
         protected static void CopySeed()
         {
-            // As BuildDefaultStorageDirectory.CopyDefaultDatabaseFiles does at the start.
-            // (the build puts it beside the executable; the test runner shadow-copies assemblies)
-            var seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DatabaseConnectionManager.DatabaseFileName);
-            if (!File.Exists(DatabaseConnectionManager.DatabaseFullFileName))
-                File.Copy(seed, DatabaseConnectionManager.DatabaseFullFileName);
+            // The start's step: the seed is copied into the data folder when no database is there.
+            BuildDefaultStorageDirectory.CopyDefaultDatabaseFiles();
         }
 
         protected static object Scalar(string sql)

@@ -4,7 +4,7 @@ using System.Linq;
 using Chartplanner.DbModel;
 using Chartplanner.Manager.DatabaseManager;
 using Chartplanner.NTM.Controllers;
-using Chartplanner.NTM.Functions;
+using Chartplanner.NTM;
 using Chartplanner.NTM.Repository;
 using Chartplanner.Storage;
 using Chartplanner.Storage.Locations;
@@ -48,7 +48,7 @@ namespace Chartplanner.Tests
             WeekFile("Section_IA.pdf");
             WeekFile("weekly.xml");
             var other = WeekFile(Path.Combine("extra", "NGA.pdf"));
-            var functions = new NtmFunctions();
+            var functions = new NtmFactory().Functions;
 
             var sections = functions.GetNtmFiles.GetAvailableNtmSections(Week);
 
@@ -62,7 +62,7 @@ namespace Chartplanner.Tests
         [Fact]
         public void AWeekWithoutFilesHasNoSectionsAndNoPdf()
         {
-            var functions = new NtmFunctions();
+            var functions = new NtmFactory().Functions;
 
             Assert.Empty(functions.GetNtmFiles.GetAvailableNtmSections(Week));
             Assert.Empty(functions.GetNtmProviders.Get(Week));
@@ -151,20 +151,16 @@ namespace Chartplanner.Tests
     }
 }
 
-// Waits for Services/NtmUpdateService/NtmImportUpdateManager.cs, NTM/Repos.cs and
-// Manager/DofManager to build (they need UserInteractionFactory, LicenseFactory,
-// ProcessChartplannerDbUpdate, IMainModel and the DOF writer). Remove this #if once they are off
-// NotBuilt.txt.
-#if NTM_IMPORT_BUILT
 namespace Chartplanner.Tests
 {
     using System.Diagnostics;
     using System.Runtime.Serialization.Json;
     using Chartplanner.Helper.Net.Md5;
     using Chartplanner.Manager.CatalogManager.DomainEntities;
+    using Chartplanner.ChartplannerUpdateService;
     using Chartplanner.Manager.DofManager;
+    using Chartplanner.Manager.SystemInformationHelpers;
     using Chartplanner.Manager.TestManager;
-    using Chartplanner.NTM;
     using Chartplanner.Services.NtmUpdateService;
 
     /// <summary>
@@ -211,7 +207,7 @@ namespace Chartplanner.Tests
             using (var stream = File.Create(dbupdate))
                 new DataContractJsonSerializer(typeof(ChartplannerUpdates)).WriteObject(stream, new ChartplannerUpdates
                 {
-                    FromDate = date, TillDate = date, EncType = "AVCS", FullCatalog = true,
+                    FromDate = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc), TillDate = date, EncType = "AVCS", FullCatalog = true,
                     Publications = new[] { new Manager.CatalogManager.DomainEntities.Publication { Number = "2182", Type = "PAPER", Edition = "3", AuditDate = date, PublicationReplacedBy = new string[0] } },
                     Ntms = new[] { new Ntm { Number = "1234", Week = 14, Year = 2021, Inforce = true, Type = "ChartUpdate", Publication = "2182", AuditDate = date, NtmGraphics = new NtmGraphic[0] } },
                     ContextualLayers = new ContextualLayer[0],
@@ -219,7 +215,7 @@ namespace Chartplanner.Tests
                 });
             File.WriteAllText(dbupdate + ".md5", Md5.Create(dbupdate));
 
-            var package = Path.Combine(build, "package");
+            var package = Directory.CreateDirectory(Path.Combine(build, "package")).FullName;
             SevenZip(Path.Combine(build, "catalog"), Path.Combine(package, "catalog.cpupdate"));
             Write(package, "NTM/202114/weekly.xml", "<weekly />");
             Write(package, "NTM/tenp.xml", $"<tenp this_date=\"{tandPDate}\" />");
@@ -267,9 +263,16 @@ namespace Chartplanner.Tests
             Assert.Contains("@magentaNote = &apos;yes&apos;", IO.FileRead(NtmLocations.StylesheetFolder + "\\cautionary_note.xsl"));
         }
 
+        // Windows' list of installed programs, which the DOF names, is not in Mono's registry.
+        private class ThisMachine : IGetSystemInformation
+        {
+            public SystemInformation Get() => new SystemInformation { ComputerName = Environment.MachineName, Applications = new Application[0] };
+        }
+
         [Fact]
         public void OutfitSyncDofIsReadBackAsTheOutfits()
         {
+            Helper.Utils.BaseFactory.RegisterInstance<IGetSystemInformation>(new ThisMachine(), true);
             var outfit = new NtmOutfit { Name = "Bridge", IsActive = true };
             outfit.Publication.Add(new DbModel.Publication { PublicationName = "2182", Type = "PAPER" });
             DatabaseConnectionManager.Entities.NtmOutfit.Add(outfit);
@@ -282,7 +285,7 @@ namespace Chartplanner.Tests
             Assert.Equal("Bridge", read.Name);
             Assert.True(read.IsActive);
             Assert.Equal("2182", read.Publication.Single().PublicationName);
+            Helper.Utils.BaseFactory.RegisterInstance<IGetSystemInformation>(null, true);
         }
     }
 }
-#endif

@@ -4,7 +4,6 @@ using System.Windows;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
 using Chartplanner.Manager.UserInteraction;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 
 namespace Chartplanner.Windows
 {

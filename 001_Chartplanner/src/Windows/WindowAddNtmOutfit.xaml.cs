@@ -4,6 +4,7 @@ using System.Windows;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
 using Chartplanner.Manager.UserInteraction;
+using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 
 namespace Chartplanner.Windows
 {

@@ -7,6 +7,7 @@ using Chartplanner.DbModel;
 using Chartplanner.Manager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.UserInteraction;
+using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.NTM;
 using Chartplanner.Utils.IO;
 

@@ -66,8 +66,8 @@ namespace Chartplanner.Modules.DNtm
 
         protected override void Execute()
         {
-            // When prompts are suppressed, the online update runs directly and its completion
-            // events are forwarded. Otherwise the user chooses the update method.
+            // When prompts are suppressed, the online update runs directly. Otherwise the user
+            // chooses the update method. The online route's completion events are forwarded.
             if (_askUser is DontAskUser)
             {
                 var getOnlineUpdate = new GetOnlineNtmUpdate(_askUser);
@@ -84,6 +84,12 @@ namespace Chartplanner.Modules.DNtm
                 // A null method means no choice was made, so no task is started or recorded.
                 if (updateNtm != null)
                 {
+                    if (updateNtm is GetOnlineNtmUpdate onlineUpdate)
+                    {
+                        onlineUpdate.UpdateDone += OnUpdateDone;
+                        onlineUpdate.NotUpdated += OnNotUpdated;
+                    }
+
                     var taskInfo = updateNtm.Get();
                     SetTaskInfo(taskInfo);
                 }

@@ -2,24 +2,17 @@ using System.Windows;
 using Chartplanner.Mapping;
 using Chartplanner.Mapping.Data;
 using Xunit;
-#if MAPPING_BUILT
-// Waits for Model/Leg.cs (VesselSettingsManager, which needs LicenseFactory) and
-// Mapping/Data/MappingEventManager.cs (IMainModel, which needs EncViewer.RouteChecks): remove this
-// #if once they are off NotBuilt.txt. Both tests passed against the real Leg, LegsCalculator,
-// LegsEdgeCaseCalculator and TurnValidator with stand-ins for those two classes.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Chartplanner.Mapping.Calculators;
 using Chartplanner.Mapping.Validators;
 using Chartplanner.Model;
-#endif
 
 namespace Chartplanner.Tests
 {
     public class MappingTests
     {
-#if MAPPING_BUILT
         // Waypoint holds a WPF converter and cannot load under Mono; the legs take any IWaypoint.
         private class TestWaypoint : IWaypoint
         {
@@ -90,8 +83,6 @@ namespace Chartplanner.Tests
             Assert.Equal(reported, validator.TurnValidationErrors.Exists(x => x.Waypoint == turn));
             Assert.Equal(reported, errors.Contains("WP2"));
         }
-
-#endif
 
         // The mouse position over the map is projected back to a position on the earth; east of
         // 180° the map wraps, so the longitude continues from -180°.

@@ -38,17 +38,17 @@ namespace ChartplannerMapping.Tooltips
             var index = 0;
             foreach (Match match in _link.Matches(description))
             {
-                AddText(description.Substring(index, match.Index - index));
+                AddDescriptionText(description.Substring(index, match.Index - index));
                 var hyperlink = new Hyperlink(new Run(ToText(match.Groups[2].Value)));
                 hyperlink.NavigateUri = new Uri(match.Groups[1].Value, UriKind.RelativeOrAbsolute);
                 hyperlink.RequestNavigate += OnRequestNavigate;
                 DescriptionText.Inlines.Add(hyperlink);
                 index = match.Index + match.Length;
             }
-            AddText(description.Substring(index));
+            AddDescriptionText(description.Substring(index));
         }
 
-        private void AddText(string html)
+        private void AddDescriptionText(string html)
         {
             if (html.Length > 0)
             {

@@ -182,6 +182,47 @@ namespace Chartplanner.Tests
         }
 
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        internal class HoldingsService : IGetHoldingsService
+        {
+            public GetHoldingDataRequest Received;
+            public GetHoldingDataResponse Answer;
+
+            public GetHoldingDataResponse GetHoldings(GetHoldingDataRequest request) { Received = request; return Answer; }
+            public System.Threading.Tasks.Task<GetHoldingDataResponse> GetHoldingsAsync(GetHoldingDataRequest request) => throw new NotSupportedException();
+            public GetSubscribedServicesResponse GetSubscribedServices(GetSubscribedServicesRequest request) => throw new NotSupportedException();
+            public System.Threading.Tasks.Task<GetSubscribedServicesResponse> GetSubscribedServicesAsync(GetSubscribedServicesRequest request) => throw new NotSupportedException();
+            public GetMedicDocumentResponse GetMedicDocument(GetMedicDocumentRequest request) => throw new NotSupportedException();
+            public System.Threading.Tasks.Task<GetMedicDocumentResponse> GetMedicDocumentAsync(GetMedicDocumentRequest request) => throw new NotSupportedException();
+            public GetMedicDocumentRequest ReceivedDocumentRequest;
+            public GetMedicDocumentResponse DocumentAnswer;
+            public GetMedicDocumentResponse GetMedicDocumentV2(GetMedicDocumentRequest request) { ReceivedDocumentRequest = request; return DocumentAnswer; }
+            public System.Threading.Tasks.Task<GetMedicDocumentResponse> GetMedicDocumentV2Async(GetMedicDocumentRequest request) => throw new NotSupportedException();
+            public bool Ping() => true;
+            public System.Threading.Tasks.Task<bool> PingAsync() => throw new NotSupportedException();
+        }
+
+        // The medic document the service sends is saved for the ship in the chosen folder.
+        [Fact]
+        public void MedicDocumentIsSavedForTheShip()
+        {
+            var content = new byte[] { 37, 80, 68, 70 };
+            var service = new HoldingsService { DocumentAnswer = new GetMedicDocumentResponse { Result = GetHoldingsServiceReference.Result.Succeeded, Content = content } };
+            _services.Register<IGetHoldingsService>(new GetHoldingsServiceClient(LocalServices.Binding(), _services.Host<IGetHoldingsService>(service)));
+            _services.Register<IWaitMouseCursor>(new NoWaitCursor());
+            _services.Register<IShowProgressIndicator>(new ProgressWithoutWindow());
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Assert.True(new HoldingsFactory().GetMedicDocumentManager.Get(folder, MedicDocumentType.DestructionForm));
+
+                Assert.Equal(MedicDocumentType.DestructionForm, service.ReceivedDocumentRequest.DocumentType);
+                Assert.Equal(content, File.ReadAllBytes(Path.Combine(folder, $"{LicenseFactory.Manager.CurrentLicense.ShipId}-Medic Destruction Form.pdf")));
+            }
+            finally { Directory.Delete(folder, true); }
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
         private class FleetService : IFleetmanagerServiceV2
         {
             public GetShipsRequestV2 Received;
@@ -255,30 +296,12 @@ namespace Chartplanner.Tests
             public void Show(Exception ex) => Shown.Add(ex.Message);
         }
 
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        private class HoldingsService : IGetHoldingsService
-        {
-            public GetHoldingDataRequest Received;
-            public GetHoldingDataResponse Answer;
-
-            public GetHoldingDataResponse GetHoldings(GetHoldingDataRequest request) { Received = request; return Answer; }
-            public System.Threading.Tasks.Task<GetHoldingDataResponse> GetHoldingsAsync(GetHoldingDataRequest request) => throw new NotSupportedException();
-            public GetSubscribedServicesResponse GetSubscribedServices(GetSubscribedServicesRequest request) => throw new NotSupportedException();
-            public System.Threading.Tasks.Task<GetSubscribedServicesResponse> GetSubscribedServicesAsync(GetSubscribedServicesRequest request) => throw new NotSupportedException();
-            public GetMedicDocumentResponse GetMedicDocument(GetMedicDocumentRequest request) => throw new NotSupportedException();
-            public System.Threading.Tasks.Task<GetMedicDocumentResponse> GetMedicDocumentAsync(GetMedicDocumentRequest request) => throw new NotSupportedException();
-            public GetMedicDocumentResponse GetMedicDocumentV2(GetMedicDocumentRequest request) => throw new NotSupportedException();
-            public System.Threading.Tasks.Task<GetMedicDocumentResponse> GetMedicDocumentV2Async(GetMedicDocumentRequest request) => throw new NotSupportedException();
-            public bool Ping() => true;
-            public System.Threading.Tasks.Task<bool> PingAsync() => throw new NotSupportedException();
-        }
-
         // Chart holdings of the AVCS catalog come back as ENC holdings with their expiry.
         [Fact]
         public void ChartHoldingsAreReadForTheCatalogType()
         {
             var expiry = new DateTime(2027, 3, 1);
-            var service = new HoldingsService
+            var service = new ServicesTests.HoldingsService
             {
                 Answer = new GetHoldingDataResponse
                 {

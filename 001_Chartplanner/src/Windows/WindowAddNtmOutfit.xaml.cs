@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.UserInteraction;
 using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 

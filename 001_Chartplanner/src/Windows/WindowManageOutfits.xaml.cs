@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.UserInteraction;
 using DatabaseManager = Chartplanner.Manager.DatabaseManager;

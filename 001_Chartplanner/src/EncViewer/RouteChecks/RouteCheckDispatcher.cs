@@ -29,7 +29,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 			if (EncViewerLibrary.HasValidLicense())
 			{
 				mainModel.RouteChangeMonitor.RouteChanged += OnRouteChanged;
-				CurrentRouteCheck = new RouteCheck(mainModel.Route);
+				DispatchRouteCheck();
 			}
 		}
 

@@ -105,6 +105,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 
                 _window.Hide();
                 _routeCheckProgressWindow = new RouteCheckProgressWindow(routeCheckProgressViewModel);
+                _routeCheckProgressWindow.Closed += (_, __) => _windowIsOpen = false;
                 _routeCheckProgressWindow.Show();
                 _windowIsOpen = true;
 
@@ -200,6 +201,8 @@ namespace Chartplanner.EncViewer.RouteChecks
                 _window?.Close();
 
                 var window = new RouteCheckWindow(this);
+                // Any close, the title bar's too, lets the next call open a window again.
+                window.Closed += (_, __) => _windowIsOpen = false;
                 window.Show();
                 _windowIsOpen = true;
             }));

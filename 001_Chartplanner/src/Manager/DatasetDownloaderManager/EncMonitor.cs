@@ -192,9 +192,8 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
 
         private void FileWatcher_Error(object sender, ErrorEventArgs e)
         {
-            // This runs on a watcher thread, so throwing here does not reach any caller of this
-            // class.
-            throw new Exception($"Error in {nameof(EncMonitor)} file watcher: {e}", e.GetException());
+            // This runs on a watcher thread, where a throw would end the process: log it instead.
+            new LoggingFactory().Controller.CpLogger.Log($"Error in {nameof(EncMonitor)} file watcher: {e.GetException()}");
         }
 
         /// <summary>

@@ -44,7 +44,10 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Controller
 
         public void DownloadDataSubscriptionsList(int encOnlineId, string userNoteOnFailure = null)
         {
-            factory.Functions.DownloadIndexes.DownloadDataSubscriptionsList(encOnlineId, WebRetryMode.AskEveryRetry);
+            // With a note the caller retries on its own: retry quietly for the auto-retry period, then ask once with the note.
+            new DownloadRetryHelper().DoWithRetries(() => factory.Functions.DownloadIndexes.DownloadDataSubscriptionsList(encOnlineId, WebRetryMode.NoRetry),
+                userNoteOnFailure == null ? WebRetryMode.AskEveryRetry : WebRetryMode.AutoRetryPeriodThenAskUser,
+                $"Downloading data subscriptions list for vessel {encOnlineId}{Environment.NewLine}{userNoteOnFailure}", factory.CancellationToken, factory.PauseToken, factory.ProgressReporter);
         }
 
         public YearWeek GetYearWeekOfCompletedDataset(string dataset)

@@ -27,7 +27,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
             // Deepest paths are queued first.
             foreach (var relativefilePath in relativefilePathsToCopy.OrderByDescending(f => f.Split(Path.DirectorySeparatorChar).Length))
             {
-                if (Constants.ImportantS63FilesUpperCased.Contains(Path.GetFileName(relativefilePath)))
+                if (Constants.ImportantS63FilesUpperCased.Contains(Path.GetFileName(relativefilePath).ToUpperInvariant()))
                 {
                     // Leading separators are trimmed because Path.Combine would treat a path
                     // starting with a separator as rooted and drop sourceDirectory.

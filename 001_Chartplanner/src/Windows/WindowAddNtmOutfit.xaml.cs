@@ -5,7 +5,6 @@ using Chartplanner.DbModel;
 using Chartplanner.Manager;
 using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.UserInteraction;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 
 namespace Chartplanner.Windows
 {

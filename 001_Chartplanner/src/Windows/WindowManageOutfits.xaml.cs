@@ -8,7 +8,6 @@ using Chartplanner.Manager;
 using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.UserInteraction;
-using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.NTM;
 using Chartplanner.Utils.IO;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.ServiceModel;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,8 @@ using Chartplanner.Manager.UserInteraction;
 using Chartplanner.Model;
 using Chartplanner.OrderServiceReference;
 using Chartplanner.PermitServiceReference;
+using Chartplanner.NauticalDataService;
+using Chartplanner.Services.EncUpdateService;
 using Chartplanner.Services.FleetManagerService;
 using Chartplanner.Services.HoldingsService;
 using Chartplanner.Services.OrderService;
@@ -148,8 +151,9 @@ namespace Chartplanner.Tests
 
         private class ProgressWithoutWindow : IShowProgressIndicator
         {
+            public IProgressIndicator Shown;
             public IProgressIndicator ShowDialog(string title, string message, int minimum = 0, int maximum = 100, bool showClose = true, bool showCancel = false)
-                => new ProcressIndicatorDataContext(title, message, minimum, maximum, showClose, showCancel);
+                => Shown = new ProcressIndicatorDataContext(title, message, minimum, maximum, showClose, showCancel);
         }
 
         private class SaveFileDialogAnswer : ISaveFileDialogCtrl
@@ -220,6 +224,51 @@ namespace Chartplanner.Tests
                 Assert.Equal(content, File.ReadAllBytes(Path.Combine(folder, $"{LicenseFactory.Manager.CurrentLicense.ShipId}-Medic Destruction Form.pdf")));
             }
             finally { Directory.Delete(folder, true); }
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        private class NauticalData : INauticalDataService
+        {
+            public NauticalDataRequestV2 Received;
+            public NauticalDataResponse Answer;
+
+            public NauticalDataResponse GetNauticalUpdateDataV2(NauticalDataRequestV2 request) { Received = request; return Answer; }
+            public bool Ping() => true;
+            public NauticalDataResponse GetNauticalUpdateData(NauticalDataRequest request) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateData(NauticalDataRequest request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateData(IAsyncResult result) => throw new NotSupportedException();
+            public NauticalDataResponse GetNauticalUpdateDataV1(NauticalDataRequestV1 request) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateDataV1(NauticalDataRequestV1 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateDataV1(IAsyncResult result) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateDataV2(NauticalDataRequestV2 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateDataV2(IAsyncResult result) => throw new NotSupportedException();
+            public Stream GetRequestedUpdate(string file) => throw new NotSupportedException();
+            public IAsyncResult BeginGetRequestedUpdate(string file, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public Stream EndGetRequestedUpdate(IAsyncResult result) => throw new NotSupportedException();
+            public IAsyncResult BeginPing(AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public bool EndPing(IAsyncResult result) => throw new NotSupportedException();
+        }
+
+        // An online ENC update asks the endpoint of the configuration from the chosen week for the
+        // selected charts; an up-to-date answer is reported.
+        [Fact]
+        public void OnlineEncUpdateReportsUpToDateCharts()
+        {
+            var service = new NauticalData { Answer = new NauticalDataResponse { ResponseResult = Chartplanner.NauticalDataService.ResponseResult.UpToDate } };
+            _services.Host<INauticalDataService>(service, "http://127.0.0.1:48082/NauticalDataService");
+            _services.Register<ISaveFileDialogCtrl>(new SaveFileDialogAnswer { FileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip") });
+            _services.Register<IWaitMouseCursor>(new NoWaitCursor());
+            var progress = new ProgressWithoutWindow();
+            _services.Register<IShowProgressIndicator>(progress);
+            var chart = new Publication(1, "GB100001", new Model.PublicationType("ENC", new List<PublicationLayer>()), "", "1", "1");
+
+            new EncUpdateFactory().Functions.GetUpdateController(CommunicationOption.Online)
+                .Get(new GetUpdateRequest { FromWeek = 7, FromYear = 2026, Publications = new List<Publication> { chart } });
+
+            var expected = "There are no updates available for the selected charts";
+            Assert.True(SpinWait.SpinUntil(() => progress.Shown?.Message == expected && progress.Shown.CanClose, TimeSpan.FromSeconds(30)), progress.Shown?.Message);
+            Assert.Equal(new[] { "GB100001" }, service.Received.Publications);
+            Assert.Equal(2026 * 100 + 7, service.Received.FromYear * 100 + service.Received.FromWeek);
         }
 
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]

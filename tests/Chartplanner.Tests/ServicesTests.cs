@@ -226,6 +226,27 @@ namespace Chartplanner.Tests
             finally { Directory.Delete(folder, true); }
         }
 
+        // Without the permit service the user is told so, and no destination is asked for.
+        [Fact]
+        public void PermitDownloadStopsWhenTheServiceCannotBeReached()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var closed = new EndpointAddress($"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/IPermitService");
+            listener.Stop();
+            _services.Register<IPermitService>(new PermitServiceClient(LocalServices.Binding(), closed));
+            var dialog = new SaveFileDialogAnswer();
+            _services.Register<ISaveFileDialogCtrl>(dialog);
+            _services.Register<IWaitMouseCursor>(new NoWaitCursor());
+            var progress = new ProgressWithoutWindow();
+            _services.Register<IShowProgressIndicator>(progress);
+
+            Assert.False(new PermitFactory().GetPermitManager.Get(PermitType.Enc));
+
+            Assert.Null(dialog.Asked);
+            Assert.Equal("Cannot connect to the internet. Please check your connection.", progress.Shown.Message);
+        }
+
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
         private class NauticalData : INauticalDataService
         {

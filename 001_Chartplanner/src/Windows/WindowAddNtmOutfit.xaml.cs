@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
+using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.UserInteraction;
 
 namespace Chartplanner.Windows

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Chartplanner.DbModel;
 using Chartplanner.Manager;
+using DatabaseManager = Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.UserInteraction;
 using Chartplanner.NTM;

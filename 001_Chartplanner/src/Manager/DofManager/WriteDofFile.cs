@@ -34,7 +34,7 @@ namespace Chartplanner.Manager.DofManager
         }
 
         /// <summary>
-        /// Returns the order XML as text. An Upgrade request becomes an Update; every other type
+        /// Returns the order XML as text. A Quotation request becomes a Quote; every other type
         /// becomes an Order. No route or NTM week is written, and "000000" parses to 0, so no
         /// UpdateWeek element is emitted.
         /// </summary>

@@ -1,0 +1,164 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using Chartplanner.Manager.DatabaseManager;
+using Chartplanner.Manager.DofManager;
+using Chartplanner.Manager.PermitFileManager;
+using Chartplanner.Manager.Settings;
+using Chartplanner.Manager.TextFileManager;
+using Chartplanner.Model;
+using Chartplanner.Storage;
+using HarmonyLib;
+using Microsoft.Win32;
+using Xunit;
+
+namespace Chartplanner.Tests
+{
+    /// <summary>
+    /// Files the program opens and writes, read and written by the readers the file processors
+    /// call (the processors themselves sort the WPF grid afterwards), over a catalogue of a few
+    /// publications in the test's own database.
+    /// </summary>
+    [Collection("Database")]
+    [Trait("Category", "Database")]
+    public class FileJobsTests : DatabaseTestBase
+    {
+        private readonly IMainModel _model;
+
+        static FileJobsTests()
+        {
+            WpfTypesForReflection.Install();
+            Patch();
+        }
+
+        // Test plumbing for Mono, no WPF application: under the test runner there is no entry
+        // assembly (Mono does not let a test set it), so the window title takes the program's
+        // version; and there is no Application whose theme gives the publication layers' brushes.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void Patch()
+        {
+            var harmony = new Harmony("Chartplanner.Tests.FileJobsTests");
+            harmony.Patch(typeof(IO).Assembly.GetType("Chartplanner.ApplicationVersion").GetMethod("GetVersion"),
+                prefix: new HarmonyMethod(typeof(FileJobsTests), nameof(ProgramVersion)));
+            harmony.Patch(typeof(Resources.Themes.AppThemeResourceManager).GetMethod(nameof(Resources.Themes.AppThemeResourceManager.GetThemeBrushResource)),
+                prefix: new HarmonyMethod(typeof(FileJobsTests), nameof(NoTheme)));
+        }
+
+        private static bool ProgramVersion(ref string __result)
+        {
+            __result = typeof(IO).Assembly.GetName().Version.ToString(3);
+            return Assembly.GetEntryAssembly() != null;
+        }
+
+        private static bool NoTheme() => false;
+
+        public FileJobsTests()
+        {
+            try
+            {
+                Prepare();
+                _model = NewModel();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
+        }
+
+        private static void Prepare()
+        {
+            DatabaseMigrator.Migrate();
+            // Every DOF carries the installed programs, read from the Windows uninstall key.
+            Registry.LocalMachine.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall").Dispose();
+            AddPublication("ENC", "GB50123A");
+            AddPublication("ARCS", "GB2182A");
+            AddPublication("eNP", "NP100");
+            AddPublication("PAPER", "2182");
+            // An ARCS permit line's series runs to the "+", its characters 8-11 are the expiry month.
+            AddPublication("ARCS", "000772502903");
+        }
+
+        private static void AddPublication(string type, string name)
+        {
+            DatabaseConnectionManager.Entities.Publication.Add(new DbModel.Publication { Type = type, PublicationName = name, Edition = "1", Description = name });
+            DatabaseConnectionManager.Entities.SaveChanges();
+        }
+
+        // Not inlined: MainModel's WPF-typed fields load only once WpfTypesForReflection is installed.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IMainModel NewModel()
+        {
+            new DataManagerFactory().DataManager.ClearCache();
+            return new MainModel();
+        }
+
+        private static string Write(string name, string content)
+        {
+            var file = Path.Combine(IO.StorageRootPath, name);
+            File.WriteAllText(file, content);
+            return file;
+        }
+
+        private string[] Selection(IMainModel model) => model.WorkingSet.Select(p => p.Type.Name + p.Name).OrderBy(n => n).ToArray();
+
+        [Fact]
+        public void SavedDofIsReadBackWithItsSelectionSettingsAndRoute()
+        {
+            _model.AddSelection(new[] { _model.GetPublicationByTypeAndName("ENCGB50123A"), _model.GetPublicationByTypeAndName("ARCSGB2182A") });
+            UserSettingsManager.SaveSetting(u => u.CCMail = "bridge@ship.test");
+            var waypoints = new IWaypoint[] { new Waypoint(new Point(3.5, 51.25), LegType.RhumbLine, 12), new Waypoint(new Point(-5.125, 49.5), LegType.GreatCircle, 12) };
+            var dof = Path.Combine(IO.StorageRootPath, "voyage.dof");
+
+            new WriteDofFileFactory().WriteDofFile.Write(dof, DofType.Save, "REF-1", "6", "1", _model.WorkingSet.ToList(), waypoints, encUpdateCd: "202143");
+
+            UserSettingsManager.SaveSetting(u => u.CCMail = "");
+            var read = NewModel();
+            ReadDofFile.Read(dof, read);
+
+            Assert.Equal(new[] { "ARCSGB2182A", "ENCGB50123A" }, Selection(read));
+            Assert.Equal("REF-1", VesselSettingsManager.GetSetting(v => v.OrderReference));
+            Assert.Equal(6, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
+            Assert.Equal("bridge@ship.test", UserSettingsManager.GetSetting(u => u.CCMail));
+            Assert.Equal(new[] { new Point(3.5, 51.25), new Point(-5.125, 49.5) }, read.Route.Waypoints.Select(w => w.Position).ToArray());
+            Assert.Equal(new[] { LegType.RhumbLine, LegType.GreatCircle }, read.Route.Waypoints.Select(w => w.LegType).ToArray());
+        }
+
+        // .pmt, permit.txt (ENC), .ncp (ARCS) and the e-NP permit .xml each add their permits.
+        [Theory]
+        [InlineData("cells.pmt", ":DATE 20261201\r\n:VERSION 2\r\n:ENC\r\nGB50123A20300131ABCDEF0123456789\r\n", "ENCGB50123A", 2030, 1, 31)]
+        [InlineData("PERMIT.TXT", ":DATE 20261201\r\n:VERSION 2\r\n:ENC\r\nGB50123A20300131ABCDEF0123456789\r\n", "ENCGB50123A", 2030, 1, 31)]
+        [InlineData("arcs.ncp", "000772502903+4FD1-905B\r\n", "ARCS000772502903", 2029, 3, 31)]
+        [InlineData("enp.xml", "<UKHOeNPPermitFile><Systems><Permits><PublicationID>NP100</PublicationID><ExpiryDate>2030-03-31</ExpiryDate></Permits></Systems></UKHOeNPPermitFile>", "ENPNP100", 2030, 3, 31)]
+        public void PermitFileAddsItsPermits(string name, string content, string publication, int year, int month, int day)
+        {
+            new PermitFile().Read(Write(name, content), _model);
+
+            var permit = _model.Permits.Single();
+            Assert.Equal(publication, permit.Publication.Type.Name.ToUpper() + permit.Publication.Name);
+            Assert.Equal(new System.DateTime(year, month, day), permit.ExpireDate);
+        }
+
+        [Fact]
+        public void ChartNumberListIsImportedAndUnknownNumbersReported()
+        {
+            var report = ImportText.Import("2182\r\nGB50123A\r\n9999\r\n", _model);
+
+            Assert.Equal(new[] { "ENCGB50123A", "PAPER2182" }, Selection(_model));
+            Assert.Contains("9999", report);
+        }
+
+        [Fact]
+        public void ChartCoOrderIsImportedAsTheSelection()
+        {
+            var xml = Write("order.xml", "<Order xmlns=\"http://www.chartco.com/passagemanager\"><Items>" +
+                "<Item PartType=\"AVCS\" PartNumber=\"GB50123A\" Period=\"3\" /><Item PartType=\"ARCS\" PartNumber=\"GB2182A\" /></Items></Order>");
+
+            ChartCoFile.Open(xml, _model);
+
+            Assert.Equal(new[] { "ARCSGB2182A", "ENCGB50123A" }, Selection(_model));
+            Assert.Equal(3, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
+        }
+    }
+}

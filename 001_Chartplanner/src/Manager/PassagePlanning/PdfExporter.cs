@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using Dalmefen.PdfUtils.PdfCreation;
 using Dalmefen.PdfUtils.PdfCreation.Styles;
@@ -15,8 +14,7 @@ namespace Chartplanner.Manager.PassagePlanning
     internal class PdfExporter
     {
         /// <summary>
-        /// Overwrites or creates the file at exportFilePath and then opens it with the shell's
-        /// default viewer for its extension.
+        /// Overwrites or creates the file at exportFilePath (the export menu opens it afterwards).
         /// </summary>
         public void Export(string exportFilePath, PassagePlanningExportModel model)
         {
@@ -27,10 +25,6 @@ namespace Chartplanner.Manager.PassagePlanning
             AddWaypointSafetyTablePage(model, document);
 
             document.GeneratePdf(exportFilePath);
-            // UseShellExecute is required so the path is opened through its file association
-            // rather than run as an executable.
-            var process = new Process { StartInfo = new ProcessStartInfo(exportFilePath) { UseShellExecute = true } };
-            process.Start();
         }
 
         private static void AddHeaderPage(PassagePlanningExportModel model, PdfDocument document)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
@@ -8,7 +9,9 @@ using System.Threading.Tasks;
 using Chartplanner.Helper.Net.Enums;
 using Chartplanner.Model;
 using Chartplanner.Modules;
+using Chartplanner.Manager.Settings;
 using Chartplanner.Storage;
+using Chartplanner.Modules.PortPro;
 using Xunit;
 
 namespace Chartplanner.Tests
@@ -55,6 +58,26 @@ namespace Chartplanner.Tests
             var again = ModulesManager.GetModules(null);
             Assert.Same(modules, again);
             Assert.Same(modules[3].Actions.First(), again[3].Actions.First());
+        }
+
+        // Port Pro counts as installed once its main file is in the data folder: the card then
+        // shows the version the catalog stored for it (always four parts), hides the install button and is healthy.
+        [Fact]
+        public void PortProCardFollowsItsMainFile()
+        {
+            var portPro = ModulesManager.GetModules(new MainModelWithoutNtm().Model).OfType<PortProModule>().Single();
+            GlobalSettingsManager.SaveSetting(s => s.PortProVersion = new Version(3, 1, 0, 0));
+            Assert.Null(portPro.Version);
+            Assert.Equal("Not installed" + Environment.NewLine + "Available: 3.1.0.0", portPro.StatusText);
+            Assert.True(portPro.Actions.Single().CanExecute);
+
+            Directory.CreateDirectory(Path.Combine(IO.StorageRootPath, Defines.FOLDER_PortPro));
+            File.WriteAllText(PortProModule.MainFilePath, "");
+
+            Assert.Equal(new Version(3, 1, 0, 0), portPro.Version);
+            Assert.Equal("Installed: 3.1.0.0", portPro.StatusText);
+            Assert.False(portPro.Actions.Single().IsVisible);
+            Assert.Equal(HealthStatus.Healthy, portPro.HealthStatus);
         }
 
         // A module's health is the worst of its actions' in the enum's order; none without actions.

@@ -7,11 +7,11 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading.Tasks;
 using Chartplanner.Helper.Net.Enums;
+using Chartplanner.Manager.Settings;
 using Chartplanner.Model;
 using Chartplanner.Modules;
-using Chartplanner.Manager.Settings;
-using Chartplanner.Storage;
 using Chartplanner.Modules.PortPro;
+using Chartplanner.Storage;
 using Xunit;
 
 namespace Chartplanner.Tests
@@ -22,6 +22,9 @@ namespace Chartplanner.Tests
         {
             WpfTypesForReflection.Install();
             IO.OverrideStorageRootForTest();
+            // The ADP card waits for the ADP monitor's first check, whose worker thread does not
+            // see the test's data folder.
+            GlobalSettingsManager.SaveSetting(s => s.AdpMaxWaitInSecondsForAdpIsInstalled = 0);
         }
 
         public void Dispose()
@@ -61,7 +64,8 @@ namespace Chartplanner.Tests
         }
 
         // Port Pro counts as installed once its main file is in the data folder: the card then
-        // shows the version the catalog stored for it (always four parts), hides the install button and is healthy.
+        // shows the version the catalog stored for it (always four parts), hides the install
+        // button and is healthy.
         [Fact]
         public void PortProCardFollowsItsMainFile()
         {

@@ -7,11 +7,13 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading.Tasks;
 using Chartplanner.Helper.Net.Enums;
+using Chartplanner.Manager.Logmanager;
 using Chartplanner.Manager.Settings;
 using Chartplanner.Model;
 using Chartplanner.Modules;
 using Chartplanner.Modules.PortPro;
 using Chartplanner.Storage;
+using Chartplanner.Wizards.InstallationWizard;
 using Xunit;
 
 namespace Chartplanner.Tests
@@ -82,6 +84,21 @@ namespace Chartplanner.Tests
             Assert.Equal("Installed: 3.1.0.0", portPro.StatusText);
             Assert.False(portPro.Actions.Single().IsVisible);
             Assert.Equal(HealthStatus.Healthy, portPro.HealthStatus);
+        }
+
+        // Unlicensed, the wizard has the catalog step alone, on a module the start tab serves (its
+        // refresh after the step finds the module); with no NtM database loaded it would be
+        // skipped. (StartAsync itself waits for every user task of the process, so it is not run.)
+        [Fact]
+        public void UnlicensedWizardHasOnlyTheCatalogStep()
+        {
+            var model = new MainModelWithoutNtm().Model;
+            var wizard = new ExecuteStepsViewModel(new LoggingFactory().Controller.CpLogger, model);
+
+            var step = Assert.Single(wizard.Steps);
+            Assert.Equal("CP Database", step.Title);
+            Assert.Contains(ModulesManager.GetModules(model), m => m.GetType() == step.ModuleType);
+            Assert.False(step.ShouldExecute());
         }
 
         // A module's health is the worst of its actions' in the enum's order; none without actions.

@@ -101,6 +101,21 @@ namespace Chartplanner.Tests
             return file;
         }
 
+        // The map, as the file processors see it: they suspend its route handling while they read.
+        private class Map : ChartplannerMapping.IMappingControl
+        {
+            public System.Collections.Generic.HashSet<Publication> PublicationHitList { get; } = new System.Collections.Generic.HashSet<Publication>();
+            public bool RouteChangesAreSuspended { get; set; }
+            public void InvokeUnLoadKml(System.Uri uri) { }
+            public void RemoveAttention() { }
+            public void InvokeSelectFromRoute() { }
+            public void AddAttention(Publication publication) { }
+            public void InvokeLoadKml(System.Uri uri) { }
+        }
+
+        // File > Open, a drop or a start argument: ImportFile picks the file's processor.
+        private static void Open(string file, IMainModel model) => new ImportFile(model, new Map(), null).StartProcessingFile(file);
+
         private string[] Selection(IMainModel model) => model.WorkingSet.Select(p => p.Type.Name + p.Name).OrderBy(n => n).ToArray();
 
         [Fact]
@@ -115,7 +130,7 @@ namespace Chartplanner.Tests
 
             UserSettingsManager.SaveSetting(u => u.CCMail = "");
             var read = NewModel();
-            ReadDofFile.Read(dof, read);
+            Open(dof, read);
 
             Assert.Equal(new[] { "ARCSGB2182A", "ENCGB50123A" }, Selection(read));
             Assert.Equal("REF-1", VesselSettingsManager.GetSetting(v => v.OrderReference));
@@ -123,6 +138,15 @@ namespace Chartplanner.Tests
             Assert.Equal("bridge@ship.test", UserSettingsManager.GetSetting(u => u.CCMail));
             Assert.Equal(new[] { new Point(3.5, 51.25), new Point(-5.125, 49.5) }, read.Route.Waypoints.Select(w => w.Position).ToArray());
             Assert.Equal(new[] { LegType.RhumbLine, LegType.GreatCircle }, read.Route.Waypoints.Select(w => w.LegType).ToArray());
+        }
+
+        [Fact]
+        public void EncOrderListIsAddedWithItsPeriod()
+        {
+            Open(Write("cells.ord", "GB50123A, 9\r\n\r\n"), _model);
+
+            Assert.Equal(new[] { "ENCGB50123A" }, Selection(_model));
+            Assert.Equal(9, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
         }
 
         // .pmt, permit.txt (ENC), .ncp (ARCS) and the e-NP permit .xml each add their permits.
@@ -147,6 +171,20 @@ namespace Chartplanner.Tests
 
             Assert.Equal(new[] { "ENCGB50123A", "PAPER2182" }, Selection(_model));
             Assert.Contains("9999", report);
+        }
+
+        // File > Export list writes the selection with its descriptions; the list reads back as the
+        // same selection.
+        [Fact]
+        public void ExportedChartListIsImportedBackAsTheSameSelection()
+        {
+            var publications = new[] { _model.GetPublicationByTypeAndName("PAPER2182"), _model.GetPublicationByTypeAndName("ENCGB50123A") }.ToList();
+            var list = Path.Combine(IO.StorageRootPath, "list.txt");
+
+            WriteTextFile.Write(list, publications, _model.Route.Legs, true);
+
+            Assert.Equal("2 items imported", ImportText.Import(File.ReadAllText(list), _model));
+            Assert.Equal(new[] { "ENCGB50123A", "PAPER2182" }, Selection(_model));
         }
 
         [Fact]

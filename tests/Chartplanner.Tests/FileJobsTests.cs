@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,8 +24,9 @@ namespace Chartplanner.Tests
     /// </summary>
     [Collection("Database")]
     [Trait("Category", "Database")]
-    public class FileJobsTests : DatabaseTestBase
+    public class FileJobsTests : DatabaseTestBase, IDisposable
     {
+        private static readonly List<IDisposable> Models = new List<IDisposable>();
         private readonly IMainModel _model;
 
         static FileJobsTests()
@@ -91,7 +94,17 @@ namespace Chartplanner.Tests
         private static IMainModel NewModel()
         {
             new DataManagerFactory().DataManager.ClearCache();
-            return new MainModel();
+            var model = new MainModel();
+            Models.Add(model);
+            return model;
+        }
+
+        // The models stop listening to the licence (its changes would reach for the WPF application).
+        public new void Dispose()
+        {
+            Models.ForEach(m => m.Dispose());
+            Models.Clear();
+            base.Dispose();
         }
 
         private static string Write(string name, string content)
@@ -104,13 +117,13 @@ namespace Chartplanner.Tests
         // The map, as the file processors see it: they suspend its route handling while they read.
         private class Map : ChartplannerMapping.IMappingControl
         {
-            public System.Collections.Generic.HashSet<Publication> PublicationHitList { get; } = new System.Collections.Generic.HashSet<Publication>();
+            public HashSet<Publication> PublicationHitList { get; } = new HashSet<Publication>();
             public bool RouteChangesAreSuspended { get; set; }
-            public void InvokeUnLoadKml(System.Uri uri) { }
+            public void InvokeUnLoadKml(Uri uri) { }
             public void RemoveAttention() { }
             public void InvokeSelectFromRoute() { }
             public void AddAttention(Publication publication) { }
-            public void InvokeLoadKml(System.Uri uri) { }
+            public void InvokeLoadKml(Uri uri) { }
         }
 
         // File > Open, a drop or a start argument: ImportFile picks the file's processor.
@@ -149,6 +162,26 @@ namespace Chartplanner.Tests
             Assert.Equal(9, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
         }
 
+        // The catalog-update request (JSON): a licence number of up to six digits is a ship id,
+        // a longer one an IMO number.
+        [Theory]
+        [InlineData("471100", "SCHEEPSID")]
+        [InlineData("9000001", "IMO")]
+        public void CatalogUpdateRequestNamesTheLicenceNumberType(string licence, string type)
+        {
+            var file = Path.Combine(IO.StorageRootPath, "update.dof");
+
+            DofFileWriter.WriteUpdateCatalogDof(file, licence);
+
+            using (var stream = File.OpenRead(file))
+            {
+                var dof = (Dof3)new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dof3)).ReadObject(stream);
+                Assert.Equal("UpdateCatalog", dof.Type);
+                Assert.Equal(licence, dof.LicenceNumber);
+                Assert.Equal(type, dof.LicenceNumberType);
+            }
+        }
+
         // .pmt, permit.txt (ENC), .ncp (ARCS) and the e-NP permit .xml each add their permits.
         [Theory]
         [InlineData("cells.pmt", ":DATE 20261201\r\n:VERSION 2\r\n:ENC\r\nGB50123A20300131ABCDEF0123456789\r\n", "ENCGB50123A", 2030, 1, 31)]
@@ -161,7 +194,7 @@ namespace Chartplanner.Tests
 
             var permit = _model.Permits.Single();
             Assert.Equal(publication, permit.Publication.Type.Name.ToUpper() + permit.Publication.Name);
-            Assert.Equal(new System.DateTime(year, month, day), permit.ExpireDate);
+            Assert.Equal(new DateTime(year, month, day), permit.ExpireDate);
         }
 
         [Fact]

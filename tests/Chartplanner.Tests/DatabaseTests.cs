@@ -54,13 +54,20 @@ namespace Chartplanner.Tests
             BuildDefaultStorageDirectory.CopyDefaultDatabaseFiles();
         }
 
-        protected static object Scalar(string sql)
+        protected static object Scalar(string sql, params object[] values)
         {
             using (var connection = new SQLiteConnection($"Data source={DatabaseConnectionManager.DatabaseFullFileName};version=3"))
             {
                 connection.Open();
                 using (var command = new SQLiteCommand(sql, connection))
+                {
+                    for (var i = 0; i < values.Length; i++)
+                    {
+                        command.Parameters.AddWithValue("@p" + i, values[i]);
+                    }
+
                     return command.ExecuteScalar();
+                }
             }
         }
 
@@ -98,7 +105,7 @@ namespace Chartplanner.Tests
         public void DatabaseOfANewerVersionIsRefused()
         {
             DatabaseMigrator.Migrate();
-            Scalar("update CpSettings set LastExecutedDatabaseMigration = 3");
+            Scalar("update CpSettings set LastExecutedDatabaseMigration = @p0", 3);
 
             var e = Assert.Throws<Exception>(() => DatabaseMigrator.Migrate());
             Assert.IsType<NotSupportedException>(e.InnerException);
@@ -119,7 +126,7 @@ namespace Chartplanner.Tests
         public void LeftBackupIsRestored()
         {
             BackupDatabaseController.Backup();
-            Scalar("update CpSettings set EncType = 'changed'");
+            Scalar("update CpSettings set EncType = @p0", "changed");
 
             BackupDatabaseController.RestoreIfBackupExists();
 
@@ -143,12 +150,12 @@ namespace Chartplanner.Tests
         public void DumpHoldsPublicationsWithPartsCorrectionsAndOutfits()
         {
             DatabaseMigrator.Migrate();
-            Scalar(@"insert into Publication (Publication, Type, Edition, Cancelled) values ('2182', 'PAPER', '3', 0);
-                     insert into Part (Part, Edition, PublicationId, Coverage) values ('A', '1', 1, X'020000000040000000400000404000008040');
-                     insert into NtmCorrection (Notice, Week, Year, Corrected, PublicationId, Inforce, NtmCorrectionType) values ('1234', 5, 2021, 0, 1, 1, 1);
-                     insert into NtmCorrectionGraphic (NtmCorrectionId, Type, Url) values (1, 'tracing', '202105/t.pdf');
-                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1);
-                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 1);");
+            Scalar(@"insert into Publication (Publication, Type, Edition, Cancelled) values (@p0, @p1, @p2, @p3);
+                     insert into Part (Part, Edition, PublicationId, Coverage) values (@p4, @p5, @p6, @p7);
+                     insert into NtmCorrection (Notice, Week, Year, Corrected, PublicationId, Inforce, NtmCorrectionType) values (@p8, @p9, @p10, @p11, @p12, @p13, @p14);
+                     insert into NtmCorrectionGraphic (NtmCorrectionId, Type, Url) values (@p15, @p16, @p17);
+                     insert into NtmOutfit (Name, IsActive) values (@p18, @p19);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (@p20, @p21);", "2182", "PAPER", "3", 0, "A", "1", 1, new byte[] { 0x02, 0x00, 0x00, 0x00, 0x00, 0x40, 0x00, 0x00, 0x00, 0x40, 0x00, 0x00, 0x40, 0x40, 0x00, 0x00, 0x80, 0x40 }, "1234", 5, 2021, 0, 1, 1, 1, 1, "tracing", "202105/t.pdf", "Bridge", 1, 1, 1);
             DatabaseConnectionManager.ResetEntities();
 
             new CreateDatabaseOuput(IO.StorageRootPath).CreateJsonFromDatabase();
@@ -179,10 +186,10 @@ namespace Chartplanner.Tests
         public void ActiveOutfitCombinesThePublicationsOfTheActiveOutfits()
         {
             DatabaseMigrator.Migrate();
-            Scalar(@"insert into Publication (Publication, Type) values ('2182', 'PAPER'), ('1610', 'PAPER'), ('5011', 'PAPER');
-                     insert into NtmCorrection (Notice, Week, Year, PublicationId) values ('1234', 5, 2021, 1);
-                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1), ('Spare', 1), ('Old', 0);
-                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 1), (2, 1), (2, 2), (3, 3);");
+            Scalar(@"insert into Publication (Publication, Type) values (@p0, @p1), (@p2, @p3), (@p4, @p5);
+                     insert into NtmCorrection (Notice, Week, Year, PublicationId) values (@p6, @p7, @p8, @p9);
+                     insert into NtmOutfit (Name, IsActive) values (@p10, @p11), (@p12, @p13), (@p14, @p15);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (@p16, @p17), (@p18, @p19), (@p20, @p21), (@p22, @p23);", "2182", "PAPER", "1610", "PAPER", "5011", "PAPER", "1234", 5, 2021, 1, "Bridge", 1, "Spare", 1, "Old", 0, 1, 1, 2, 1, 2, 2, 3, 3);
 
             var publications = new ActiveOutfit().Publication.OrderBy(p => p.PublicationName).ToList();
 
@@ -195,9 +202,9 @@ namespace Chartplanner.Tests
         public void PublicationProxyChangesAreStored()
         {
             DatabaseMigrator.Migrate();
-            Scalar(@"insert into Publication (Publication, Type) values ('2182', 'PAPER'), ('1610', 'PAPER');
-                     insert into NtmOutfit (Name, IsActive) values ('Bridge', 1);
-                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (1, 2);");
+            Scalar(@"insert into Publication (Publication, Type) values (@p0, @p1), (@p2, @p3);
+                     insert into NtmOutfit (Name, IsActive) values (@p4, @p5);
+                     insert into NtmOutfitItem (NtmOutfitId, PublicationId) values (@p6, @p7);", "2182", "PAPER", "1610", "PAPER", "Bridge", 1, 1, 2);
             var entities = DatabaseConnectionManager.Entities;
             var outfit = entities.NtmOutfit.Single();
 

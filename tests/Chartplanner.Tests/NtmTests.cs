@@ -134,7 +134,7 @@ namespace Chartplanner.Tests
             new SetNtmCorrectionAsCorrected().Set(week.First(c => c.Notice == "100"), true);
 
             Assert.Equal(1, new GetNumberOfOutstandingCorrections().Get(outfit, 14, 2021));
-            Assert.Equal(1L, Scalar("select count(*) from NtmCorrection where Corrected = 1"));
+            Assert.Equal(1L, Scalar("select count(*) from NtmCorrection where Corrected = @p0", 1));
         }
 
         [Fact]
@@ -144,7 +144,7 @@ namespace Chartplanner.Tests
 
             new SetNtmCorrectionsAsCorrectedUntilWeek().Set(outfit, 2021, 13);
 
-            Assert.Equal(1L, Scalar("select count(*) from NtmCorrection where Corrected = 1 and Week = 13"));
+            Assert.Equal(1L, Scalar("select count(*) from NtmCorrection where Corrected = @p0 and Week = @p1", 1, 13));
             Assert.Equal(2, new GetNumberOfOutstandingCorrections().Get(outfit, 14, 2021));
             Assert.Throws<ArgumentOutOfRangeException>(() => new SetNtmCorrectionsAsCorrectedUntilWeek().Set(outfit, 2021, 54));
         }

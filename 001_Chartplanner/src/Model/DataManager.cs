@@ -65,7 +65,7 @@ namespace Chartplanner.Model
             sb.AppendLine("Geometry;Id");
             foreach (var dbTSS in DatabaseConnectionManager.Entities.TSS)
             {
-                var stringTssDb = StringUtils.ByteArrayToHexString(dbTSS.Geometry);
+                var stringTssDb = dbTSS.Geometry.ByteArrayToHexString();
                 // Each data line ends with a trailing separator, so a reader sees an empty third
                 // column.
                 sb.AppendLine($"{stringTssDb};{dbTSS.Id};");
@@ -90,7 +90,7 @@ namespace Chartplanner.Model
                 var contents = result.LineContent(i);
                 var firstColumn = contents[0];
                 var secondColumn = contents[1];
-                var hexData = StringUtils.HexStringToByteArray(firstColumn);
+                var hexData = firstColumn.HexStringToByteArray();
                 // A non-numeric Id is not reported; TryParse leaves intData at 0.
                 int.TryParse(secondColumn, out var intData);
 

@@ -145,8 +145,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 
 		private RouteCheckResult PerformRouteCheckForLeg(ENCX.RouteCheck routeCheck, S57Manager s57Manager, S57DisplaySettings settings, ILeg leg)
 		{
-			// Legs starting at a Turn point are checked as great circles; all others as rhumb
-			// lines.
+			// Great-circle legs are checked as great circles; all others as rhumb lines.
 			var routeType = leg.From.LegType == LegType.GreatCircle ? GeoLineType.glt_GREAT_CIRCLE : GeoLineType.glt_RHUMB_LINE;
 			var geoPoints = new GeoPoints();
 

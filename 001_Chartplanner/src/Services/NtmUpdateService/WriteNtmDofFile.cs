@@ -40,7 +40,7 @@ namespace Chartplanner.Services.NtmUpdateService
 
             // Edition is year*100+week, e.g. 2024 week 7 gives 202407; a sync has no edition.
             int? ntmEdition = (request.DofType == DofType.NtmUpdate) ? (request.Year*100) + request.Week : (int?) null;
-            new WriteDofFileFactory().WriteDofFile.Write(request.FileName, request.DofType, subject, "0", "0", null, null, ntmEdition, "000000", "0");
+            new WriteDofFileFactory().WriteDofFile.Write(request.FileName, request.DofType, subject, "0", "0", null, null, ntmEdition);
         }
     }
 }

@@ -147,16 +147,16 @@ namespace Chartplanner.Tests
             Assert.False(File.Exists(file));
         }
 
-        private class NoWaitCursor : IWaitMouseCursor { public void Dispose() { } }
+        internal class NoWaitCursor : IWaitMouseCursor { public void Dispose() { } }
 
-        private class ProgressWithoutWindow : IShowProgressIndicator
+        internal class ProgressWithoutWindow : IShowProgressIndicator
         {
             public IProgressIndicator Shown;
             public IProgressIndicator ShowDialog(string title, string message, int minimum = 0, int maximum = 100, bool showClose = true, bool showCancel = false)
                 => Shown = new ProcressIndicatorDataContext(title, message, minimum, maximum, showClose, showCancel);
         }
 
-        private class SaveFileDialogAnswer : ISaveFileDialogCtrl
+        internal class SaveFileDialogAnswer : ISaveFileDialogCtrl
         {
             public SaveFileDialogRequest Asked;
             public string FileName;
@@ -245,51 +245,6 @@ namespace Chartplanner.Tests
 
             Assert.Null(dialog.Asked);
             Assert.Equal("Cannot connect to the internet. Please check your connection.", progress.Shown.Message);
-        }
-
-        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-        private class NauticalData : INauticalDataService
-        {
-            public NauticalDataRequestV2 Received;
-            public NauticalDataResponse Answer;
-
-            public NauticalDataResponse GetNauticalUpdateDataV2(NauticalDataRequestV2 request) { Received = request; return Answer; }
-            public bool Ping() => true;
-            public NauticalDataResponse GetNauticalUpdateData(NauticalDataRequest request) => throw new NotSupportedException();
-            public IAsyncResult BeginGetNauticalUpdateData(NauticalDataRequest request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public NauticalDataResponse EndGetNauticalUpdateData(IAsyncResult result) => throw new NotSupportedException();
-            public NauticalDataResponse GetNauticalUpdateDataV1(NauticalDataRequestV1 request) => throw new NotSupportedException();
-            public IAsyncResult BeginGetNauticalUpdateDataV1(NauticalDataRequestV1 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public NauticalDataResponse EndGetNauticalUpdateDataV1(IAsyncResult result) => throw new NotSupportedException();
-            public IAsyncResult BeginGetNauticalUpdateDataV2(NauticalDataRequestV2 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public NauticalDataResponse EndGetNauticalUpdateDataV2(IAsyncResult result) => throw new NotSupportedException();
-            public Stream GetRequestedUpdate(string file) => throw new NotSupportedException();
-            public IAsyncResult BeginGetRequestedUpdate(string file, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public Stream EndGetRequestedUpdate(IAsyncResult result) => throw new NotSupportedException();
-            public IAsyncResult BeginPing(AsyncCallback callback, object asyncState) => throw new NotSupportedException();
-            public bool EndPing(IAsyncResult result) => throw new NotSupportedException();
-        }
-
-        // An online ENC update asks the endpoint of the configuration from the chosen week for the
-        // selected charts; an up-to-date answer is reported.
-        [Fact]
-        public void OnlineEncUpdateReportsUpToDateCharts()
-        {
-            var service = new NauticalData { Answer = new NauticalDataResponse { ResponseResult = Chartplanner.NauticalDataService.ResponseResult.UpToDate } };
-            _services.Host<INauticalDataService>(service, "http://127.0.0.1:48082/NauticalDataService");
-            _services.Register<ISaveFileDialogCtrl>(new SaveFileDialogAnswer { FileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip") });
-            _services.Register<IWaitMouseCursor>(new NoWaitCursor());
-            var progress = new ProgressWithoutWindow();
-            _services.Register<IShowProgressIndicator>(progress);
-            var chart = new Publication(1, "GB100001", new Model.PublicationType("ENC", new List<PublicationLayer>()), "", "1", "1");
-
-            new EncUpdateFactory().Functions.GetUpdateController(CommunicationOption.Online)
-                .Get(new GetUpdateRequest { FromWeek = 7, FromYear = 2026, Publications = new List<Publication> { chart } });
-
-            var expected = "There are no updates available for the selected charts";
-            Assert.True(SpinWait.SpinUntil(() => progress.Shown?.Message == expected && progress.Shown.CanClose, TimeSpan.FromSeconds(30)), progress.Shown?.Message);
-            Assert.Equal(new[] { "GB100001" }, service.Received.Publications);
-            Assert.Equal(2026 * 100 + 7, service.Received.FromYear * 100 + service.Received.FromWeek);
         }
 
         [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
@@ -438,6 +393,50 @@ namespace Chartplanner.Tests
             Assert.Equal("fleet@example.org", service.Received.FleetManagerEmail);
             Assert.Equal(LicenseFactory.Manager.CurrentLicense.ShipId, service.Received.ShipId);
             Assert.Equal("Order refused", Assert.Single(_errors.Shown));
+        }
+
+        [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+        private class NauticalData : INauticalDataService
+        {
+            public NauticalDataRequestV2 Received;
+            public NauticalDataResponse Answer;
+
+            public NauticalDataResponse GetNauticalUpdateDataV2(NauticalDataRequestV2 request) { Received = request; return Answer; }
+            public bool Ping() => true;
+            public NauticalDataResponse GetNauticalUpdateData(NauticalDataRequest request) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateData(NauticalDataRequest request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateData(IAsyncResult result) => throw new NotSupportedException();
+            public NauticalDataResponse GetNauticalUpdateDataV1(NauticalDataRequestV1 request) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateDataV1(NauticalDataRequestV1 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateDataV1(IAsyncResult result) => throw new NotSupportedException();
+            public IAsyncResult BeginGetNauticalUpdateDataV2(NauticalDataRequestV2 request, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public NauticalDataResponse EndGetNauticalUpdateDataV2(IAsyncResult result) => throw new NotSupportedException();
+            public Stream GetRequestedUpdate(string file) => throw new NotSupportedException();
+            public IAsyncResult BeginGetRequestedUpdate(string file, AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public Stream EndGetRequestedUpdate(IAsyncResult result) => throw new NotSupportedException();
+            public IAsyncResult BeginPing(AsyncCallback callback, object asyncState) => throw new NotSupportedException();
+            public bool EndPing(IAsyncResult result) => throw new NotSupportedException();
+        }
+
+        // An online ENC update asks the endpoint of the configuration from the chosen week for the
+        // selected charts; an up-to-date answer is reported.
+        [Fact]
+        public void OnlineEncUpdateReportsUpToDateCharts()
+        {
+            var service = new NauticalData { Answer = new NauticalDataResponse { ResponseResult = Chartplanner.NauticalDataService.ResponseResult.UpToDate } };
+            _services.Host<INauticalDataService>(service, "http://127.0.0.1:48082/NauticalDataService");
+            _services.Register<ISaveFileDialogCtrl>(new ServicesTests.SaveFileDialogAnswer { FileName = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip") });
+            _services.Register<IWaitMouseCursor>(new ServicesTests.NoWaitCursor());
+            var progress = new ServicesTests.ProgressWithoutWindow();
+            _services.Register<IShowProgressIndicator>(progress);
+
+            new EncUpdateFactory().Functions.GetUpdateController(CommunicationOption.Online)
+                .Get(new GetUpdateRequest { FromWeek = 7, FromYear = 2026, Publications = new List<Publication> { Chart("GB100001") } });
+
+            var expected = "There are no updates available for the selected charts";
+            Assert.True(SpinWait.SpinUntil(() => progress.Shown?.Message == expected && progress.Shown.CanClose, TimeSpan.FromSeconds(30)), progress.Shown?.Message);
+            Assert.Equal(new[] { "GB100001" }, service.Received.Publications);
+            Assert.Equal(2026 * 100 + 7, service.Received.FromYear * 100 + service.Received.FromWeek);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using Chartplanner.License;
 using Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.PermitFileManager;
@@ -151,6 +152,30 @@ namespace Chartplanner.Tests
             Assert.Equal("bridge@ship.test", UserSettingsManager.GetSetting(u => u.CCMail));
             Assert.Equal(new[] { new Point(3.5, 51.25), new Point(-5.125, 49.5) }, read.Route.Waypoints.Select(w => w.Position).ToArray());
             Assert.Equal(new[] { LegType.RhumbLine, LegType.GreatCircle }, read.Route.Waypoints.Select(w => w.LegType).ToArray());
+        }
+
+        // A DOF from another ship switches the running licence to that ship's; the program itself
+        // stays unlicensed. (The reading model here does not listen to the licence: its handler
+        // resets the WPF application.)
+        [Fact]
+        public void DofOfAnotherShipSwitchesTheRunningLicenceOnly()
+        {
+            var dof = Write("other.dof", "<?xml version=\"1.0\"?><order><vesselname>Other Ship</vesselname><licencenumber>9000001</licencenumber>" +
+                "<licencenumbertype>IMO</licencenumbertype><orderlines /></order>");
+            ((IDisposable)_model).Dispose();
+            try
+            {
+                Open(dof, _model);
+
+                Assert.True(LicenseFactory.Manager.IsImpersonationActive);
+                Assert.Equal("Other Ship", LicenseFactory.Manager.CurrentLicense.ShipName);
+                Assert.Equal(9000001, LicenseFactory.Manager.CurrentLicense.ShipId);
+                Assert.False(LicenseFactory.Manager.IsLicensed);
+            }
+            finally
+            {
+                LicenseFactory.Manager.RevertToUnlicensed();
+            }
         }
 
         [Fact]

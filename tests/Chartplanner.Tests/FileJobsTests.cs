@@ -19,9 +19,10 @@ using Xunit;
 namespace Chartplanner.Tests
 {
     /// <summary>
-    /// Files the program opens and writes, read and written by the readers the file processors
-    /// call (the processors themselves sort the WPF grid afterwards), over a catalogue of a few
-    /// publications in the test's own database.
+    /// Files the program opens and writes, over a catalogue of a few publications in the test's
+    /// own database: DOF and ENC order lists opened through ImportFile as File > Open does; permit,
+    /// text and ChartCo files through the readers their processors call (the processors then sort
+    /// the WPF grid or show a WPF report).
     /// </summary>
     [Collection("Database")]
     [Trait("Category", "Database")]
@@ -140,7 +141,7 @@ namespace Chartplanner.Tests
             var waypoints = new IWaypoint[] { new Waypoint(new Point(3.5, 51.25), LegType.RhumbLine, 12), new Waypoint(new Point(-5.125, 49.5), LegType.GreatCircle, 12) };
             var dof = Path.Combine(IO.StorageRootPath, "voyage.dof");
 
-            new WriteDofFileFactory().WriteDofFile.Write(dof, DofType.Save, "REF-1", "6", "1", _model.WorkingSet.ToList(), waypoints, encUpdateCd: "202143");
+            new WriteDofFileFactory().WriteDofFile.Write(dof, DofType.Save, "REF-1", "6", "1", _model.WorkingSet.ToList(), waypoints);
 
             UserSettingsManager.SaveSetting(u => u.CCMail = "");
             var read = NewModel();

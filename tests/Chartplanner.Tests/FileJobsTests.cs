@@ -259,3 +259,37 @@ namespace Chartplanner.Tests
         }
     }
 }
+
+namespace Chartplanner.Tests
+{
+    using Chartplanner.Manager.FileManager.FileProcessors;
+
+    /// <summary>
+    /// Which processor an opened file goes to: the name checks come before the extension.
+    /// </summary>
+    public class FileProcessorChoiceTests
+    {
+        public FileProcessorChoiceTests()
+        {
+            WpfTypesForReflection.Install();
+        }
+
+        [Theory]
+        [InlineData("C:\\Orders\\PERMIT.TXT", "PmtFileProcessor")]
+        [InlineData("C:\\Orders\\charts.txt", "TxtFileProcessor")]
+        [InlineData("C:\\Ntm\\weekly.ntm.01", "NtmFileProcessor")]
+        [InlineData("C:\\Orders\\voyage.DOF_", "DofFileProcessor")]
+        [InlineData("C:\\Routes\\route.bod", "ImportRoute")]
+        [InlineData("C:\\Orders\\notes.doc", null)]
+        public void FileGoesToTheProcessorOfItsKind(string path, string processor)
+        {
+            // By name: most processors hold a WPF grid, which the test runner cannot load while it
+            // lists the cases.
+            Assert.Equal(processor, Choose(path)?.GetType().Name);
+        }
+
+        // Not inlined: the factory takes a WPF grid, whose type loads once WpfTypesForReflection is installed.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IFileProcessor Choose(string path) => new FileProcessorFactory(null, null, null).GetFileProcessor(path);
+    }
+}

@@ -16,6 +16,10 @@ using HarmonyLib;
 using Microsoft.Win32;
 using Xunit;
 
+// The licence, the main models listening to it and the Harmony patches are process-wide: test
+// classes that switch the licence (or revert it) must not run beside one another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Chartplanner.Tests
 {
     /// <summary>

@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using Chartplanner.License;
 using Chartplanner.Manager.DatabaseManager;
 using Chartplanner.Manager.DofManager;
 using Chartplanner.Manager.PermitFileManager;
@@ -13,17 +16,23 @@ using HarmonyLib;
 using Microsoft.Win32;
 using Xunit;
 
+// The licence, the main models listening to it and the Harmony patches are process-wide: test
+// classes that switch the licence (or revert it) must not run beside one another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Chartplanner.Tests
 {
     /// <summary>
-    /// Files the program opens and writes, read and written by the readers the file processors
-    /// call (the processors themselves sort the WPF grid afterwards), over a catalogue of a few
-    /// publications in the test's own database.
+    /// Files the program opens and writes, over a catalogue of a few publications in the test's
+    /// own database: DOF and ENC order lists opened through ImportFile as File > Open does; permit,
+    /// text and ChartCo files through the readers their processors call (the processors then sort
+    /// the WPF grid or show a WPF report).
     /// </summary>
     [Collection("Database")]
     [Trait("Category", "Database")]
-    public class FileJobsTests : DatabaseTestBase
+    public class FileJobsTests : DatabaseTestBase, IDisposable
     {
+        private static readonly List<IDisposable> Models = new List<IDisposable>();
         private readonly IMainModel _model;
 
         static FileJobsTests()
@@ -91,7 +100,17 @@ namespace Chartplanner.Tests
         private static IMainModel NewModel()
         {
             new DataManagerFactory().DataManager.ClearCache();
-            return new MainModel();
+            var model = new MainModel();
+            Models.Add(model);
+            return model;
+        }
+
+        // The models stop listening to the licence (its changes would reach for the WPF application).
+        public new void Dispose()
+        {
+            Models.ForEach(m => m.Dispose());
+            Models.Clear();
+            base.Dispose();
         }
 
         private static string Write(string name, string content)
@@ -100,6 +119,21 @@ namespace Chartplanner.Tests
             File.WriteAllText(file, content);
             return file;
         }
+
+        // The map, as the file processors see it: they suspend its route handling while they read.
+        private class Map : ChartplannerMapping.IMappingControl
+        {
+            public HashSet<Publication> PublicationHitList { get; } = new HashSet<Publication>();
+            public bool RouteChangesAreSuspended { get; set; }
+            public void InvokeUnLoadKml(Uri uri) { }
+            public void RemoveAttention() { }
+            public void InvokeSelectFromRoute() { }
+            public void AddAttention(Publication publication) { }
+            public void InvokeLoadKml(Uri uri) { }
+        }
+
+        // File > Open, a drop or a start argument: ImportFile picks the file's processor.
+        private static void Open(string file, IMainModel model) => new ImportFile(model, new Map(), null).StartProcessingFile(file);
 
         private string[] Selection(IMainModel model) => model.WorkingSet.Select(p => p.Type.Name + p.Name).OrderBy(n => n).ToArray();
 
@@ -111,11 +145,11 @@ namespace Chartplanner.Tests
             var waypoints = new IWaypoint[] { new Waypoint(new Point(3.5, 51.25), LegType.RhumbLine, 12), new Waypoint(new Point(-5.125, 49.5), LegType.GreatCircle, 12) };
             var dof = Path.Combine(IO.StorageRootPath, "voyage.dof");
 
-            new WriteDofFileFactory().WriteDofFile.Write(dof, DofType.Save, "REF-1", "6", "1", _model.WorkingSet.ToList(), waypoints, encUpdateCd: "202143");
+            new WriteDofFileFactory().WriteDofFile.Write(dof, DofType.Save, "REF-1", "6", "1", _model.WorkingSet.ToList(), waypoints);
 
             UserSettingsManager.SaveSetting(u => u.CCMail = "");
             var read = NewModel();
-            ReadDofFile.Read(dof, read);
+            Open(dof, read);
 
             Assert.Equal(new[] { "ARCSGB2182A", "ENCGB50123A" }, Selection(read));
             Assert.Equal("REF-1", VesselSettingsManager.GetSetting(v => v.OrderReference));
@@ -123,6 +157,59 @@ namespace Chartplanner.Tests
             Assert.Equal("bridge@ship.test", UserSettingsManager.GetSetting(u => u.CCMail));
             Assert.Equal(new[] { new Point(3.5, 51.25), new Point(-5.125, 49.5) }, read.Route.Waypoints.Select(w => w.Position).ToArray());
             Assert.Equal(new[] { LegType.RhumbLine, LegType.GreatCircle }, read.Route.Waypoints.Select(w => w.LegType).ToArray());
+        }
+
+        // A DOF from another ship switches the running licence to that ship's; the program itself
+        // stays unlicensed. (The reading model here does not listen to the licence: its handler
+        // resets the WPF application.)
+        [Fact]
+        public void DofOfAnotherShipSwitchesTheRunningLicenceOnly()
+        {
+            var dof = Write("other.dof", "<?xml version=\"1.0\"?><order><vesselname>Other Ship</vesselname><licencenumber>9000001</licencenumber>" +
+                "<licencenumbertype>IMO</licencenumbertype><orderlines /></order>");
+            ((IDisposable)_model).Dispose();
+            try
+            {
+                Open(dof, _model);
+
+                Assert.True(LicenseFactory.Manager.IsImpersonationActive);
+                Assert.Equal("Other Ship", LicenseFactory.Manager.CurrentLicense.ShipName);
+                Assert.Equal(9000001, LicenseFactory.Manager.CurrentLicense.ShipId);
+                Assert.False(LicenseFactory.Manager.IsLicensed);
+            }
+            finally
+            {
+                LicenseFactory.Manager.RevertToUnlicensed();
+            }
+        }
+
+        [Fact]
+        public void EncOrderListIsAddedWithItsPeriod()
+        {
+            Open(Write("cells.ord", "GB50123A, 9\r\n\r\n"), _model);
+
+            Assert.Equal(new[] { "ENCGB50123A" }, Selection(_model));
+            Assert.Equal(9, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
+        }
+
+        // The catalog-update request (JSON): a licence number of up to six digits is a ship id,
+        // a longer one an IMO number.
+        [Theory]
+        [InlineData("471100", "SCHEEPSID")]
+        [InlineData("9000001", "IMO")]
+        public void CatalogUpdateRequestNamesTheLicenceNumberType(string licence, string type)
+        {
+            var file = Path.Combine(IO.StorageRootPath, "update.dof");
+
+            DofFileWriter.WriteUpdateCatalogDof(file, licence);
+
+            using (var stream = File.OpenRead(file))
+            {
+                var dof = (Dof3)new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dof3)).ReadObject(stream);
+                Assert.Equal("UpdateCatalog", dof.Type);
+                Assert.Equal(licence, dof.LicenceNumber);
+                Assert.Equal(type, dof.LicenceNumberType);
+            }
         }
 
         // .pmt, permit.txt (ENC), .ncp (ARCS) and the e-NP permit .xml each add their permits.
@@ -137,7 +224,7 @@ namespace Chartplanner.Tests
 
             var permit = _model.Permits.Single();
             Assert.Equal(publication, permit.Publication.Type.Name.ToUpper() + permit.Publication.Name);
-            Assert.Equal(new System.DateTime(year, month, day), permit.ExpireDate);
+            Assert.Equal(new DateTime(year, month, day), permit.ExpireDate);
         }
 
         [Fact]
@@ -147,6 +234,20 @@ namespace Chartplanner.Tests
 
             Assert.Equal(new[] { "ENCGB50123A", "PAPER2182" }, Selection(_model));
             Assert.Contains("9999", report);
+        }
+
+        // File > Export list writes the selection with its descriptions; the list reads back as the
+        // same selection.
+        [Fact]
+        public void ExportedChartListIsImportedBackAsTheSameSelection()
+        {
+            var publications = new[] { _model.GetPublicationByTypeAndName("PAPER2182"), _model.GetPublicationByTypeAndName("ENCGB50123A") }.ToList();
+            var list = Path.Combine(IO.StorageRootPath, "list.txt");
+
+            WriteTextFile.Write(list, publications, _model.Route.Legs, true);
+
+            Assert.Equal("2 items imported", ImportText.Import(File.ReadAllText(list), _model));
+            Assert.Equal(new[] { "ENCGB50123A", "PAPER2182" }, Selection(_model));
         }
 
         [Fact]
@@ -160,5 +261,39 @@ namespace Chartplanner.Tests
             Assert.Equal(new[] { "ARCSGB2182A", "ENCGB50123A" }, Selection(_model));
             Assert.Equal(3, VesselSettingsManager.GetSetting(v => v.EncOrderPeriod));
         }
+    }
+}
+
+namespace Chartplanner.Tests
+{
+    using Chartplanner.Manager.FileManager.FileProcessors;
+
+    /// <summary>
+    /// Which processor an opened file goes to: the name checks come before the extension.
+    /// </summary>
+    public class FileProcessorChoiceTests
+    {
+        public FileProcessorChoiceTests()
+        {
+            WpfTypesForReflection.Install();
+        }
+
+        [Theory]
+        [InlineData("C:\\Orders\\PERMIT.TXT", "PmtFileProcessor")]
+        [InlineData("C:\\Orders\\charts.txt", "TxtFileProcessor")]
+        [InlineData("C:\\Ntm\\weekly.ntm.01", "NtmFileProcessor")]
+        [InlineData("C:\\Orders\\voyage.DOF_", "DofFileProcessor")]
+        [InlineData("C:\\Routes\\route.bod", "ImportRoute")]
+        [InlineData("C:\\Orders\\notes.doc", null)]
+        public void FileGoesToTheProcessorOfItsKind(string path, string processor)
+        {
+            // By name: most processors hold a WPF grid, which the test runner cannot load while it
+            // lists the cases.
+            Assert.Equal(processor, Choose(path)?.GetType().Name);
+        }
+
+        // Not inlined: the factory takes a WPF grid, whose type loads once WpfTypesForReflection is installed.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IFileProcessor Choose(string path) => new FileProcessorFactory(null, null, null).GetFileProcessor(path);
     }
 }

@@ -46,7 +46,6 @@ namespace Chartplanner.Tests
         }
 
         [Theory]
-        [InlineData("AdmiraltyENavigator", ".rtx")]
         [InlineData("Furuno", ".txt")]
         [InlineData("MarisECDISv3", ".rou")]
         [InlineData("MarisECDISv4", ".rtu")]
@@ -56,7 +55,6 @@ namespace Chartplanner.Tests
         {
             var provider = format switch
             {
-                "AdmiraltyENavigator" => Routes.AdmiraltyENavigator,
                 "Furuno" => Routes.Furuno,
                 "MarisECDISv3" => Routes.MarisECDISv3,
                 "MarisECDISv4" => Routes.MarisECDISv4,
@@ -74,6 +72,7 @@ namespace Chartplanner.Tests
             Assert.Equal(route.Waypoints.Select(w => w.Position.Y), back.Waypoints.Select(w => w.Position.Y), new Tolerance());
         }
 
+        // Admiralty e-Navigator: exported and read back with its positions, names, leg types and speeds.
         [Fact]
         public void AdmiraltyENavigatorKeepsNamesLegTypesAndSpeeds()
         {
@@ -84,6 +83,8 @@ namespace Chartplanner.Tests
             Routes.AdmiraltyENavigator.Export(route, file);
             var back = Routes.Import(file);
 
+            Assert.Equal(route.Waypoints.Select(w => w.Position.X), back.Waypoints.Select(w => w.Position.X), new Tolerance());
+            Assert.Equal(route.Waypoints.Select(w => w.Position.Y), back.Waypoints.Select(w => w.Position.Y), new Tolerance());
             Assert.Equal(new[] { "Start", "Middle", "End" }, back.Waypoints.Select(w => w.Name));
             Assert.Equal(LegType.GreatCircle, back.Waypoints[0].LegType);
             Assert.Equal(14.5, back.Waypoints[0].Speed, 6);

@@ -8,11 +8,18 @@ using System.ComponentModel;
 using Chartplanner.Mapping.Calculators;
 using Chartplanner.Mapping.Validators;
 using Chartplanner.Model;
+using System.IO;
+using System.Windows.Media.Imaging;
+using Chartplanner.Resources.Themes;
+using ChartplannerMapping.TileProviders;
+using HarmonyLib;
 
 namespace Chartplanner.Tests
 {
     public class MappingTests
     {
+        static MappingTests() => WpfTypesForReflection.Install();
+
         // Waypoint holds a WPF converter and cannot load under Mono; the legs take any IWaypoint.
         private class TestWaypoint : IWaypoint
         {
@@ -103,6 +110,67 @@ namespace Chartplanner.Tests
             var east = mapView.GetWorldPosition(mapView.CalculateProjectedPosition(new Point(450, 300)));
             Assert.Equal(179 + 50 * 360.0 / 2048 - 360, east.X, 6);
             Assert.Equal(60, east.Y, 6);
+        }
+
+        // WPF's BitmapDecoder is not in Mono: GetTileInternal's call to it is pointed at
+        // System.Drawing (libpng, which checks each chunk's CRC), which decodes the PNG that the
+        // provider built and gives back its size. The signature names no WPF type, as xunit reads
+        // it before WpfTypesForReflection is installed.
+        private class TileDecoded : Exception
+        {
+            public TileDecoded(System.Drawing.Size size) => Size = size;
+            public System.Drawing.Size Size { get; }
+        }
+
+        private static object DecodeWithSystemDrawing(Stream bitmapStream, int createOptions, int cacheOption)
+        {
+            using (var image = System.Drawing.Image.FromStream(bitmapStream))
+                throw new TileDecoded(image.Size);
+        }
+
+        private static IEnumerable<CodeInstruction> CallSystemDrawing(IEnumerable<CodeInstruction> instructions)
+        {
+            var create = typeof(BitmapDecoder).GetMethod(nameof(BitmapDecoder.Create), new[] { typeof(Stream), typeof(BitmapCreateOptions), typeof(BitmapCacheOption) });
+            foreach (var instruction in instructions)
+                yield return instruction.Calls(create) ? new CodeInstruction(System.Reflection.Emit.OpCodes.Call, AccessTools.Method(typeof(MappingTests), nameof(DecodeWithSystemDrawing))) : instruction;
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int symlink(string target, string linkPath);
+
+        // Each display mode puts its own palette chunk before the stored tile.
+        [Theory]
+        [InlineData(DisplayMode.Light)]
+        [InlineData(DisplayMode.Dusk)]
+        [InlineData(DisplayMode.Dark)]
+        public void BaseMapTileDecodesInEveryDisplayMode(DisplayMode displayMode)
+        {
+            typeof(AppTheme).GetProperty(nameof(AppTheme.CurrentDisplayMode)).SetValue(null, displayMode);
+            var workingDirectory = Environment.CurrentDirectory;
+            try
+            {
+                // The provider opens ".\map.idx" and ".\map.idt" in the program's folder, its
+                // working folder. Mono checks that each exists through MONO_IOMAP, and then maps
+                // it by a name that keeps the backslash: on Linux both names are laid down.
+                var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ChartplannerBaseMap")).FullName;
+                foreach (var file in new[] { "map.idx", "map.idt" })
+                {
+                    File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(folder, file), true);
+                    if (Path.DirectorySeparatorChar == '/')
+                        symlink(Path.Combine(folder, file), Path.Combine(folder, ".\\" + file));
+                }
+                Environment.CurrentDirectory = folder;
+                new Harmony("Chartplanner.Tests.MappingTests").Patch(AccessTools.Method(typeof(BaseMapProvider), "GetTileInternal"),
+                    transpiler: new HarmonyMethod(typeof(MappingTests), nameof(CallSystemDrawing)));
+                BaseMapProvider.Instance.ClearBitmapCache();
+                var decoded = Assert.Throws<TileDecoded>(() => BaseMapProvider.Instance.GetTile(2, 1, 1));
+                Assert.Equal(new System.Drawing.Size(256, 256), decoded.Size);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingDirectory;
+                typeof(AppTheme).GetProperty(nameof(AppTheme.CurrentDisplayMode)).SetValue(null, DisplayMode.Light);
+            }
         }
     }
 }

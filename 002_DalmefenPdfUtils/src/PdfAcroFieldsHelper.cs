@@ -88,9 +88,9 @@ public class PdfAcroFieldsHelper : PdfComponentBase
 
         // Only top-level fields are visited and matched by their own Name, so images for nested
         // fields are found only through the /Kids of their parent.
-        foreach (PdfItem item in form.Fields)
+        foreach (var name in form.Fields.Names)
         {
-            var field = item as PdfAcroField ?? (item as PdfReference)?.Value as PdfAcroField;
+            var field = form.Fields[name];
             if (field != null && imageFields.TryGetValue(field.Name, out var filePath))
             {
                 // A field with /Kids has one widget per placement, so the same image is drawn once

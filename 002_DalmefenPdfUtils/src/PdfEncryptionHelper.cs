@@ -76,9 +76,10 @@ public class PdfEncryptionHelper : PdfComponentBase
             // /Encrypt dictionary is read into the security handler.
             return pdfDocument.SecurityHandler.Elements.ContainsKey("/Filter");
         }
-        catch (PdfReaderException)
+        catch (System.Exception)
         {
-            // Not a valid PDF file (anymore) or just one of the many ways PDFSharp can behave
+            // Not a valid PDF file (anymore) or just one of the many ways PDFSharp can behave:
+            // PdfReaderException, InvalidOperationException or a plain Exception
             return true;
         }
     }

@@ -17,8 +17,8 @@ namespace Dalmefen.IsolatedStorage
 					// Scope is machine-wide and per assembly, keyed by the assembly's strong name.
 					IsolatedStorageFile file = IsolatedStorageFile.GetStore(IsolatedStorageScope.Assembly | IsolatedStorageScope.Machine, typeof(StrongName), typeof(StrongName));
 					// The root path is read through a non-public property, since the store exposes
-					// no public member giving its folder.
-					_dirName = typeof(IsolatedStorageFile).GetProperty("RootDirectory",BindingFlags.NonPublic | BindingFlags.Instance).GetValue(file,null).ToString();
+					// no public member giving its folder: RootDirectory on .NET Framework, Root on Mono.
+					_dirName = (typeof(IsolatedStorageFile).GetProperty("RootDirectory",BindingFlags.NonPublic | BindingFlags.Instance) ?? typeof(IsolatedStorageFile).GetProperty("Root",BindingFlags.NonPublic | BindingFlags.Instance)).GetValue(file,null).ToString();
 				}
 				return _dirName;
 			}

@@ -12,7 +12,7 @@ namespace ENCX
         /// Checks a route against the charts; needs an open SENC, which the stand-in never has, and
         /// it makes up no result.
         /// </summary>
-        public string Check(GeoPoints points, GeoLineType lineType, double safetyContourMetres, double crossTrackMetres, S57Manager manager)
+        public string Check(GeoPoints points, GeoLineType lineType, double safetyContourMetres, decimal crossTrackMetres, S57Manager manager)
         {
             if (manager == null)
             {

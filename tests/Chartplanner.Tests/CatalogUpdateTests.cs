@@ -8,6 +8,7 @@ using Chartplanner.Manager.CatalogManager.Controller;
 using Chartplanner.Manager.CatalogManager.DomainEntities;
 using Chartplanner.Manager.CatalogManager.Validators;
 using Chartplanner.Manager.DatabaseManager;
+using Chartplanner.Manager.Settings;
 using Chartplanner.Manager.TestManager;
 using Chartplanner.Storage;
 using Xunit;
@@ -56,7 +57,8 @@ namespace Chartplanner.Tests
                 WmsLayers = new[]
                 {
                     new WmsLayer { Guid = "w1", Name = "Weather", MenuColor = "#0000FF", Url = "http://127.0.0.1/wms", AuditDate = Utc(2021, 1, 1), MaxZoomLevel = 9 }
-                }
+                },
+                ThirdpartySwVersions = new[] { new ThirdPartySwVersion { Software = "ADP", Version = new Version(5, 1) } }
             };
         }
 
@@ -97,6 +99,7 @@ namespace Chartplanner.Tests
             Assert.Equal("Weather", entities.WmsLayer.Single().Name);
             Assert.Equal(Utc(2021, 2, 1), entities.CpSettings.Single().LastUpdate);
             Assert.False(File.Exists(Path.ChangeExtension(DatabaseConnectionManager.DatabaseFullFileName, ".backup")));
+            Assert.Equal(new Version(5, 1, 0, 0), GlobalSettingsManager.GetSetting(s => s.AdpSwVersion));
         }
 
         [Fact]

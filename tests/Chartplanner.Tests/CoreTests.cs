@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
+using Dalmefen.IsolatedStorage;
 using Chartplanner.Helper.Utils.Common;
 using Chartplanner.Helper.Utils.Formatter;
 using Chartplanner.Manager.FormatManager.Enums;
@@ -66,6 +68,13 @@ namespace Chartplanner.Tests
             {
                 IO.CleanupStorageRootForTest();
             }
+        }
+
+        // With no data path configured, the data folder is the program's isolated storage.
+        [Fact]
+        public void IsolatedStorageFolderIsFound()
+        {
+            Assert.True(Directory.Exists(IsolatedStorageDirectory.DirectoryName));
         }
 
         // Before a USB stick is formatted for an export, its volume label comes from the format and

@@ -65,6 +65,20 @@ namespace Chartplanner.Tests
             Assert.Empty(downloader.GetIncompleteDatasetNames(ShipId));
         }
 
+        // An ENC update saved over last week's longer file replaces it whole.
+        [Fact]
+        public void EncUpdateDownloadReplacesAnEarlierLongerFile()
+        {
+            _served["/update.zip"] = Encoding.ASCII.GetBytes("this week");
+            var destination = Path.Combine(IO.StorageRootPath, "update.zip");
+            File.WriteAllText(destination, "last week's longer update");
+
+            new DownloadHandlerFactory().DownloadHandler.StartDownload(
+                new DownloadHandlerRequest { url = _baseUrl + "/update.zip", length = 9, fileDestination = destination });
+
+            Assert.Equal("this week", File.ReadAllText(destination));
+        }
+
         // A downloaded file whose MD5 is not the index's is quarantined and the merge fails, so
         // the dataset stays incomplete.
         [Fact]

@@ -8,6 +8,8 @@ using System.ComponentModel;
 using Chartplanner.Mapping.Calculators;
 using Chartplanner.Mapping.Validators;
 using Chartplanner.Model;
+using Chartplanner.Mapping.Windows;
+using Chartplanner.Storage;
 using System.IO;
 using System.Windows.Media.Imaging;
 using Chartplanner.Resources.Themes;
@@ -55,6 +57,7 @@ namespace Chartplanner.Tests
         [InlineData(LegType.GreatCircle, -10, 10, 769.04, 82.31, 97.69, 64 * 60 + 5)]
         [InlineData(LegType.RhumbLine, -10, 10, 771.35, 90, 90, 64 * 60 + 16)]
         [InlineData(LegType.RhumbLine, 170, -170, 771.35, 90, 90, 64 * 60 + 16)]
+        [InlineData(LegType.RhumbLine, 10, -10, 771.35, 270, 270, 64 * 60 + 16)]
         public void LegGivesDistanceCourseAndSailingTime(LegType legType, double fromLongitude, double toLongitude,
             double distance, double initialCourse, double finalCourse, int minutes)
         {
@@ -64,6 +67,34 @@ namespace Chartplanner.Tests
             Assert.Equal(initialCourse, leg.InitialCourse, 2);
             Assert.Equal(finalCourse, leg.FinalCourse, 2);
             Assert.Equal(TimeSpan.FromMinutes(minutes), leg.Duration);
+        }
+
+        // The waypoint window's speed is that of the leg ending at the waypoint, which its start
+        // waypoint holds.
+        [Fact]
+        public void WaypointWindowSpeedIsKeptForTheIncomingLeg()
+        {
+            IO.OverrideStorageRootForTest();
+            // The edit is registered for undo with the main model.
+            Helper.Utils.BaseFactory.RegisterInstance(new ModulesTests.MainModelWithoutNtm().Model, true);
+            try
+            {
+                var route = Route.Create();
+                var start = new Waypoint(new Point(0, 50), LegType.RhumbLine, 12);
+                var waypoint = new Waypoint(new Point(1, 50), LegType.RhumbLine, 8);
+                route.Waypoints.Add(start);
+                route.Waypoints.Add(waypoint);
+                var eventManager = new MappingEventManager();
+
+                new WaypointViewModel(waypoint, route, new LegsManager(eventManager, new MapView(false)), eventManager) { Speed = 8 };
+
+                Assert.Equal(8, start.Speed);
+            }
+            finally
+            {
+                Helper.Utils.BaseFactory.RegisterInstance<IMainModel>(null, true);
+                IO.CleanupStorageRootForTest();
+            }
         }
 
         // A turn whose radius needs more room than its legs give is reported for its waypoint;

@@ -170,7 +170,7 @@ namespace Chartplanner.Tests
 
         // A main model with no NtM database loaded and nothing in it: every member answers its
         // type's default.
-        private class MainModelWithoutNtm : RealProxy
+        internal class MainModelWithoutNtm : RealProxy
         {
             public MainModelWithoutNtm() : base(typeof(IMainModel))
             {

@@ -113,8 +113,8 @@ public sealed class PdfUtilsTests : IDisposable
         Assert.Equal(new[] { "Alpha" }, PageTexts(pdfFile));
     }
 
-    [Fact]
-    public void AcroFields_AreFilledReadBackAndLocked()
+    // A form with a text field "Ship" and a button "Stamp", and a one-pixel image for the stamp.
+    private (string PdfFile, string Image) StampForm()
     {
         var pdfFile = _pdfs.Raw("form.pdf",
             "<< /Type /Catalog /Pages 2 0 R /AcroForm << /Fields [4 0 R 5 0 R] /DA (/Helv 0 Tf 0 g) >> >>",
@@ -125,6 +125,13 @@ public sealed class PdfUtilsTests : IDisposable
         var image = _pdfs.PathOf("stamp.png");
         File.WriteAllBytes(image, Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+        return (pdfFile, image);
+    }
+
+    [Fact]
+    public void AcroFields_AreFilledReadBackAndLocked()
+    {
+        var (pdfFile, image) = StampForm();
         var helper = new PdfAcroFieldsHelper();
 
         helper.FillAcroFieldsWithValues(pdfFile, new Dictionary<string, string> { ["Ship"] = "Nordic Star" },
@@ -143,6 +150,31 @@ public sealed class PdfUtilsTests : IDisposable
         }
 
         Assert.Empty(helper.GetAllAcroFieldsWithTheirValues(_pdfs.WithPages("plain.pdf", "Alpha")));
+    }
+
+    [Fact]
+    public void AcroFields_ImagesAreDrawnWithoutTextValues()
+    {
+        var (pdfFile, image) = StampForm();
+        var helper = new PdfAcroFieldsHelper();
+
+        Assert.ThrowsAny<Exception>(() => helper.FillAcroFieldsWithValues(pdfFile, null, new Dictionary<string, string> { ["Stamp"] = _pdfs.PathOf("missing.png") }));
+        helper.FillAcroFieldsWithValues(pdfFile, null, new Dictionary<string, string> { ["Stamp"] = image });
+
+        using var pdf = PigDocument.Open(pdfFile);
+        Assert.Single(pdf.GetPage(1).GetImages());
+    }
+
+    [Fact]
+    public void IsEncrypted_ReportsAFileThatCannotBeRead()
+    {
+        var notPdf = _pdfs.PathOf("text.pdf");
+        File.WriteAllText(notPdf, "Notice 1234");
+        var cutShort = _pdfs.WithPages("cut.pdf", "Alpha");
+        File.WriteAllBytes(cutShort, File.ReadAllBytes(cutShort).Take(200).ToArray());
+
+        Assert.True(new PdfEncryptionHelper().IsEncrypted(notPdf));
+        Assert.True(new PdfEncryptionHelper().IsEncrypted(cutShort));
     }
 
     [Fact]

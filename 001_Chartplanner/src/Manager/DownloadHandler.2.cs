@@ -49,9 +49,8 @@ namespace Chartplanner.Manager
             _webRequest = WebRequest.Create(_url);
             var resp = _webRequest.GetResponse();
 
-            // OpenWrite does not truncate, so writing over a longer existing file leaves its old
-            // tail after the downloaded bytes.
-            using (FileStream writer = File.OpenWrite(_fileDestination))
+            // Create replaces an existing file, so no tail of a longer old download stays.
+            using (FileStream writer = File.Create(_fileDestination))
             using (Stream reader = resp.GetResponseStream())
             {
                 int numRead;

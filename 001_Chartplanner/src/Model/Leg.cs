@@ -359,7 +359,7 @@ namespace Chartplanner.Model
                 // taken as the longitude difference scaled by cos(latitude).
                 var nm = Math.Abs(cos) > 0.0001 ?
                     (to.Y - from.Y) / cos :
-                    lon *
+                    Math.Abs(lon) *
                     Math.Cos(from.Y * Math.PI / 180);
                 InitialCourse = FinalCourse = course * 180 / Math.PI;
                 // Degrees of arc times 60 gives nautical miles.

@@ -155,7 +155,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 			// The larger of the two cross-track distances is used on both sides; XTD is in
 			// nautical miles, so 0.1 becomes 185.2 m.
 			var xtd = (leg.PortsideXtd > leg.StarboardXtd ? leg.PortsideXtd : leg.StarboardXtd) * 1852; // Convert to meters
-			var result = routeCheck.Check(geoPoints, routeType, settings.SafetyContourMetres, (double)xtd, s57Manager);
+			var result = routeCheck.Check(geoPoints, routeType, settings.SafetyContourMetres, xtd, s57Manager);
 
 			return DeserializeRouteCheckResult(result);
 		}

@@ -81,9 +81,9 @@ namespace Chartplanner.Mapping.Windows
                     return;
                 }
 
-                // This compares against the waypoint's own speed, while the getter reads and the
-                // action writes the incoming leg's From waypoint.
-                if (_waypoint.Speed == value)
+                // Compares with what the getter reads and the action writes: the incoming leg's
+                // From waypoint.
+                if (this.IncomingLeg.From.Speed == value)
                 {
                     return;
                 }

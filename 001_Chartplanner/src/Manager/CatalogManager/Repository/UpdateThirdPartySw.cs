@@ -29,9 +29,7 @@ namespace Chartplanner.Manager.CatalogManager.Repository
                 // ignored without error.
                 if (swVersion.Software == "ADP")
                 {
-                    // Unlike the other entries, this version is stored as received, without
-                    // RestoreUndifined.
-                    GlobalSettingsManager.SaveSetting(s => s.AdpSwVersion = swVersion.Version);
+                    GlobalSettingsManager.SaveSetting(s => s.AdpSwVersion = swVersion.Version.RestoreUndifined());
                 }
 
                 if (swVersion.Software == "eNP")

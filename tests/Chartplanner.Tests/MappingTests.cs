@@ -4,7 +4,6 @@ using Chartplanner.Mapping.Data;
 using Xunit;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using Chartplanner.Mapping.Calculators;
 using Chartplanner.Mapping.Validators;
 using Chartplanner.Model;
@@ -22,35 +21,6 @@ namespace Chartplanner.Tests
     {
         static MappingTests() => WpfTypesForReflection.Install();
 
-        // Waypoint holds a WPF converter and cannot load under Mono; the legs take any IWaypoint.
-        private class TestWaypoint : IWaypoint
-        {
-            public TestWaypoint(double longitude, double latitude, LegType legType, double speed)
-            {
-                Position = new Point(longitude, latitude);
-                LegType = legType;
-                Speed = speed;
-            }
-
-            public int Id { get; set; }
-            public int Revision { get; set; }
-            public string Name { get; set; }
-            public decimal TurnRadius { get; set; }
-            public DateTime ETA { get; set; }
-            public LegType LegType { get; set; }
-            public double Speed { get; set; }
-            public Point Position { get; set; }
-            public string DecimalPositionString => null;
-            public string LegTypeString => null;
-            public string PositionLatString => null;
-            public string PositionLonString => null;
-            public string PositionString => null;
-            public event EventHandler OnPositionChanged;
-            public event EventHandler OnLegTypeChanged;
-            public event EventHandler OnSpeedChanged;
-            public event PropertyChangedEventHandler PropertyChanged;
-        }
-
         // A leg's distance and courses follow its start waypoint's leg type (the shorter way
         // across the date line), and its sailing time (the next ETA) follows the start speed.
         [Theory]
@@ -61,7 +31,7 @@ namespace Chartplanner.Tests
         public void LegGivesDistanceCourseAndSailingTime(LegType legType, double fromLongitude, double toLongitude,
             double distance, double initialCourse, double finalCourse, int minutes)
         {
-            var leg = new Leg(new TestWaypoint(fromLongitude, 50, legType, 12), new TestWaypoint(toLongitude, 50, legType, 12));
+            var leg = new Leg(new Waypoint(new Point(fromLongitude, 50), legType, 12), new Waypoint(new Point(toLongitude, 50), legType, 12));
 
             Assert.Equal(distance, leg.Distance, 2);
             Assert.Equal(initialCourse, leg.InitialCourse, 2);
@@ -105,9 +75,9 @@ namespace Chartplanner.Tests
         public void TurnRadiusTooLargeForItsLegsIsReported(double radius, bool reported)
         {
             // Legs of 3 NM with a right angle at the middle waypoint.
-            var start = new TestWaypoint(0, 0, LegType.RhumbLine, 10);
-            var turn = new TestWaypoint(0.05, 0, LegType.RhumbLine, 10) { Name = "WP2", TurnRadius = (decimal)radius };
-            var end = new TestWaypoint(0.05, 0.05, LegType.RhumbLine, 10);
+            var start = new Waypoint(new Point(0, 0), LegType.RhumbLine, 10);
+            var turn = new Waypoint(new Point(0.05, 0), LegType.RhumbLine, 10) { Name = "WP2", TurnRadius = (decimal)radius };
+            var end = new Waypoint(new Point(0.05, 0.05), LegType.RhumbLine, 10);
             var scale = 256 * Math.Pow(2, 12);
             var eventManager = new MappingEventManager();
             string errors = null;

@@ -70,11 +70,12 @@ namespace ChartplannerMapping.Visuals
                 {
                     foreach (var image in ScreenOverlay.Images)
                     {
-                        // Each image pushes its own rotation and none is popped, so with several
-                        // images the rotations accumulate.
+                        // Each image pushes its own rotation and pops it after drawing.
                         if (ScreenOverlay.Rotation != 0f)
                             context.PushTransform(new RotateTransform(ScreenOverlay.Rotation, rect.Left + (rect.Width / 2), rect.Top + (rect.Height / 2)));
                         context.DrawImage(image, rect);
+                        if (ScreenOverlay.Rotation != 0f)
+                            context.Pop();
                     }
                 }
 

@@ -130,7 +130,8 @@ namespace ChartplannerMapping.Visuals
                 var reusing = new TileVisual[childCount];
                 // This snapshot of the current children is the reuse pool. Entries matched below
                 // are nulled, and whatever remains is removed at the end.
-                Children.CopyTo(reusing, 0);
+                for (var k = 0; k < childCount; k++)
+                    reusing[k] = Children[k] as TileVisual;
 
                 // Height counts down as the row counter, while j tracks the actual row index.
                 for (var j = newBounds.Y; newBounds.Height > 0; newBounds.Height--)
@@ -140,6 +141,8 @@ namespace ChartplannerMapping.Visuals
                     // into 0..size-1 for the tile lookup. x keeps the unwrapped screen column.
                     while (i < 0) // Left modulo rollover to keep i within the range 0 thru the tile count of this level
                         i += _tilingSize;
+                    while (i >= _tilingSize)
+                        i -= _tilingSize;
                     var x = newBounds.X;
                     for (var c = newBounds.Width; c > 0; c--)
                     {

@@ -37,13 +37,14 @@ namespace Dalmefen.Helpers.Utils.Exceptions
       if ( ex.Response == null )
         return null;
 
-      // The last argument leaves the response stream open after the reader is disposed, and the
-      // position is restored so the body can be read again.
+      // The last argument leaves the response stream open after the reader is disposed, and where
+      // the stream supports seeking the position is restored so the body can be read again.
       using ( StreamReader r = new StreamReader( ex.Response.GetResponseStream(), Encoding.UTF8, true, 8192, true ) )
       {
-        var position = r.BaseStream.Position;
+        var position = r.BaseStream.CanSeek ? r.BaseStream.Position : 0;
         var data = r.ReadToEnd();
-        r.BaseStream.Seek( position, SeekOrigin.Begin );
+        if ( r.BaseStream.CanSeek )
+          r.BaseStream.Seek( position, SeekOrigin.Begin );
         return data;
       }
     }

@@ -193,6 +193,7 @@ namespace Dalmefen.Helpers.Utils.Zip
                 proc.Start();
                 // Asynchronous reading can only begin after Start.
                 proc.BeginOutputReadLine();
+                var errorTask = proc.StandardError.ReadToEndAsync();
                 // The parameterless WaitForExit also waits for the asynchronous stdout handler to
                 // drain.
                 proc.WaitForExit();
@@ -200,8 +201,8 @@ namespace Dalmefen.Helpers.Utils.Zip
                 {
                     proc.OutputDataReceived -= outputHandler;
                 }
-                // stderr is read only after the process has exited.
-                ValidateExitCode(proc, proc.StandardError.ReadToEnd());
+                // stderr is read concurrently and collected once the process has exited.
+                ValidateExitCode(proc, errorTask.Result);
             }
             finally
             {

@@ -21,9 +21,10 @@ namespace Dalmefen.Helpers.Utils.Zip
     internal string TryToAssemble()
     {
       ResultMessage = String.Empty;
-      // Parts are sorted by full path as plain strings, so this order is only the numeric order
-      // while all extensions have the same digit count (".10" sorts before ".2").
-      var parts = Directory.GetFiles(partsFolder).OrderBy(n => n).ToList();
+      // Parts are sorted by name, then by extension length, then as plain strings, so numeric
+      // extensions keep their numeric order (".2" sorts before ".10").
+      var parts = Directory.GetFiles(partsFolder).OrderBy(n => Path.GetFileNameWithoutExtension(n))
+        .ThenBy(n => Path.GetExtension(n).Length).ThenBy(n => n).ToList();
 
       // no parts
       if (parts.Count() == 0)
@@ -43,7 +44,8 @@ namespace Dalmefen.Helpers.Utils.Zip
       if (File.Exists(combinedFileName))
       {
         File.Delete(combinedFileName);
-        parts = Directory.GetFiles(partsFolder).OrderBy(n => n).ToList();
+        parts = Directory.GetFiles(partsFolder).OrderBy(n => Path.GetFileNameWithoutExtension(n))
+          .ThenBy(n => Path.GetExtension(n).Length).ThenBy(n => n).ToList();
       }
 
       // only one part

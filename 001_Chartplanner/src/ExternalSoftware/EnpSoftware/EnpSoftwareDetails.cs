@@ -34,9 +34,10 @@ namespace Chartplanner.ExternalSoftware.EnpSoftware
             if (string.IsNullOrEmpty(exePath))
                 return null;
 
-            var fileVersion = FileVersionInfo.GetVersionInfo(exePath).FileVersion;
+            string fileVersion = null;
             try
             {
+                fileVersion = FileVersionInfo.GetVersionInfo(exePath).FileVersion;
                 return new Version(fileVersion);
             }
             catch (Exception)

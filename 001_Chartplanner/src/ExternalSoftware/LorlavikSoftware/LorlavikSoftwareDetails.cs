@@ -51,7 +51,8 @@ namespace Chartplanner.ExternalSoftware.LorlavikSoftware
 			var path = value.Split('"')[1];
 			if (!File.Exists(path)) return new System.Version(0, 0, 0, 0);
 
-			return new System.Version(FileVersionInfo.GetVersionInfo(path).FileVersion);
+			var info = FileVersionInfo.GetVersionInfo(path);
+			return new System.Version(info.FileMajorPart, info.FileMinorPart, info.FileBuildPart, info.FilePrivatePart);
 		}
 
 		private bool GetIsNewVersionAvailable()

@@ -37,7 +37,7 @@ namespace Chartplanner.Helper.Net
         foreach (var propertyInfo in argument.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
         {
           // Nullable<T> members are allowed to be null and are skipped.
-          if (!propertyInfo.IsNullableProperty())
+          if (!propertyInfo.IsNullableProperty() && propertyInfo.GetIndexParameters().Length == 0)
           {
             if (stringIsNotNullOrEmptyValidation && Type.GetTypeCode(propertyInfo.PropertyType) == TypeCode.String)
             {

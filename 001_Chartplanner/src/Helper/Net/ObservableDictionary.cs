@@ -16,7 +16,12 @@ namespace Chartplanner.Helper.Net
     {
       this[key] = value;
 
-      return (ObservableDictionary<TKey, TValue>)MemberwiseClone();
+      var clone = new ObservableDictionary<TKey, TValue>();
+      foreach (KeyValuePair<TKey, TValue> pair in this)
+        clone.Add(pair.Key, pair.Value);
+      clone.PropertyChanged = PropertyChanged;
+
+      return clone;
     }
   }
 }

@@ -60,6 +60,10 @@ namespace Chartplanner.Helper.Utils.Excel
       var style = workbook.CreateCellStyle();
       style.SetFont(font);
 
+      var dateStyle = workbook.CreateCellStyle();
+      dateStyle.SetFont(font);
+      dateStyle.DataFormat = HSSFDataFormat.GetBuiltinFormat("m/d/yy");
+
       for (var rowIndex = 0; rowIndex < items.Count; rowIndex++)
       {
         var item = items[rowIndex];
@@ -68,7 +72,7 @@ namespace Chartplanner.Helper.Utils.Excel
         for (var colIndex = 0; colIndex < columns.Count; colIndex++)
         {
           var value = columns[colIndex].GetValue(item);
-          CreateCell(row, colIndex, value, style);
+          CreateCell(row, colIndex, value, value is DateTime ? dateStyle : style);
         }
       }
     }

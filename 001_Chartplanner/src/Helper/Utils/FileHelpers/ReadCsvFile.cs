@@ -42,7 +42,7 @@ namespace Chartplanner.Helper.Utils.FileHelpers
 
     public string[] Lines { get; private set; }
 
-    public int NumOfLinesRead => Lines.Length;
+    public int NumOfLinesRead => Lines?.Length ?? 0;
 
     public string[] LineContent(int lineIndex)
     {

@@ -433,7 +433,7 @@ namespace Chartplanner
             ret.Header = childNode2.InnerText;
             // The plugin name becomes part of the control Name, so it must be valid as a WPF
             // element name.
-            ret.Name = "_plugin_" + childNode2.InnerText;
+            ret.Name = "_plugin_" + new string(childNode2.InnerText.Select(c => char.IsLetterOrDigit(c) ? c : '_').ToArray());
             break;
           case "tooltip":
             ret.ToolTip = childNode2.InnerText;
@@ -508,12 +508,14 @@ namespace Chartplanner
       {
         // A request is made first so that a missing document is reported in a message rather than
         // as an empty browser window.
-        WebResponse webRequest = WebRequest.Create(uri).GetResponse();
-        if (webRequest is HttpWebResponse httpResponse)
-          if (httpResponse.StatusCode != HttpStatusCode.OK)
-          {
-            throw new WebException();
-          }
+        using (WebResponse webRequest = WebRequest.Create(uri).GetResponse())
+        {
+          if (webRequest is HttpWebResponse httpResponse)
+            if (httpResponse.StatusCode != HttpStatusCode.OK)
+            {
+              throw new WebException();
+            }
+        }
       }
       catch (WebException)
       {
@@ -912,6 +914,8 @@ namespace Chartplanner
             if (dialogResult == DialogResultEnum.Yes)
             {
               SaveCommandExecuted(sender, e);
+              if (!_saveCompleted)
+                return;
             }
           }
 
@@ -985,6 +989,7 @@ namespace Chartplanner
         RestoreDirectory = true
       };
       var response = new IoFactory().Controller.SaveFileDialogCtrl.SaveFileDialog(saveFileDialogRequest);
+      _saveCompleted = response.RunSuccessful;
       if (response.RunSuccessful)
       {
         // Publications are written in SortId order, so a saved file has the same order as the
@@ -1015,6 +1020,8 @@ namespace Chartplanner
         }
       }
     }
+
+    private bool _saveCompleted;
 
     private SearchWindow SearchWindow
     {
@@ -1467,11 +1474,11 @@ namespace Chartplanner
       {
         foreach (var p in MainModel.WorkingSet)
         {
-          // Unchecking removes selected rows without a permit. Every other row is toggled, and
-          // this includes rows that were already unselected.
+          // Unchecking removes selected rows without a permit. Other selected rows are toggled
+          // off, and unselected rows are left as they are.
           if (p.Permit == null && p.IsSelected)
             removed.Add(p);
-          else
+          else if (p.IsSelected)
             deselected.Add(p);
         }
       }

@@ -81,10 +81,14 @@ namespace Chartplanner.Manager.ChartplannerUpdateManager
                         progressReader.SetPercentageCompleted(progressPercentage);
                     }).Result;
             }
+            if (updateApp == null)
+            {
+                progressReader.SetMessage(Defines.SoftwareUpToDate);
+                return;
+            }
             progressReader.SetMessage("Copying files.");
             CopyNewSoftwareForOtherUsers();
             progressReader.SetPercentageCompleted(100);
-            // Reached only if UpdateApp succeeded; a null result would throw here.
             progressReader.SetMessage($"Update to version {updateApp.Version} was successful.");
             RestartManager.Instance.SetRestartRequired("because a new Chartplanner software version was installed");            
             _logger.Log(PrefixLogMessage("ApplyAllUpdates succes"));
@@ -107,6 +111,12 @@ namespace Chartplanner.Manager.ChartplannerUpdateManager
                     {
                         progressIndicator?.SetProgressed(progressPercentage);
                     }).Result;
+            }
+            if (updateApp == null)
+            {
+                progressIndicator?.SetMessage(Defines.SoftwareUpToDate);
+                progressIndicator?.SetCanClose(true);
+                return;
             }
             progressIndicator?.SetMessage("Copying files.");
             CopyNewSoftwareForOtherUsers();

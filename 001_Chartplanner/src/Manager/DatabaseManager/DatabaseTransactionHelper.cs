@@ -29,9 +29,10 @@ namespace Chartplanner.Manager.DatabaseManager
 
         public void CommitTransaction()
         {
-            // This commits without starting a new transaction, so PrepairNextAction or Dispose
-            // afterwards would act on a transaction that has already finished.
-            _transaction.Commit();
+            // This commits without starting a new transaction; the finished transaction is dropped
+            // so PrepairNextAction or Dispose afterwards do not commit it again.
+            _transaction?.Commit();
+            _transaction = null;
             _actions = 1000;
         }
 
@@ -40,7 +41,7 @@ namespace Chartplanner.Manager.DatabaseManager
             // The counter is post-decremented from 1000, so the commit happens on the 1001st call.
             if (_actions-- == 0)
             {
-                _transaction.Commit();
+                _transaction?.Commit();
                 _transaction = _database.BeginTransaction();
                 _actions = 1000;
             }
@@ -48,7 +49,7 @@ namespace Chartplanner.Manager.DatabaseManager
 
         public void Dispose()
         {
-            _transaction.Commit();
+            _transaction?.Commit();
         }
     }
 }

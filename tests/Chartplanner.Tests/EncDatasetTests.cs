@@ -7,7 +7,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using Chartplanner.BackgroundTasks;
 using Chartplanner.Helper.Utils;
 using Chartplanner.Helper.Utils.Web;
 using Chartplanner.License;
@@ -118,6 +120,23 @@ namespace Chartplanner.Tests
             downloader.ExportToPath("DS1", target, ShipId);
             Assert.Equal("catalogue", File.ReadAllText(Path.Combine(target, catalog)));
             Assert.Equal("chart cell", File.ReadAllText(Path.Combine(target, cell)));
+        }
+
+        // A dataset install that fails on the way (the server has no index for the dataset) tells
+        // the user and raises InstallationNotDone, so whoever waits for the install goes on.
+        [Fact]
+        public void FailedDatasetInstallIsReported()
+        {
+            _served["/dataindexes/" + ShipId] = Compress("{\"DS1\":\"2026-12-01 00:00:00\"}");
+            GlobalSettingsManager.SaveSetting(s => s.DatemadirectWcfRestService = _baseUrl);
+            var manager = new DatasetManager(new UserInteractionFactory().AskUser, new DontInformUser());
+            string notDone = null;
+            manager.InstallationNotDone += (sender, title) => notDone = title;
+
+            var task = manager.InstallDataset("DS1", "Install DS1", "Test");
+
+            Assert.True(SpinWait.SpinUntil(() => task.Status.IsAnEndStatus(), 30000));
+            Assert.Equal("The Test dataset could not be installed", notDone);
         }
 
         // /silent-datasetupdate answers 1 for a dataset the ship is not subscribed to and 6 for an

@@ -92,6 +92,18 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
                 InstallationNotDone?.Invoke(this, "Cancelled by user");
                 throw;
             }
+            catch (Exception e) when (!(e is OperationCanceledException))
+            {
+                var title = "The " + contractDisplayName + " dataset could not be installed";
+                var request = new InformUserRequest
+                {
+                    Title = title,
+                    Message = e.Message
+                };
+                _informUser.Inform(request, null);
+                InstallationNotDone?.Invoke(this, title);
+                throw;
+            }
             // Reached only when nothing threw; clears the progress text before announcing success.
             progressReader.SetMessage(string.Empty);
             InstallationDone?.Invoke(this, EventArgs.Empty);

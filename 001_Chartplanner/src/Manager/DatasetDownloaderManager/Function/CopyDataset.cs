@@ -16,8 +16,9 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
 
         /// <summary>
         /// Paths are relative to both roots. Important S63 files are copied last and one at a time,
-        /// after all other files. A destination directory that is not already known is created and
-        /// the file copied without overwrite, so a file already there makes File.Copy throw.
+        /// after all other files. A destination directory that is not already known is created and,
+        /// except for the important S63 files, the file copied without overwrite, so a file already
+        /// there makes File.Copy throw.
         /// </summary>
         public void CopyUsingFileList(List<string> relativefilePathsToCopy, List<FileInfo> existingFiles, string sourceDirectory, string destinationRootDirectory)
         {
@@ -100,7 +101,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
                         existingDirectories.TryAdd(directoryName, true);
                     }
                 }
-                File.Copy(sourceFileFullPath, destinationFileFullPath);
+                File.Copy(sourceFileFullPath, destinationFileFullPath, true);
                 lock (progressGuard)
                 {
                     doneCount++;

@@ -97,6 +97,21 @@ namespace Chartplanner.Tests
             Assert.Equal(new[] { "DS1" }, downloader.GetIncompleteDatasetNames(ShipId));
         }
 
+        // A subscription list that is still unreadable after a fresh download is reported, not
+        // downloaded and read again without end.
+        [Fact]
+        public void UnreadableSubscriptionListIsReported()
+        {
+            const string unreadable = "{\"DS1\"";
+            _served["/dataindexes/" + ShipId] = Compress(unreadable);
+            var factory = new DatasetManagerFactory(_baseUrl);
+            var listFile = factory.Functions.GetPathTo.DataSubscriptionsListFilename(ShipId);
+            Directory.CreateDirectory(Path.GetDirectoryName(listFile));
+            File.WriteAllText(listFile, unreadable);
+
+            Assert.ThrowsAny<ArgumentException>(() => factory.Controllers.DatasetDownloader.GetSubscribedDatasetNames(ShipId));
+        }
+
         // The S-63 key files (in any case) are copied only after every other file: an export that
         // fails on a chart file leaves no catalogue an ECDIS could read; a whole export copies all.
         [Fact]

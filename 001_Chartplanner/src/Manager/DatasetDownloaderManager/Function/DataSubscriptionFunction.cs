@@ -88,6 +88,11 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
             catch (Exception e) when (e.Message.Contains("Invalid object passed in"))
             {
                 DownloadDataSubscriptionsList(encOnlineId, WebRetryMode.NoRetry);
+                var filename = factory.Functions.GetPathTo.DataSubscriptionsListFilename(encOnlineId);
+                if (File.Exists(filename) && File.ReadAllText(filename) == json)
+                {
+                    throw;
+                }
                 return GetDataSubscriptionsList(encOnlineId);
             }
         }

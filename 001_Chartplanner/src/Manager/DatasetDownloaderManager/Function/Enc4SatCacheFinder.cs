@@ -145,14 +145,38 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
                 Log($"possible isolated storage: {isolatedStorage} exists={exists}");
                 if (exists)
                 {
-                    foreach (var dir in Directory.EnumerateDirectories(isolatedStorage, "Cache",
-                        SearchOption.AllDirectories))
+                    foreach (var dir in FindCacheDirs(isolatedStorage))
                     {
                         Log($"cache dir in isolated storage: {dir}");
                         yield return dir;
                     }
                 }
             }
+        }
+
+        private IEnumerable<string> FindCacheDirs(string root)
+        {
+            var found = new List<string>();
+            var pending = new Stack<string>();
+            pending.Push(root);
+            while (pending.Count > 0)
+            {
+                var current = pending.Pop();
+                try
+                {
+                    foreach (var sub in Directory.GetDirectories(current))
+                    {
+                        if (string.Equals(Path.GetFileName(sub), "Cache", StringComparison.OrdinalIgnoreCase))
+                            found.Add(sub);
+                        pending.Push(sub);
+                    }
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    Log("cannot read dir: " + current);
+                }
+            }
+            return found;
         }
     }
 }

@@ -67,7 +67,8 @@ namespace Chartplanner.Tests
             Assert.Empty(downloader.GetIncompleteDatasetNames(ShipId));
         }
 
-        // An ENC update saved over last week's longer file replaces it whole.
+        // An ENC update saved over last week's longer file replaces it whole, by either download
+        // handler.
         [Fact]
         public void EncUpdateDownloadReplacesAnEarlierLongerFile()
         {
@@ -78,6 +79,10 @@ namespace Chartplanner.Tests
             new DownloadHandlerFactory().DownloadHandler.StartDownload(
                 new DownloadHandlerRequest { url = _baseUrl + "/update.zip", length = 9, fileDestination = destination });
 
+            Assert.Equal("this week", File.ReadAllText(destination));
+
+            File.WriteAllText(destination, "last week's longer update");
+            new DownloadHandlerV2Factory().DownloadHandler.Download(_baseUrl + "/update.zip", 9, destination);
             Assert.Equal("this week", File.ReadAllText(destination));
         }
 

@@ -53,7 +53,7 @@ namespace Chartplanner.Manager
 		{
 			_webRequest = WebRequest.Create(_url);
 			WebResponse webResponse = _webRequest.GetResponse();
-			using (FileStream fileStream = File.OpenWrite(_fileDestination))
+			using (FileStream fileStream = File.Create(_fileDestination))
 			using (Stream responseStream = webResponse.GetResponseStream())
 			{
 				int chunkSize;

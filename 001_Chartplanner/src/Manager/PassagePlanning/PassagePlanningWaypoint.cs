@@ -246,6 +246,16 @@ namespace Chartplanner.Manager.PassagePlanning
 		private void OnWaypointPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			RaisePropertyChanged(e.PropertyName);
+
+			switch (e.PropertyName)
+			{
+				case nameof(IWaypoint.PositionLatString):
+					RaisePropertyChanged(nameof(Latitude));
+					break;
+				case nameof(IWaypoint.PositionLonString):
+					RaisePropertyChanged(nameof(Longitude));
+					break;
+			}
 		}
 
 		private void OnPreviousWaypointPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -261,6 +271,26 @@ namespace Chartplanner.Manager.PassagePlanning
 		private void OnLegPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			RaisePropertyChanged(e.PropertyName);
+
+			switch (e.PropertyName)
+			{
+				case nameof(ILeg.InitialCourse):
+					RaisePropertyChanged(nameof(Course));
+					break;
+				case nameof(ILeg.StaticUKC):
+					RaisePropertyChanged(nameof(StaticUkc));
+					break;
+				case nameof(ILeg.DynamicUKC):
+					RaisePropertyChanged(nameof(DynamicUkc));
+					break;
+				case nameof(ILeg.Masthead):
+					RaisePropertyChanged(nameof(MastHead));
+					break;
+				case nameof(ILeg.Distance):
+					RaisePropertyChanged(nameof(AccumulatedDistance));
+					RaisePropertyChanged(nameof(Duration));
+					break;
+			}
 		}
 	}
 }

@@ -13,14 +13,15 @@ namespace Chartplanner.Manager.UserInteraction
     public class ProcressIndicatorDataContext : ObservableBase, IProgressIndicator
     {
         /// <summary>
-        /// Minimum is set before Maximum, so a minimum above the default maximum of 100 throws
-        /// before the real maximum is applied.
+        /// Maximum is applied first when the minimum exceeds the default maximum of 100, so the
+        /// minimum is checked against the real maximum.
         /// </summary>
         public ProcressIndicatorDataContext(string title, string message, int minimum = 0, int maximum = 100,
             bool showClose = true, bool showCancel = false)
         {
             Title = title;
             Message = message;
+            if (minimum > Maximum) Maximum = maximum;
             Minimum = minimum;
             Maximum = maximum;
             ShowClose = showClose;

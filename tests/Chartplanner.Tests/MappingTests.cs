@@ -113,6 +113,17 @@ namespace Chartplanner.Tests
             Assert.Equal(60, east.Y, 6);
         }
 
+        // Zooming to a chart's coverage picks the largest zoom at which it fits: 1/64 of the map is
+        // 512 px at zoom 7 (map 2^15 px) and 1024 px at zoom 8, so in a 1000 px view the zoom is 7.
+        [Fact]
+        public void CoverageZoomIsTheLargestAtWhichItFits()
+        {
+            var mapView = new MapView(false);
+            mapView.SetSize(new Size(1000, 1000), 1000, 1000);
+            mapView.SetMapPositionAndZoomLevel(new Rect(0.5, 0.5, 1.0 / 64, 1.0 / 64));
+            Assert.Equal(7, mapView.ZoomLevel.Value);
+        }
+
         // WPF's BitmapDecoder is not in Mono: GetTileInternal's call to it is pointed at
         // System.Drawing (libpng, which checks each chunk's CRC), which decodes the PNG that the
         // provider built and gives back its size. The signature names no WPF type, as xunit reads

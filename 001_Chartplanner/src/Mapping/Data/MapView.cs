@@ -187,9 +187,9 @@ namespace Chartplanner.Mapping.Data
         {
             var position = MercatorProjection.Inverse(new Point(bounds.X + 0.5 * bounds.Width, bounds.Y + 0.5 * bounds.Height));
             // Picks the largest whole zoom at which the bounds fit in both width and height. The
-            // offset of 9 treats bounds as fractions of the map, since 2^9 = 512 pixels and the
-            // base size is 256. The int cast truncates the value toward zero.
-            double zoomLevel = (int)Math.Log(Math.Min(ActualWidth / bounds.Width, ActualHeight / bounds.Height), 2) - 9;
+            // offset of 8 treats bounds as fractions of the map, since 2^8 = 256 pixels is the
+            // base size. The int cast truncates the value toward zero.
+            double zoomLevel = (int)Math.Log(Math.Min(ActualWidth / bounds.Width, ActualHeight / bounds.Height), 2) - 8;
             SetMapPositionAndZoomLevel(position, zoomLevel);
         }
 

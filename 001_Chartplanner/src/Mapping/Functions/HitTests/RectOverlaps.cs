@@ -19,7 +19,7 @@ namespace Chartplanner.Mapping.Functions.HitTests
 
         /// <summary>
         /// Tests only corners, so a cross-shaped overlap where no corner lies inside returns false.
-        /// Disjoint checks both directions for this reason.
+        /// Disjoint compares edges instead for this reason.
         /// </summary>
         public static bool Overlaps(this Rect rect1, Rect rect2)
         {
@@ -31,7 +31,8 @@ namespace Chartplanner.Mapping.Functions.HitTests
 
         public static bool Disjoint(this Rect rect1, Rect rect2)
         {
-            return !Overlaps(rect1, rect2) && !Overlaps(rect2, rect1);
+            return rect1.Right < rect2.Left || rect2.Right < rect1.Left
+                || rect1.Bottom < rect2.Top || rect2.Bottom < rect1.Top;
         }
 
         public static bool Within(this Rect rect1, Rect rect2)

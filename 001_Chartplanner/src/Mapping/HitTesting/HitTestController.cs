@@ -31,6 +31,8 @@ namespace Chartplanner.Mapping.HitTesting
 
         private Point _pointHitTestPointToResume;
 
+        private Point _toolTipHitTestPointToResume;
+
         private RouteLayer _routeLayer;
 
         private HitTestTarget _hitTestTargetToResume;
@@ -114,7 +116,7 @@ namespace Chartplanner.Mapping.HitTesting
         {
             if (!ShouldPerformHitTest(HitTestKind.ToolTip))
             {
-                _pointHitTestPointToResume = point;
+                _toolTipHitTestPointToResume = point;
                 _topVisualHitTestablesToResume = topVisualHitTestables;
 
                 // While suspended, no tooltip visual is reported, rather than a stale one from an
@@ -264,7 +266,7 @@ namespace Chartplanner.Mapping.HitTesting
 
         private void ToolTipHitTestResume()
         {
-            ToolTipHitTest(_pointHitTestPointToResume, _topVisualHitTestablesToResume);
+            ToolTipHitTest(_toolTipHitTestPointToResume, _topVisualHitTestablesToResume);
         }
     }
 }

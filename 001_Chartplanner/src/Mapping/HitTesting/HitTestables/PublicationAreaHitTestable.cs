@@ -108,14 +108,15 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
             _publicationLayer.UpdateContainerVisuals();
 
             // The result is the previous set minus the removed ones, plus the new hits. Because
-            // prevHitList is changed first, the check below compares against that reduced set:
-            // removals alone may raise no event.
+            // prevHitList is changed first, the check below compares against a copy taken before
+            // that change.
+            var originalHitList = new HashSet<Publication>(prevHitList);
             prevHitList.ExceptWith(removedPublications);
             _hitList.UnionWith(prevHitList);
 
             _publicationLayer.SetPublicationHitList(_hitList);
 
-            if (HasHitListChanged(prevHitList))
+            if (HasHitListChanged(originalHitList))
             {
                 _mappingEventManager.InvokePublicationsHighlightedChanged();
             }
@@ -213,7 +214,7 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 
             if (rect.Top > lastRect.Top)
             {
-                var newCutOut = new Rect(rect.Left, lastRect.Top, lastRect.Width, rect.Top - lastRect.Top);
+                var newCutOut = new Rect(lastRect.Left, lastRect.Top, lastRect.Width, rect.Top - lastRect.Top);
                 PerformHitTest(_publicationLayer.HighlightedVisuals, newCutOut);
             }
         }
@@ -251,17 +252,18 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 
         private void HitTestNewArea(HitTestTarget hitTestTarget, Rect rect)
         {
-            // rect is a copy, and its Offset calls add up. After the Excluded shift, the Selected
-            // test below is shifted by both offsets when both flags are set.
+            // rect is a copy, and its Offset calls add up. The Excluded shift is made on a separate
+            // copy, so the Selected test below is shifted by its own offset only.
             if (hitTestTarget.HasFlag(HitTestTarget.Normal))
             {
                 // The container is tested with the unshifted rect, while the excluded layer is
                 // tested in its own offset space.
                 VisualTreeHelper.HitTest(_publicationLayer.PublicationContainerVisual, null,
                     PublicationHitTestCallback, new GeometryHitTestParameters(new RectangleGeometry(rect)));
-                rect.Offset(-_publicationLayer.ExcludedVisuals.Offset);
+                Rect excludedRect = rect;
+                excludedRect.Offset(-_publicationLayer.ExcludedVisuals.Offset);
                 VisualTreeHelper.HitTest(_publicationLayer.ExcludedVisuals, null, 
-                    PublicationHitTestCallback, new GeometryHitTestParameters(new RectangleGeometry(rect)));
+                    PublicationHitTestCallback, new GeometryHitTestParameters(new RectangleGeometry(excludedRect)));
             }
 
             if (hitTestTarget.HasFlag(HitTestTarget.Selected))

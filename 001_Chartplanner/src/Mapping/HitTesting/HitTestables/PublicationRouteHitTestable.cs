@@ -45,11 +45,16 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 			var previousHitList = _publicationLayer.PublicationHitList;
 			var hitList = new HashSet<Publication>();
 			// With no waypoints there is no route, so everything previously highlighted is
-			// unhighlighted and nothing else changes, including the stored hit list.
+			// unhighlighted and the stored hit list is cleared.
 			if (waypointVisuals.Children.Count == 0)
 			{
 				foreach (var publication in previousHitList)
 					Unhighlight(publication);
+				_layerContainer.CanSelectFromRoute = false;
+				_publicationLayer.UpdateContainerVisuals();
+				_publicationLayer.SetPublicationHitList(hitList);
+				if (HasHitListChanged(hitList, previousHitList))
+					_mappingEventManager.InvokePublicationsHighlightedChanged();
 				return;
 			}
 
@@ -58,7 +63,7 @@ namespace Chartplanner.Mapping.HitTesting.HitTestables
 
 			// Already-highlighted visuals are tested first, so publications that stay on the route
 			// are found without searching the per-layer trees.
-			HitTestRoutePoint(_publicationLayer.HighlightedVisuals, point, hitList, onlyVisibleLayers);
+			HitTestRoutePoint(_publicationLayer.HighlightedVisuals, point, hitList, !onlyVisibleLayers);
 
 			// A waypoint left of 0 or right of 1 is shifted by one world width to reach coverage
 			// drawn on the other side of the antimeridian; for example X = -0.2 is also tested at

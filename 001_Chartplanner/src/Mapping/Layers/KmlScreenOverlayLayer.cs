@@ -32,8 +32,8 @@ namespace Chartplanner.Mapping.Layers
         private readonly MapView _mapView;
 
         /// <summary>
-        /// Key is the absolute URI of the KML actually read. For a KMZ that is the extracted file,
-        /// not the archive.
+        /// Key is the absolute URI of the file that was requested. For a KMZ that is the archive,
+        /// not the extracted file.
         /// </summary>
         private readonly SortedList<string, ContainerVisual> _kmlScreenOverlayVisuals =
             new SortedList<string, ContainerVisual>();
@@ -90,11 +90,18 @@ namespace Chartplanner.Mapping.Layers
             if (Path.GetExtension(uri.AbsoluteUri).ToLower() == ".kmz")
             {
                 // Every KMZ is extracted into the same shared folder. Any .kml left there from an
-                // earlier extraction can also match the search below.
+                // earlier extraction is deleted first so it cannot match the search below.
                 string extractDirectory = Path.Combine(IO.StorageRootPath, "KML");
+                if (Directory.Exists(extractDirectory))
+                {
+                    foreach (var staleKmlFile in Directory.GetFiles(extractDirectory, "*.kml"))
+                    {
+                        File.Delete(staleKmlFile);
+                    }
+                }
                 var kmlExtract = new ZevenZipCompressFiles();
                 kmlExtract.Extract(
-                    uri.AbsolutePath,
+                    uri.LocalPath,
                     extractDirectory);
 
                 // If several .kml files are present, only the first one Directory.GetFiles returns
@@ -121,7 +128,7 @@ namespace Chartplanner.Mapping.Layers
             }
 
             var kml = new Kml(uri);
-            string key = uri.AbsoluteUri;
+            string key = args.Uri.AbsoluteUri;
 
             // Removing first makes reloading the same file replace its visuals. Without it,
             // SortedList.Add would throw on the duplicate key.

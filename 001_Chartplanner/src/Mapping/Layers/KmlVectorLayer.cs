@@ -34,7 +34,7 @@ namespace Chartplanner.Mapping.Layers
 
         /// <summary>
         /// Public so the hit testable created in the constructor can reach the loaded visuals.
-        /// Keyed by the absolute URI of the KML that was read.
+        /// Keyed by the absolute URI of the KML or KMZ file that was loaded.
         /// </summary>
         public SortedList<string, QuadTreeNodeVisual> KmlVisuals { get; } =
             new SortedList<string, QuadTreeNodeVisual>();
@@ -91,13 +91,21 @@ namespace Chartplanner.Mapping.Layers
             if (Path.GetExtension(uri.AbsoluteUri).ToLower() == ".kmz")
             {
                 string extractDirectory = Path.Combine(IO.StorageRootPath, "KML");
+                if (Directory.Exists(extractDirectory))
+                {
+                    foreach (var oldKmlFile in Directory.GetFiles(extractDirectory, "*.kml"))
+                    {
+                        File.Delete(oldKmlFile);
+                    }
+                }
+
                 var kmlExtract = new ZevenZipCompressFiles();
                 kmlExtract.Extract(
-                    uri.AbsolutePath,
+                    uri.LocalPath,
                     extractDirectory);
 
-                // If several .kml files are present, only the first one found is used, and the
-                // folder is shared with earlier extractions.
+                // If several .kml files are present, only the first one found is used; .kml files
+                // left in the shared folder by earlier extractions are removed beforehand.
                 var directoryFiles = Directory.GetFiles(extractDirectory, "*.kml");
                 if (directoryFiles.Length > 0)
                 {
@@ -119,7 +127,7 @@ namespace Chartplanner.Mapping.Layers
             }
 
             var kml = new Kml(uri);
-            string key = uri.AbsoluteUri;
+            string key = args.Uri.AbsoluteUri;
 
             // Removing first keeps the key unique when a file is reloaded, so the KmlVisuals.Add
             // below cannot throw.

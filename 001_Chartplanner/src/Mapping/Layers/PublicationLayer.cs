@@ -158,12 +158,12 @@ namespace Chartplanner.Mapping.Layers
             if (PublicationHitList.Count == pointsToCheckSize)
                 numberToDraw = pointsToCheckSize;
 
-            // Hits without a name are skipped here, but the loop below still runs numberToDraw
-            // times over this filtered list.
+            // Hits without a name are skipped here, and the loop below runs over this filtered
+            // list only.
             var pubToDraw = PublicationHitList.Where(p => p.Name != null).Take(numberToDraw).ToList();
 
             HighlightedPublications = new List<PublicationInfo>();
-            for (var i = 0; i < numberToDraw; i++)
+            for (var i = 0; i < pubToDraw.Count; i++)
             {
                 var publication = pubToDraw[i].Name;
                 var edition = pubToDraw[i].Edition;
@@ -432,12 +432,12 @@ namespace Chartplanner.Mapping.Layers
 
         private void AddActiveLayerVisualsOfType(PublicationType publicationType, VisualCollection children, int startIndex)
         {
-            // Enabled layers are inserted one after another from startIndex, keeping the same
-            // order as in type.Layers.
+            // Enabled or preview-enabled layers are inserted one after another from startIndex,
+            // keeping the same order as in type.Layers.
             int numberOfChildren = startIndex;
             foreach (var publicationLayer in publicationType.Layers)
             {
-                if (publicationLayer.IsEnabled)
+                if (publicationLayer.IsEnabled || publicationLayer.IsPreviewEnabled)
                 {
                     children.Insert(numberOfChildren, CoverageVisuals[publicationLayer]);
                     numberOfChildren++;

@@ -137,6 +137,21 @@ namespace Chartplanner.Tests
 
         private string[] Selection(IMainModel model) => model.WorkingSet.Select(p => p.Type.Name + p.Name).OrderBy(n => n).ToArray();
 
+        // Edit > Undo after adding a selection restores what was there before: a chart already in
+        // the working set stays, still selected, and only the newly added one goes.
+        [Fact]
+        public void UndoOfAnAddedSelectionKeepsWhatWasThereBefore()
+        {
+            var enc = _model.GetPublicationByTypeAndName("ENCGB50123A");
+            _model.AddSelection(new[] { enc });
+            _model.AddSelection(new[] { enc, _model.GetPublicationByTypeAndName("ARCSGB2182A") });
+
+            _model.Undo();
+
+            Assert.Equal(new[] { "ENCGB50123A" }, Selection(_model));
+            Assert.True(enc.IsSelected);
+        }
+
         [Fact]
         public void SavedDofIsReadBackWithItsSelectionSettingsAndRoute()
         {

@@ -5,6 +5,8 @@ namespace Chartplanner.Model
     public class AddPublicationsUndoableAction : UndoableAction
     {
         private readonly ICollection<Publication> _publications;
+        private readonly List<Publication> _added = new List<Publication>();
+        private readonly List<KeyValuePair<Publication, bool>> _priorSelection = new List<KeyValuePair<Publication, bool>>();
 
         public AddPublicationsUndoableAction(ICollection<Publication> publications)
         {
@@ -22,26 +24,34 @@ namespace Chartplanner.Model
         /// </summary>
         public override void Do(IMainModel model)
         {
+            _added.Clear();
+            _priorSelection.Clear();
             foreach (var publication in _publications)
             {
+                _priorSelection.Add(new KeyValuePair<Publication, bool>(publication, publication.IsSelected));
                 publication.IsSelected = true;
                 if (!model.WorkingSetContains(publication))
                 {
                     model.AddToWorkingSet(publication);
+                    _added.Add(publication);
                 }
             }
         }
 
         /// <summary>
-        /// Removes every publication, including ones that were already in the working set before
-        /// Do, and clears their selection.
+        /// Removes only the publications that Do added to the working set, and restores each
+        /// publication's earlier selection.
         /// </summary>
         public override void Undo(IMainModel model)
         {
-            foreach (var publication in _publications)
+            for (var i = _priorSelection.Count - 1; i >= 0; i--)
             {
-                model.RemoveFromWorkingSet(publication);
-                publication.IsSelected = false;
+                var publication = _priorSelection[i].Key;
+                if (_added.Remove(publication))
+                {
+                    model.RemoveFromWorkingSet(publication);
+                }
+                publication.IsSelected = _priorSelection[i].Value;
             }
         }
     }

@@ -99,12 +99,18 @@ namespace Chartplanner.Model
             if (!string.IsNullOrEmpty(ContextualLayerPart.Description) && ContextualLayerPart.Description.Contains("href"))
             {
                 // Takes the text after the first href=" (6 characters); if href appears without ="
-                // then IndexOf returns -1 and the start becomes 5.
-                var startIndex = ContextualLayerPart.Description.IndexOf("href=\"") + 6;
+                // nothing is opened.
+                var hrefIndex = ContextualLayerPart.Description.IndexOf("href=\"");
+                if (hrefIndex < 0)
+                    return;
+                var startIndex = hrefIndex + 6;
                 var subString = ContextualLayerPart.Description.Substring(startIndex);
-                // Cuts at the next quote, so the URL is the attribute value; a missing closing
-                // quote makes Remove throw.
-                var openUrl = subString.Remove(subString.IndexOf('"'));
+                // Cuts at the next quote, so the URL is the attribute value; with no closing
+                // quote nothing is opened.
+                var quoteIndex = subString.IndexOf('"');
+                if (quoteIndex < 0)
+                    return;
+                var openUrl = subString.Remove(quoteIndex);
                 ShowHtml.Show(openUrl);
             }
         }

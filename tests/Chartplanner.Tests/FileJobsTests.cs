@@ -87,6 +87,11 @@ namespace Chartplanner.Tests
             AddPublication("PAPER", "2182");
             // An ARCS permit line's series runs to the "+", its characters 8-11 are the expiry month.
             AddPublication("ARCS", "000772502903");
+            // A MISC part's layer code is none of MISC's layers: the catalogue is built without
+            // coverage for that part.
+            DatabaseConnectionManager.Entities.Publication.Add(new DbModel.Publication { Type = "MISC", PublicationName = "MISC1", Edition = "1", Description = "MISC1",
+                Part = { new DbModel.Part { PartName = "A", Edition = "1", Description = "Inset", Layer = "1", Coverage = new byte[] { 1 } } } });
+            DatabaseConnectionManager.Entities.SaveChanges();
         }
 
         private static void AddPublication(string type, string name)

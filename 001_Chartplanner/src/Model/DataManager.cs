@@ -238,9 +238,9 @@ namespace Chartplanner.Model
                             var name = dbPart.PartName;
                             var coverage = dbPart.Coverage;
                             pub.AddPart(new Part(pub, description, edition, usageBand, name));
-                            // Unlike the publication-level coverage, this lookup has no
-                            // ContainsKey check, so an unknown part layer code throws.
-                            if (coverage.Length>0)
+                            // As with the publication-level coverage, a part whose layer code
+                            // is not known for the type gets no coverage.
+                            if (coverage.Length>0 && layersPerType[pub.Type].ContainsKey(dbPartLayer))
                                 pub.AddCoverage(layersPerType[pub.Type][dbPartLayer], ConvertBytesToGeometry.Convert(coverage));
                         }
                     }

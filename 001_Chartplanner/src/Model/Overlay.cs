@@ -27,13 +27,13 @@ namespace Chartplanner.Model
                     string p = item.ChildNodes[j].InnerText;
 
                     // Expects at least eight hex digits. The first byte becomes alpha and the next
-                    // three become the R, G and B arguments in that order, so "80ff0000" gives
-                    // alpha 128 and R 255.
+                    // three are read as B, G and R in that order, so "80ff0000" gives
+                    // alpha 128 and B 255.
                     Brush = new SolidColorBrush(
                             Color.FromArgb(Convert.ToByte(p.Substring(0, 2), 16),
-                            Convert.ToByte(p.Substring(2, 2), 16),
+                            Convert.ToByte(p.Substring(6, 2), 16),
                             Convert.ToByte(p.Substring(4, 2), 16),
-                            Convert.ToByte(p.Substring(6, 2), 16)));
+                            Convert.ToByte(p.Substring(2, 2), 16)));
 
                     // A frozen brush is immutable and can be used from threads other than the one
                     // that created it.

@@ -68,7 +68,7 @@ namespace Chartplanner.Model
                 {
                     // The split is on single spaces, so runs of spaces give empty tokens.
                     // ParsePoint turns these into NaN points, and the loop below drops them.
-                    string[] coordinates = item.ChildNodes[i].InnerText.Split(' ');
+                    string[] coordinates = GetCoordinatesParts(item.ChildNodes[i].InnerText);
                     PolyLineSegment poly = new PolyLineSegment();
 
                     // IsFilled is false so the line is drawn as an open stroke and never as a
@@ -122,9 +122,14 @@ namespace Chartplanner.Model
             {
                 // Adding 6 skips the six characters of href=" so that the URL starts right after
                 // the opening quote. For example, <a href="x.html"> gives x.html.
-                var start = Description.IndexOf("href=\"") + 6;
+                var hrefIndex = Description.IndexOf("href=\"");
+                if (hrefIndex < 0)
+                    return;
+                var start = hrefIndex + 6;
                 var url = Description.Substring(start);
-                ShowHtml.Show(url.Remove(url.IndexOf('"')));
+                var end = url.IndexOf('"');
+                if (end >= 0)
+                    ShowHtml.Show(url.Remove(end));
             }
         }
 

@@ -175,6 +175,12 @@ namespace Chartplanner.Model
                         {
                             Leg leg = new Leg(Waypoints[0], Waypoints[1]);
                             _internalLegs.Insert(0, leg);
+                            leg.PortsideXtd                  = VesselSettingsManager.GetSetting(v => v.DefaultPortsideXtd);
+                            leg.StarboardXtd                 = VesselSettingsManager.GetSetting(v => v.DefaultStarboardXtd);
+                            leg.SafetyContour                = VesselSettingsManager.GetSetting(v => v.DefaultSafetyContour);
+                            leg.DraughtForward               = VesselSettingsManager.GetSetting(v => v.DefaultDraughtForward);
+                            leg.DraughtAft                   = VesselSettingsManager.GetSetting(v => v.DefaultDraughtAft);
+                            leg.Masthead                     = VesselSettingsManager.GetSetting(v => v.DefaultMastHead);
                         }
                         else
                         {

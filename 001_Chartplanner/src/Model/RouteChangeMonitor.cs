@@ -16,6 +16,9 @@ namespace Chartplanner.Model {
         // ReSharper disable once InconsistentNaming
         private static readonly string[] _waypointPropertiesToMonitor = new[] { "Position", "LegType", "TurnRadius" };
 
+        private readonly HashSet<ILeg> _attachedLegs = new HashSet<ILeg>();
+        private readonly HashSet<IWaypoint> _attachedWaypoints = new HashSet<IWaypoint>();
+
         /// <summary>
         /// Raised when the route is replaced, when legs or waypoints are added or removed, or when
         /// a monitored leg or waypoint property changes. It is never raised after Dispose.
@@ -81,25 +84,33 @@ namespace Chartplanner.Model {
 
         private void RegisterLegListeners(ICollection<ILeg> legs) {
             foreach (var leg in legs) {
-                leg.PropertyChanged += OnLegPropertyChanged;
+                if (_attachedLegs.Add(leg)) {
+                    leg.PropertyChanged += OnLegPropertyChanged;
+                }
             }
         }
 
         private void UnregisterLegListeners(ICollection<ILeg> legs) {
             foreach (var leg in legs) {
-                leg.PropertyChanged -= OnLegPropertyChanged;
+                if (_attachedLegs.Remove(leg)) {
+                    leg.PropertyChanged -= OnLegPropertyChanged;
+                }
             }
         }
 
         private void RegisterWaypointListeners(ICollection<IWaypoint> waypoints) {
             foreach (var waypoint in waypoints) {
-                waypoint.PropertyChanged += OnWaypointPropertyChanged;
+                if (_attachedWaypoints.Add(waypoint)) {
+                    waypoint.PropertyChanged += OnWaypointPropertyChanged;
+                }
             }
         }
 
         private void UnregisterWaypointListeners(ICollection<IWaypoint> waypoints) {
             foreach (var waypoint in waypoints) {
-                waypoint.PropertyChanged -= OnWaypointPropertyChanged;
+                if (_attachedWaypoints.Remove(waypoint)) {
+                    waypoint.PropertyChanged -= OnWaypointPropertyChanged;
+                }
             }
         }
 
@@ -119,15 +130,25 @@ namespace Chartplanner.Model {
             // OldItems and NewItems are null for actions that do not carry them, so an empty list
             // is used instead. Move and Replace carry both, and detaching before attaching keeps a
             // moved item at exactly one handler.
-            UnregisterLegListeners(e.OldItems?.Cast<ILeg>().ToList() ?? new List<ILeg>());
-            RegisterLegListeners(e.NewItems?.Cast<ILeg>().ToList() ?? new List<ILeg>());
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                UnregisterLegListeners(_attachedLegs.ToList());
+                RegisterLegListeners((ICollection<ILeg>)sender);
+            } else {
+                UnregisterLegListeners(e.OldItems?.Cast<ILeg>().ToList() ?? new List<ILeg>());
+                RegisterLegListeners(e.NewItems?.Cast<ILeg>().ToList() ?? new List<ILeg>());
+            }
 
             RaiseRouteChanged();
         }
 
         private void OnRouteWaypointsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) {
-            UnregisterWaypointListeners(e.OldItems?.Cast<IWaypoint>().ToList() ?? new List<IWaypoint>());
-            RegisterWaypointListeners(e.NewItems?.Cast<IWaypoint>().ToList() ?? new List<IWaypoint>());
+            if (e.Action == NotifyCollectionChangedAction.Reset) {
+                UnregisterWaypointListeners(_attachedWaypoints.ToList());
+                RegisterWaypointListeners((ICollection<IWaypoint>)sender);
+            } else {
+                UnregisterWaypointListeners(e.OldItems?.Cast<IWaypoint>().ToList() ?? new List<IWaypoint>());
+                RegisterWaypointListeners(e.NewItems?.Cast<IWaypoint>().ToList() ?? new List<IWaypoint>());
+            }
 
             RaiseRouteChanged();
         }

@@ -134,9 +134,11 @@ namespace Chartplanner.Model
                 if (_position != value)
                 {
                     _position = value;
-                    // PositionString is not notified here, unlike the latitude and longitude
-                    // strings.
+                    // PositionString and DecimalPositionString are notified here, like the latitude
+                    // and longitude strings.
                     RaisePropertyChanged(nameof(Position));
+                    RaisePropertyChanged(nameof(PositionString));
+                    RaisePropertyChanged(nameof(DecimalPositionString));
                     RaisePropertyChanged(nameof(PositionLatString));
                     RaisePropertyChanged(nameof(PositionLonString));
                     OnPositionChanged?.Invoke(this, new EventArgs());

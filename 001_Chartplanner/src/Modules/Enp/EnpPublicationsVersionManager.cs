@@ -50,10 +50,10 @@ namespace Chartplanner.Modules.Enp
                 return null;
             }
 
-            var versionTxt = versionFile.Split(new[] { '_' });
+            var versionTxt = Path.GetFileName(versionFile).Split(new[] { '_' });
 
-            // Takes the first 8 characters after the first underscore, so a path like
-            // ".../V_12345678.txt" yields major 12345678. Fewer than 8 characters or non-digits
+            // Takes the first 8 characters after the first underscore of the file name, so
+            // "V_12345678.txt" yields major 12345678. Fewer than 8 characters or non-digits
             // make this throw.
             var major = int.Parse(versionTxt[1].Substring(0, 8));
             var minor = 0;

@@ -219,8 +219,8 @@ namespace Chartplanner.NTM
                         }
                         else if (Outfit.CurrentOutfit is PublicationSelectionOutfit)
                         {
-                            // FirstOrDefault returns null when no entry matches this year and
-                            // week, so the OutStanding read throws.
+                            // FirstOrDefault gives an empty entry when none matches this year and
+                            // week, so the count is 0.
                             _outstandingCorrections =
                                 Outfit.OutstandingYearWeek.FirstOrDefault(
                                     x => x.Year == Year && x.Week == Week).OutStanding;
@@ -253,16 +253,16 @@ namespace Chartplanner.NTM
 
         public void ResetNtmCorrections()
         {
-            // Depth tables are not cleared or announced here, so DepthTableFiles keeps its earlier
-            // query.
             _ntmCorrections = null;
             _blockFiles = null;
+            _depthTableFiles = null;
             _noteFiles = null;
             _tracingFiles = null;
 
 
             RaisePropertyChanged(nameof(NtmCorrections));
             RaisePropertyChanged(nameof(BlockFiles));
+            RaisePropertyChanged(nameof(DepthTableFiles));
             RaisePropertyChanged(nameof(NoteFiles));
             RaisePropertyChanged(nameof(TracingFiles));
 

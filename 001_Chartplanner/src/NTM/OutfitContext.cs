@@ -54,8 +54,11 @@ namespace Chartplanner.NTM
                 // Re-read after saving so that _currentOutfit is the tracked entity carrying its
                 // database Id.
                 _currentOutfit = DatabaseConnectionManager.Entities.NtmOutfit.FirstOrDefault(o => o.Name == "Default");
+                _currentOutfit.PropertyChanged += CurrentOutfit_PublicationsChanged;
                 return;
             }
+
+            _currentOutfit.PropertyChanged += CurrentOutfit_PublicationsChanged;
 
             // A "Default" found inactive is switched back on and saved, so the current outfit is
             // always active once construction finishes.

@@ -619,6 +619,7 @@ namespace Chartplanner.NTM
                 // The one-shot print handler is attached before navigating so it fires for the
                 // merged notes page and then detaches itself.
                 WebBrowser.Navigated += WebBrowserNavigated;
+                LastUrl = null;
                 WebBrowserNavigate(testPath);
             }
             catch (Exception ex)
@@ -713,6 +714,7 @@ namespace Chartplanner.NTM
 
                 MergeDocumentsController.MergeNotes(noteGraphics,testPath);
                 WebBrowser.Navigated += WebBrowserNavigated;
+                LastUrl = null;
                 WebBrowserNavigate(testPath);
             }
             catch (Exception ex)
@@ -893,6 +895,7 @@ namespace Chartplanner.NTM
             if (File.Exists(file))
             {
                 RadPdfViewer.DocumentChanged += ShowPrintDialog;
+                LastUrl = null;
                 WebBrowserNavigate(file);
             }
         }

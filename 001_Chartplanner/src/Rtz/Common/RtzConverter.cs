@@ -345,7 +345,7 @@ public abstract class RtzConverter
             Chartplanner.Model.IWaypoint routeWaypoint = route.Waypoints[i];
             IScheduleElement element = CreateScheduleElement();
 
-            element.WaypointId = (uint) routeWaypoint.Id;
+            element.WaypointId = (uint) (routeWaypoint.Id > 0 ? routeWaypoint.Id : i + 1);
 
             // The first waypoint has no arrival, so both ETD and ETA are set to the route's
             // departure time.
@@ -405,6 +405,7 @@ public abstract class RtzConverter
                 // Imported leg values are the base; values from the planner leg below overwrite
                 // the fields it has.
                 CopyLegData(waypointConcrete.ImportedRtzWaypoint.Leg, newRtzLeg);
+                newRtzLeg.GeometryType = geometryType;
             }
 
             int legIndex = index - 1;
@@ -538,8 +539,9 @@ public abstract class RtzConverter
         rtzLeg.LegNote1 = cpModelLeg.LegNote1;
         rtzLeg.LegNote2 = cpModelLeg.LegNote2;
         
-        // A speed equal to the vessel default is left out, and a set speed is written as both
-        // minimum and maximum, e.g. 12.5 gives SpeedMin = SpeedMax = 12.5.
+        // A speed equal to the vessel default is left out (an imported speed it replaces is
+        // cleared), and a set speed is written as both minimum and maximum, e.g. 12.5 gives
+        // SpeedMin = SpeedMax = 12.5.
         if (waypointSpeed.HasValue)
         {
             double waypointSpeedValue = waypointSpeed.Value;
@@ -549,6 +551,11 @@ public abstract class RtzConverter
                 decimal speedKnots = (decimal) waypointSpeedValue;
                 rtzLeg.SpeedMin = speedKnots;
                 rtzLeg.SpeedMax = speedKnots;
+            }
+            else if ((rtzLeg.SpeedMax ?? rtzLeg.SpeedMin) is decimal importedSpeed && importedSpeed != (decimal) waypointSpeedValue)
+            {
+                rtzLeg.SpeedMin = null;
+                rtzLeg.SpeedMax = null;
             }
         }
     }

@@ -231,6 +231,7 @@ namespace Chartplanner.Rtz.V1_0.Models
 				   || PortsideXTD != null
 				   || SafetyContour != null
 				   || SafetyDepth != null
+				   || GeometryType != null
 				   || SpeedMin != null
 				   || SpeedMax != null
 				   || DraughtForward != null

@@ -40,11 +40,10 @@ namespace Chartplanner.Rtz.V1_0.Models
             // Formats the stored value as-is, with a literal Z and no conversion to UTC, so a
             // local-kind time is written as if it were UTC. Milliseconds are always written, e.g.
             // 2020-03-01T12:00:00.000Z.
-            get => ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-            // DateTime.Parse uses the current culture and turns a trailing Z into local time, so
-            // reading and writing the same file on different machines can shift or fail to parse
-            // the value. Blank or whitespace text becomes null; unparseable text throws.
-            set => ValidityPeriodStart = string.IsNullOrWhiteSpace(value) ? (DateTime?)null : DateTime.Parse(value);
+            get => ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+            // Parsed with the invariant culture and kept in UTC, so a trailing Z reads back as the
+            // same instant on any machine. Blank or whitespace text becomes null; unparseable text throws.
+            set => ValidityPeriodStart = string.IsNullOrWhiteSpace(value) ? (DateTime?)null : DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
 
         /// <summary>
@@ -60,8 +59,8 @@ namespace Chartplanner.Rtz.V1_0.Models
         [XmlAttribute("validityPeriodStop")]
         public string ValidityPeriodStopString
         {
-            get => ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-            set => ValidityPeriodStop = string.IsNullOrWhiteSpace(value) ? (DateTime?)null : DateTime.Parse(value);
+            get => ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+            set => ValidityPeriodStop = string.IsNullOrWhiteSpace(value) ? (DateTime?)null : DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
 
         public bool ShouldSerializeValidityPeriodStopString() => ValidityPeriodStop != null;

@@ -2,6 +2,7 @@ using Chartplanner.Rtz.Common.Models;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Chartplanner.Rtz.V1_0.Models
@@ -31,7 +32,7 @@ namespace Chartplanner.Rtz.V1_0.Models
         {
             // The Z suffix is written regardless of ETD's Kind, so the value is expected to hold
             // UTC already.
-            get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"); // ISO 8601 UTC format
+            get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture); // ISO 8601 UTC format
             set => ETD = string.IsNullOrWhiteSpace(value) ? null : DateTime.Parse(value, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
 
@@ -45,13 +46,13 @@ namespace Chartplanner.Rtz.V1_0.Models
         public TimeSpan? ETDWindowBefore { get; set; }
 
         /// <summary>
-        /// Written through TimeSpan.ToString, e.g. 00:30:09, which is not the PT form;
-        /// ParseDuration reads that text back through its TimeSpan.Parse branch.
+        /// Written in the ISO 8601 form through XmlConvert, e.g. PT30M9S; ParseDuration also reads
+        /// the TimeSpan.Parse form, e.g. 00:30:09.
         /// </summary>
         [System.Xml.Serialization.XmlAttribute("etdWindowBefore")]
         public string? ETDWindowBeforeString
         {
-            get => ETDWindowBefore?.ToString();
+            get => ETDWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
             // A blank attribute maps to null rather than to a zero window, so "no window" and
             // "zero window" stay distinct.
             set => ETDWindowBefore = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
@@ -65,7 +66,7 @@ namespace Chartplanner.Rtz.V1_0.Models
         [System.Xml.Serialization.XmlAttribute("etdWindowAfter")]
         public string? ETDWindowAfterString
         {
-            get => ETDWindowAfter?.ToString();
+            get => ETDWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
             set => ETDWindowAfter = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
         }
 
@@ -81,7 +82,7 @@ namespace Chartplanner.Rtz.V1_0.Models
         [XmlAttribute("eta")]
         public string? ETAString
         {
-            get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"); // ISO 8601 UTC format
+            get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture); // ISO 8601 UTC format
             set => ETA = string.IsNullOrWhiteSpace(value) ? null : DateTime.Parse(value, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
 
@@ -93,7 +94,7 @@ namespace Chartplanner.Rtz.V1_0.Models
         [System.Xml.Serialization.XmlAttribute("etaWindowBefore")]
         public string? ETAWindowBeforeString
         {
-            get => ETAWindowBefore?.ToString();
+            get => ETAWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
             set => ETAWindowBefore = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
         }
 
@@ -105,7 +106,7 @@ namespace Chartplanner.Rtz.V1_0.Models
         [System.Xml.Serialization.XmlAttribute("etaWindowAfter")]
         public string? ETAWindowAfterString
         {
-            get => ETAWindowAfter?.ToString();
+            get => ETAWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
             set => ETAWindowAfter = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
         }
 
@@ -115,19 +116,20 @@ namespace Chartplanner.Rtz.V1_0.Models
         public TimeSpan? Stay { get; set; }
 
         /// <summary>
-        /// Uses the same duration round trip as the window attributes: written as 00:30:09 and read
-        /// in either that form or the PT form.
+        /// Uses the same duration round trip as the window attributes: written as PT30M9S and read
+        /// in either that form or the 00:30:09 form.
         /// </summary>
         [System.Xml.Serialization.XmlAttribute("stay")]
         public string? StayString
         {
-            get => Stay?.ToString();
+            get => Stay is TimeSpan t ? XmlConvert.ToString(t) : null;
             set => Stay = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
         }
 
         /// <summary>
-        /// Chooses the parser by prefix: text starting with PT goes to the ISO reader, and any
-        /// other text goes to TimeSpan.Parse, which throws FormatException on text it can't read.
+        /// Chooses the parser by prefix: text starting with PT goes to the ISO time reader, other
+        /// text starting with P goes to XmlConvert.ToTimeSpan, and any other text goes to
+        /// TimeSpan.Parse, which throws FormatException on text it can't read.
         /// </summary>
         private static TimeSpan ParseDuration(string duration)
         {
@@ -137,7 +139,7 @@ namespace Chartplanner.Rtz.V1_0.Models
                 return TimeSpan.Zero;
 
             // Handle ISO 8601 duration format (PT30M9S)
-            if (!duration.StartsWith("PT"))
+            if (!duration.TrimStart('-').StartsWith("P"))
             {
                 // Fallback to simple parsing for legacy formats
                 return TimeSpan.Parse(duration);
@@ -145,7 +147,7 @@ namespace Chartplanner.Rtz.V1_0.Models
             else
             {
                 // Use ISO 8601 duration parser
-                return ParseIso8601Duration(duration);
+                return duration.StartsWith("PT") ? ParseIso8601Duration(duration) : XmlConvert.ToTimeSpan(duration);
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using System.Xml;
 using System.Xml.Serialization;
 
 using Chartplanner.Rtz.Common.Models;
@@ -37,7 +38,7 @@ namespace Chartplanner.Rtz.V1_1.Models
             // Writes UTC with milliseconds and a literal Z, e.g. "2024-03-01T08:05:00.000Z". The
             // format string does not convert the value to UTC itself, so the value should already
             // be in UTC.
-            get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
 
             // AssumeUniversal treats text without an offset as UTC, and AdjustToUniversal converts
             // text with an offset to UTC. Either way, the value read back is in UTC. Blank or
@@ -60,9 +61,9 @@ namespace Chartplanner.Rtz.V1_1.Models
         [XmlAttribute("etdWindowBefore")]
         public string ETDWindowBeforeString
         {
-            // Writes the TimeSpan constant format, e.g. "21:20:00" or "1.02:00:00". ParseDuration
-            // reads this form back, together with the "PT" form.
-            get => ETDWindowBefore?.ToString();
+            // Writes the ISO 8601 form, e.g. "PT21H20M" or "P1DT2H". ParseDuration reads this form
+            // back, together with the TimeSpan constant format, e.g. "21:20:00".
+            get => ETDWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
 
             // Blank text gives null rather than a zero window, so a missing window and a zero
             // window stay distinct.
@@ -81,7 +82,7 @@ namespace Chartplanner.Rtz.V1_1.Models
         public string ETDWindowAfterString
         {
             // Same text form as the before-window, e.g. 90 minutes is written as "01:30:00".
-            get => ETDWindowAfter?.ToString();
+            get => ETDWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
 
             set => ETDWindowAfter = string.IsNullOrWhiteSpace(value) ? null : (TimeSpan?)ParseDuration(value);
         }
@@ -99,7 +100,7 @@ namespace Chartplanner.Rtz.V1_1.Models
         {
             // Uses the same UTC millisecond format as ETD, so both attributes round-trip the same
             // way.
-            get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
 
             // Parsed with the same UTC rules as ETD. A value with an offset, such as "+02:00", is
             // shifted to UTC.
@@ -117,9 +118,8 @@ namespace Chartplanner.Rtz.V1_1.Models
         [XmlAttribute("etaWindowBefore")]
         public string ETAWindowBeforeString
         {
-            // Written as TimeSpan text, not in the "PT" form. Values read from "PT" text come back
-            // out as "hh:mm:ss".
-            get => ETAWindowBefore?.ToString();
+            // Written in the ISO 8601 form, as the window before departure.
+            get => ETAWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
 
             set => ETAWindowBefore = string.IsNullOrWhiteSpace(value) ? null : (TimeSpan?)ParseDuration(value);
         }
@@ -135,7 +135,7 @@ namespace Chartplanner.Rtz.V1_1.Models
         [XmlAttribute("etaWindowAfter")]
         public string ETAWindowAfterString
         {
-            get => ETAWindowAfter?.ToString();
+            get => ETAWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
 
             set => ETAWindowAfter = string.IsNullOrWhiteSpace(value) ? null : (TimeSpan?)ParseDuration(value);
         }
@@ -156,7 +156,7 @@ namespace Chartplanner.Rtz.V1_1.Models
         public string StayString
         {
             // A 2 h 30 min stay is written as "02:30:00".
-            get => Stay?.ToString();
+            get => Stay is TimeSpan t ? XmlConvert.ToString(t) : null;
 
             set => Stay = string.IsNullOrWhiteSpace(value) ? null : (TimeSpan?)ParseDuration(value);
         }
@@ -174,9 +174,13 @@ namespace Chartplanner.Rtz.V1_1.Models
             // Check if it's ISO 8601 format (starts with "PT")
             if (duration.StartsWith("PT"))
             {
-                // Only a leading "PT" routes text to the ISO reader. Text such as "P1DT2H" does
-                // not start with "PT", so it falls through to TimeSpan.Parse.
                 return ParseIso8601Duration(duration);
+            }
+
+            // ISO 8601 durations with a date part or a sign (P1DT2H, -PT1H)
+            if (duration.TrimStart('-').StartsWith("P"))
+            {
+                return XmlConvert.ToTimeSpan(duration);
             }
             
             // Otherwise, assume .NET TimeSpan format (HH:mm:ss, d.HH:mm:ss.fffffff)

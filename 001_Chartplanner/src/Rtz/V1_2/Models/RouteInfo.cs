@@ -33,10 +33,10 @@ namespace Chartplanner.Rtz.V1_2.Models
 			// The format string puts a literal Z on the value without converting it to UTC, so a
 			// local or unspecified time is written as if it were UTC; convert the value first if
 			// it must really be UTC.
-			get => ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-			// A blank or whitespace attribute reads as null. DateTime.Parse turns a trailing Z
-			// into local time, so a value written and read back may change its Kind.
-			set => ValidityPeriodStart = !string.IsNullOrWhiteSpace(value) ? DateTime.Parse(value, CultureInfo.InvariantCulture) : (DateTime?) null;
+			get => ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+			// A blank or whitespace attribute reads as null. A trailing Z is kept as UTC rather
+			// than turned into local time, so a value written and read back keeps its instant.
+			set => ValidityPeriodStart = !string.IsNullOrWhiteSpace(value) ? DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal) : (DateTime?) null;
 		}
 		/// <summary>
 		/// XmlSerializer calls this by naming convention, so the attribute is left out when the
@@ -49,8 +49,8 @@ namespace Chartplanner.Rtz.V1_2.Models
 		[XmlAttribute("validityPeriodStop")]
 		public string ValidityPeriodStopString
 		{
-			get => ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-			set => ValidityPeriodStop = !string.IsNullOrWhiteSpace(value) ? DateTime.Parse(value, CultureInfo.InvariantCulture) : (DateTime?) null;
+			get => ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
+			set => ValidityPeriodStop = !string.IsNullOrWhiteSpace(value) ? DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal) : (DateTime?) null;
 		}
 		public bool ShouldSerializeValidityPeriodStopString() => ValidityPeriodStop.HasValue;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Chartplanner.License;
 using Chartplanner.Manager.RouteImportExport;
 using Chartplanner.Model;
@@ -67,6 +68,35 @@ namespace Chartplanner.Tests
             // The leg element sits on the waypoint the leg leads to.
             Assert.Equal(LegType.GreatCircle, route.Waypoints[0].LegType);
             Assert.Equal(11.5, route.Waypoints[0].Speed, 6);
+        }
+
+        // The validity period is read as the UTC instant the file gives, on any machine, and a
+        // schedule stay of a day and more is read and written back in the ISO 8601 form.
+        [Theory]
+        [InlineData("1.0")]
+        [InlineData("1.1")]
+        [InlineData("1.2")]
+        public void ValidityPeriodAndScheduleStayReadBackAsWritten(string version)
+        {
+            var file = RtzFile(version, 2)
+                .Replace(@"<routeInfo routeName=""Test"" />", @"<routeInfo routeName=""Test"" validityPeriodStart=""2020-03-01T12:00:00.000Z"" validityPeriodStop=""2020-03-01T13:00:00.000Z"" />")
+                .Replace("</waypoints>", @"</waypoints>
+  <schedules><schedule id=""1""><manual><scheduleElement waypointId=""2"" stay=""P1DT2H"" /></manual></schedule></schedules>")
+                // RTZ 1.0 spells the element sheduleElement.
+                .Replace("scheduleElement", version == "1.0" ? "sheduleElement" : "scheduleElement");
+
+            var rtzRoute = Routes.Import(WriteTemp(file, ".rtz")).ImportedRtzRoute;
+
+            Assert.Equal(new DateTime(2020, 3, 1, 12, 0, 0), rtzRoute.RouteInfo.ValidityPeriodStart);
+            Assert.Equal(DateTimeKind.Utc, rtzRoute.RouteInfo.ValidityPeriodStart.Value.Kind);
+            Assert.Equal(DateTimeKind.Utc, rtzRoute.RouteInfo.ValidityPeriodStop.Value.Kind);
+            var element = rtzRoute.Schedules.ScheduleList.Single().Manual.ScheduleElements.Single();
+            Assert.Equal(TimeSpan.FromHours(26), element.Stay);
+            var written = version == "1.0" ? new Rtz.V1_0.RtzSerializer().Serialize(rtzRoute)
+                : version == "1.1" ? new Rtz.V1_1.RtzSerializer().Serialize(rtzRoute)
+                : new Rtz.V1_2.RtzSerializer().Serialize(rtzRoute);
+            Assert.Contains(@"stay=""P1DT2H""", written);
+            Assert.Contains(@"validityPeriodStart=""2020-03-01T12:00:00.000Z""", written);
         }
 
         // What RtzManager.ExportRoute does once the user chooses to go on with the other version:

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Xml;
 using System.Xml.Serialization;
 using Chartplanner.Rtz.Common.Models;
 using System.Globalization;
@@ -21,7 +22,7 @@ public class ScheduleElement : IScheduleElement
     {
         // Written with a literal Z and milliseconds, so the value is assumed to already be UTC; a
         // Local or Unspecified ETD is emitted unconverted but still labelled UTC.
-        get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+        get => ETD?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
         set => ETD = string.IsNullOrWhiteSpace(value) 
             ? null 
             : DateTime.Parse(value, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
@@ -39,9 +40,9 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("etdWindowBefore")]
     public string? ETDWindowBeforeString
     {
-        // TimeSpan.ToString gives "01:30:00", not "PT1H30M"; ParseDuration reads both forms back,
-        // so round trips within this class hold.
-        get => ETDWindowBefore?.ToString();
+        // XmlConvert writes the ISO 8601 form such as "PT1H30M"; ParseDuration reads it and the
+        // "01:30:00" form back, so round trips within this class hold.
+        get => ETDWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
         set => ETDWindowBefore = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
     }
 
@@ -53,7 +54,7 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("etdWindowAfter")]
     public string? ETDWindowAfterString
     {
-        get => ETDWindowAfter?.ToString();
+        get => ETDWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
         set => ETDWindowAfter = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
     }
 
@@ -65,7 +66,7 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("eta")]
     public string? ETAString
     {
-        get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+        get => ETA?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", CultureInfo.InvariantCulture);
         set => ETA = string.IsNullOrWhiteSpace(value) 
             ? null 
             : DateTime.Parse(value, null, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
@@ -79,7 +80,7 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("etaWindowBefore")]
     public string? ETAWindowBeforeString
     {
-        get => ETAWindowBefore?.ToString();
+        get => ETAWindowBefore is TimeSpan t ? XmlConvert.ToString(t) : null;
         set => ETAWindowBefore = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
     }
 
@@ -91,7 +92,7 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("etaWindowAfter")]
     public string? ETAWindowAfterString
     {
-        get => ETAWindowAfter?.ToString();
+        get => ETAWindowAfter is TimeSpan t ? XmlConvert.ToString(t) : null;
         set => ETAWindowAfter = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
     }
 
@@ -103,12 +104,12 @@ public class ScheduleElement : IScheduleElement
     [XmlAttribute("stay")]
     public string? StayString
     {
-        get => Stay?.ToString();
+        get => Stay is TimeSpan t ? XmlConvert.ToString(t) : null;
         set => Stay = string.IsNullOrWhiteSpace(value) ? null : ParseDuration(value);
     }
 
     /// <summary>
-    /// Accepts either an ISO 8601 time duration starting with "PT" or the TimeSpan.Parse form such
+    /// Accepts an ISO 8601 duration such as "PT1H30M" or "P1DT2H", or the TimeSpan.Parse form such
     /// as "01:30:00". Whitespace alone gives zero, though the setters already map it to null before
     /// calling.
     /// </summary>
@@ -120,6 +121,12 @@ public class ScheduleElement : IScheduleElement
         if (duration.StartsWith("PT"))
         {
             return ParseIso8601Duration(duration);
+        }
+
+        // ISO 8601 durations with a date part or a sign (P1DT2H, -PT1H)
+        if (duration.TrimStart('-').StartsWith("P"))
+        {
+            return XmlConvert.ToTimeSpan(duration);
         }
         
         // Fallback to standard TimeSpan parsing

@@ -206,6 +206,7 @@ namespace Chartplanner.Rtz.V1_2.Models
                 PortsideXTD != null ||
                 SafetyContour != null ||
                 SafetyDepth != null ||
+                GeometryType != null ||
                 SpeedMin != null ||
                 SpeedMax != null ||
                 DraughtForward != null ||

@@ -20,15 +20,16 @@ namespace Chartplanner.Services.EncUpdateService
 		public AskForWeekNumberDataContext()
 		{
 			// A stored week of 0 means no update CD week has been saved yet, so the previous
-			// ISO-style week of the current year is used.
+			// ISO-style week and its year are used.
 			bool shipWeekNumber = VesselSettingsManager.GetSetting<bool>(x => x.UpdateCdWeek == 0);
 			if (shipWeekNumber)
 			{
-				// Subtracting one means requesting from last week; in ISO week 1 this gives 0,
-				// which UpdatePossibleWeeks replaces with 52.
+				// Request from last week; the Thursday of that week decides its ISO week and year.
+				DateTime lastWeek = DateTime.Now.AddDays(-7);
+				DateTime lastWeekThursday = lastWeek.AddDays(3 - ((int)lastWeek.DayOfWeek + 6) % 7);
 				this.UpdateCdWeek = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(
-					DateTime.Now, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday) - 1;
-				this.UpdateCdYear = DateTime.Now.Year;
+					lastWeekThursday, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
+				this.UpdateCdYear = lastWeekThursday.Year;
 			}
 			else
 			{

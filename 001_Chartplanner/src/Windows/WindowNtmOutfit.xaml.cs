@@ -92,14 +92,23 @@ public partial class WindowNtmOutfit : INotifyPropertyChanged
     private void RemoveButton(object sender, System.Windows.RoutedEventArgs e)
     {
         var service = new RemovePublicationFromNtmOutfit();
-        // SelectedItem is null when no row is selected, and a null publication is passed on as is.
-        service.Remove(SelectedOutfit, datagridOutfit.SelectedItem as DbModel.Publication);
+        if (datagridOutfit.SelectedItem is not DbModel.Publication publication)
+        {
+            return;
+        }
+
+        service.Remove(SelectedOutfit, publication);
         NtmView.OutfitNeedsSync = true;
     }
 
     private void SetCorrected(object sender, System.Windows.RoutedEventArgs e)
     {
-        var dialog = new WindowSetChartsAsCorrected(NtmView, datagridOutfit.SelectedItem as DbModel.Publication);
+        if (datagridOutfit.SelectedItem is not DbModel.Publication publication)
+        {
+            return;
+        }
+
+        var dialog = new WindowSetChartsAsCorrected(NtmView, publication);
         dialog.ShowDialog();
     }
 

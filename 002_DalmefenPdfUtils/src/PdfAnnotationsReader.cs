@@ -19,6 +19,6 @@ public class PdfAnnotationsReader : PdfComponentBase
         return pdfDocument.GetPage(1)
             .GetAnnotations()?.OfType<Annotation>().Where(a => a.Type == AnnotationType.Link)
             .Select(a => a.Action).OfType<GoToAction>().Where(a => a.Destination?.PageNumber > 0).Select(a => a.Destination.PageNumber)
-            .Where(page => page < pdfDocument.NumberOfPages).OrderBy(p => p).ToList() ?? new List<int>();
+            .Where(page => page <= pdfDocument.NumberOfPages).OrderBy(p => p).ToList() ?? new List<int>();
     }
 }

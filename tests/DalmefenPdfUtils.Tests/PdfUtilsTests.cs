@@ -194,17 +194,18 @@ public sealed class PdfUtilsTests : IDisposable
         var pdfFile = _pdfs.Raw("links.pdf",
             "<< /Type /Catalog /Pages 2 0 R >>",
             "<< /Type /Pages /Kids [3 0 R 4 0 R 5 0 R 6 0 R] /Count 4 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] /Annots [7 0 R 8 0 R] >>",
+            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] /Annots [7 0 R 8 0 R 9 0 R] >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] >>",
             "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 300 300] >>",
             "<< /Type /Annot /Subtype /Link /Rect [0 0 50 50] /A << /S /GoTo /D [5 0 R /Fit] >> >>",
-            "<< /Type /Annot /Subtype /Link /Rect [0 60 50 110] /A << /S /GoTo /D [4 0 R /Fit] >> >>");
+            "<< /Type /Annot /Subtype /Link /Rect [0 60 50 110] /A << /S /GoTo /D [4 0 R /Fit] >> >>",
+            "<< /Type /Annot /Subtype /Link /Rect [0 120 50 170] /A << /S /GoTo /D [6 0 R /Fit] >> >>");
 
         var pages = new PdfAnnotationsReader().ExtractPageReferencesFromFirstPageAnnotations(pdfFile, out var count);
 
         Assert.Equal(4, count);
-        Assert.Equal(new[] { 2, 3 }, pages);
+        Assert.Equal(new[] { 2, 3, 4 }, pages);
     }
 
     [Fact]

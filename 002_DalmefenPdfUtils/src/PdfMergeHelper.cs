@@ -89,10 +89,22 @@ public class PdfMergeHelper : PdfComponentBase
         if (pdfInformation != null)
         {
             // The first page is the empty metadata page; only the pages after it are kept.
-            documentOperation.Save(tempMergedFile.Path);
+            Exception? saveWarning = null;
+            try
+            {
+                documentOperation.Save(tempMergedFile.Path);
+            }
+            catch (Exception ex) when (ex.Message.Contains("operation succeeded with warnings"))
+            {
+                saveWarning = ex;
+            }
             // Takes pages 2 to the end, dropping the blank page created by SetMetadata.
             var secondMergeFile = DocumentOperation.LoadFile(tempMergedFile.Path);
             secondMergeFile.TakePages("2-z").Save(destinationFile);
+            if (saveWarning != null)
+            {
+                throw saveWarning;
+            }
             return;
         }
 

@@ -155,14 +155,14 @@ namespace Chartplanner.Model {
             for (int i = 0; i < item.ChildNodes.Count; i++) {
                 if (item.ChildNodes[i].Name.ToLower() == "color") {
                     var colorRaw = item.ChildNodes[i].InnerText;
-                    // The eight hex digits are read in text order as alpha, red, green, blue, so
-                    // 80FF0000 gives half-opaque red. Text shorter than eight characters makes
+                    // The eight hex digits are read in text order as alpha, blue, green, red, so
+                    // 80FF0000 gives half-opaque blue. Text shorter than eight characters makes
                     // Substring throw.
                     Brush =
                         new SolidColorBrush(Color.FromArgb(Convert.ToByte(colorRaw.Substring(0, 2), 16),
-                            Convert.ToByte(colorRaw.Substring(2, 2), 16),
+                            Convert.ToByte(colorRaw.Substring(6, 2), 16),
                             Convert.ToByte(colorRaw.Substring(4, 2), 16),
-                            Convert.ToByte(colorRaw.Substring(6, 2), 16)));
+                            Convert.ToByte(colorRaw.Substring(2, 2), 16)));
                     // Freezing makes the brush immutable and usable from other threads.
                     Brush.Freeze();
                 }

@@ -492,6 +492,14 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
                         NotUpdated?.Invoke(this, title);
                         throw;
                     }
+                    catch (Exception e) when (!(e is OperationCanceledException))
+                    {
+                        var title = "The " + string.Join(", ", DataSetsRelevantForEnc) + " data could not be downloaded";
+                        new LoggingFactory().Controller.CpLogger.Log(e);
+                        informUser.Inform(new InformUserRequest { Title = title, Message = e.Message }, null);
+                        NotUpdated?.Invoke(this, title);
+                        throw;
+                    }
                     progress.SetMessage("Downloading permits");
                     var permitType = SubscriptionType.AssociatedPermitType();
                     var saveData = new FileManager.PermitFileManager.PermitFileFactory.PermitFileFactory().GetPermitStorage.GetFullFileName(permitType, shipId);

@@ -45,8 +45,8 @@ namespace Chartplanner.ExternalSoftware.DLogSoftware
 			var path = value.Split('%')[0].Trim();
 			if (!File.Exists(path)) return new System.Version(0, 0, 0, 0);
 
-			// Throws if the file has no version resource or its version string cannot be parsed.
-			return new System.Version(FileVersionInfo.GetVersionInfo(path).FileVersion);
+			var info = FileVersionInfo.GetVersionInfo(path);
+			return new System.Version(info.FileMajorPart, info.FileMinorPart, info.FileBuildPart, info.FilePrivatePart);
 		}
 	}
 }

@@ -47,17 +47,17 @@ namespace Chartplanner.Rtz.V1_1.Models
             // The custom format writes the letter Z as plain text and does no UTC conversion, so
             // the clock value is written exactly as stored. "fff" keeps only milliseconds: a
             // stored 12:00:00.1234567 is written as 12:00:00.123Z.
-            get { return ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"); }
+            get { return ValidityPeriodStart?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture); }
             set
             {
                 // Null, empty or whitespace-only text reads back as null. That pairs with the
                 // ShouldSerialize method, so an absent attribute and a blank one both mean "not
-                // known". With default DateTimeStyles, text ending in Z is parsed as UTC and
-                // returned converted to local time with Kind Local. Unparsable text throws
+                // known". Text ending in Z is parsed and kept as UTC, with Kind Utc, so it reads
+                // back as the same instant on any machine. Unparsable text throws
                 // FormatException, which XmlSerializer surfaces wrapped in an
                 // InvalidOperationException.
                 ValidityPeriodStart = !string.IsNullOrWhiteSpace(value)
-                    ? DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture)
+                    ? DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal)
                     : null as DateTime?;
             }
         }
@@ -87,13 +87,13 @@ namespace Chartplanner.Rtz.V1_1.Models
         {
             // Same rules as the start time: the literal Z is appended without any conversion to
             // UTC, and anything below a millisecond is dropped.
-            get { return ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"); }
+            get { return ValidityPeriodStop?.ToString("yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture); }
             set
             {
-                // Blank text becomes null. With default styles, a trailing Z yields a local-time
-                // value, and malformed text throws during deserialization.
+                // Blank text becomes null. A trailing Z yields a UTC value, and malformed text
+                // throws during deserialization.
                 ValidityPeriodStop = !string.IsNullOrWhiteSpace(value)
-                    ? DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture)
+                    ? DateTime.Parse(value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.AdjustToUniversal)
                     : null as DateTime?;
             }
         }

@@ -192,9 +192,8 @@ namespace Chartplanner.Rtz.V1_1.Models
 
         #endregion
         /// <summary>
-        /// True when any leg setting is present. GeometryType is not checked, so a leg that only
-        /// sets the geometry counts as default. Report and note strings count only when they have
-        /// non-whitespace text.
+        /// True when any leg setting is present, the geometry included. Report and note strings
+        /// count only when they have non-whitespace text.
         /// </summary>
         public bool HasNonDefaultValues()
         {
@@ -202,6 +201,7 @@ namespace Chartplanner.Rtz.V1_1.Models
             if (this.PortsideXTD != null) return true;
             if (this.SafetyContour != null) return true;
             if (this.SafetyDepth != null) return true;
+            if (this.GeometryType != null) return true;
             if (this.SpeedMin != null) return true;
             if (this.SpeedMax != null) return true;
             if (this.DraughtForward != null) return true;

@@ -242,9 +242,15 @@ namespace Chartplanner.Mapping.Layers
                     waypointVisuals.RemoveRange(e.OldStartingIndex, e.OldItems.Count);
                     break;
 
-                // Reset clears the visuals but detaches no handlers, because a reset carries no
-                // list of old items.
+                // A reset carries no list of old items, so the handlers are detached from the
+                // waypoints of the visuals before these are cleared.
                 case NotifyCollectionChangedAction.Reset:
+                    foreach (var waypointVisual in waypointVisuals.OfType<WaypointVisual>())
+                    {
+                        waypointVisual.Waypoint.OnPositionChanged -= OnWaypointPositionChanged;
+                        waypointVisual.Waypoint.OnLegTypeChanged -= OnWaypointPositionChanged;
+                    }
+
                     waypointVisuals.Clear();
                     break;
 

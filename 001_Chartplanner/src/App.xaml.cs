@@ -105,7 +105,7 @@ namespace Chartplanner
 			{
 				new LoggingFactory().Controller.CpLogger.Log($"CP-853 exception in OnStartup: " + Helper.Net.ExceptionExtention.ExceptionToString(ex));
 				new UserInteractionFactory().Error.Show(ex);
-				Current.Shutdown(1);
+				Current.Shutdown(Defines.ExitCodeWhenExceptionInAppStartup);
 			}
 			finally
 			{

@@ -126,7 +126,7 @@ namespace Chartplanner
 					var exitCode = silentDataSetUpdateManager.Update(args);
 					loggingFactory.Controller.CpLogger.Log(string.Format("CP-1113 result: {0}", exitCode));
 					// Any nonzero result from the manager is reduced to exit code 1.
-					return (exitCode == 0 ? 0 : 1);
+					return (exitCode == 0 ? Defines.SUCCESS_CODE : Defines.ERROR_CODE);
 				}
 
 				// Only the primary instance applies staged updates, because a second copy could be
@@ -173,7 +173,7 @@ namespace Chartplanner
                     loggingFactory.Controller.CpLogger.Log($"UI ended ({exitCode})");
                     // Exit code 3 from the UI is the request to restart for updates. Exit code 2
                     // comes from the dispatcher exception handler and does not restart.
-                    applySquirrelUpdatesBeforeShutdown = exitCode == 3;
+                    applySquirrelUpdatesBeforeShutdown = exitCode == Defines.ExitCodeWhenRestartRequired;
                 }
 			}
 			finally 
@@ -286,7 +286,7 @@ namespace Chartplanner
 				var dispatcher = app.Dispatcher;
 				if (dispatcher != null)
 				{
-					app.Shutdown(2);
+					app.Shutdown(Defines.ExitCodeWhenDispatcherUnhandledException);
 					return;
 				}
 			}

@@ -74,7 +74,7 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
             catch (Exception e)
             {
                 DoLog("Error in ProcessArguments: " + e.ExceptionToString());
-                return 1;
+                return Defines.ERROR_CODE;
             }
 
             DoLog("CP-1113: Finished silent dataset update");
@@ -97,7 +97,7 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
                 if (index == -1)
                 {
                     DoLog("No silent dataset update command found");
-                    return 1;
+                    return Defines.ERROR_CODE;
                 }
 
                 // RemoveEmptyEntries means an argument of only spaces yields an empty array and
@@ -106,7 +106,7 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
                 if (_dataSetsToUpdate.Length == 0)
                 {
                     DoLog("No datasets to update");
-                    return 6;
+                    return Defines.ERROR_NO_DATASET_PROVIDED_CODE;
                 }
 
                 var exportParamIndex = Array.FindIndex(args,
@@ -121,7 +121,7 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
                     if (!Directory.Exists(fullPath))
                     {
                         DoLog("The given target dir is not valid: " + fullPath);
-                        return 7;
+                        return Defines.ERROR_INVALID_TARGET_DIR;
                     }
                 }
 
@@ -130,10 +130,10 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
             catch (Exception e)
             {
                 DoLog("Error in ProcessArguments: " + e.ExceptionToString());
-                return 2;
+                return Defines.ERROR_ARGUMENT_EXCEPTION_CODE;
             }
 
-            return 0;
+            return Defines.SUCCESS_CODE;
         }
 
         /// <summary>
@@ -156,11 +156,11 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
             catch (Exception e)
             {
                 DoLog("Error in DoDownload: " + e.ExceptionToString());
-                return 1;
+                return Defines.ERROR_CODE;
             }
 
             DoLog("download part finished");
-            return 0;
+            return Defines.SUCCESS_CODE;
         }
 
         private int UpdateTargetDir()
@@ -171,7 +171,7 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
                 if (string.IsNullOrWhiteSpace(_dataSetTargetDir))
                 {
                     DoLog("The target dir is not set. Will not update.");
-                    return 5;
+                    return Defines.ERROR_NO_TARGET_SPECIFIED;
                 }
 
                 var token = new CancellationToken();
@@ -191,11 +191,11 @@ namespace Chartplanner.Manager.SilentDataSetUpdateManager
             catch (Exception e)
             {
                 DoLog("Error in UpdateTargetDir: " + e.ExceptionToString());
-                return 1;
+                return Defines.ERROR_CODE;
             }
 
             DoLog("Finished silent dataset update target dir");
-            return 0;
+            return Defines.SUCCESS_CODE;
         }
 
         private static void DoLog(string message)

@@ -57,14 +57,14 @@ namespace Chartplanner.Manager.ApplicationManager.Restart
             Application.Current.Dispatcher.Invoke(() =>
             {
                 // With explicit shutdown mode, closing the main window does not end the
-                // application before Shutdown(3) sets the exit code.
+                // application before Shutdown sets the exit code.
                 Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 if (Application.Current?.MainWindow == null)
                 {
                     throw new NullReferenceException("Cannot restart (unexpected: no Application.Current.MainWindow)");
                 }
                 Application.Current.MainWindow?.Close();
-                Application.Current.Shutdown(3);  //exit code 3 == 'app restart'
+                Application.Current.Shutdown(Defines.ExitCodeWhenRestartRequired);  //exit code 3 == 'app restart'
             });
         }
     }

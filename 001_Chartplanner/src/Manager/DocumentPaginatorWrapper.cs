@@ -51,9 +51,9 @@ namespace Chartplanner.Manager
             DocumentPage page = m_Paginator.GetPage(pageNumber);
 
             ContainerVisual newpage = new ContainerVisual();
-            DrawingVisual title = new DrawingVisual();
+            DrawingVisual footer = new DrawingVisual();
 
-            using (DrawingContext drawingContext = title.RenderOpen())
+            using (DrawingContext drawingContext = footer.RenderOpen())
             {
                 if (m_Typeface == null)
                     m_Typeface = new Typeface(usedFont);
@@ -87,7 +87,7 @@ namespace Chartplanner.Manager
 
             newpage.Children.Add(pageContent);
             // Added last so the footer is drawn above the content.
-            newpage.Children.Add(title);
+            newpage.Children.Add(footer);
 
             newpage.Transform = new TranslateTransform(m_Margin.Width, m_Margin.Height);
 

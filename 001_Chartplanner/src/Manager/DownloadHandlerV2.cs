@@ -72,11 +72,11 @@ namespace Chartplanner.Manager
 			}
 
 			// The size is checked after the streams are closed, so the length on disk is final.
-			long fileDestination = new FileInfo(_fileDestination).Length;
-			if (fileDestination != _expectedLength)
+			long receivedLength = new FileInfo(_fileDestination).Length;
+			if (receivedLength != _expectedLength)
 			{
 				throw new InvalidDataException(
-					$"Download error; received {fileDestination} bytes instead of {_expectedLength}");
+					$"Download error; received {receivedLength} bytes instead of {_expectedLength}");
 			}
 
 		}

@@ -50,8 +50,8 @@ namespace Chartplanner.Manager
 
                     _flowDocument = new FlowDocument
                     {
-                        PageHeight = (double) pageMediaSize.Height.Value,
-                        PageWidth = (double) pageMediaSize.Width.Value,
+                        PageHeight = pageMediaSize.Height.Value,
+                        PageWidth = pageMediaSize.Width.Value,
                         PagePadding = new Thickness(48d, 48d, 48d, 48d)
                     };
                 }
@@ -111,12 +111,12 @@ namespace Chartplanner.Manager
 
             foreach (Publication publication in _publications)
             {
-                TableRow rowTitle1 = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont)  };
-                rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(publication.PublicationName))));
+                TableRow dataRow = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont)  };
+                dataRow.Cells.Add(new TableCell(new Paragraph(new Run(publication.PublicationName))));
                 // Cancelled publications show a cancellation note in place of their description.
                 if (!publication.Cancelled)
                 {
-                   rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(publication.Description))));
+                   dataRow.Cells.Add(new TableCell(new Paragraph(new Run(publication.Description))));
                 }
                 else
                 {
@@ -125,7 +125,7 @@ namespace Chartplanner.Manager
                     {
                         canceledText += " and replaced by " + publication.ReplacedByString;
                     }
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(canceledText))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(canceledText))));
                 }
 
                 // With no edition the row has only two cells, leaving the edition column empty.
@@ -133,9 +133,9 @@ namespace Chartplanner.Manager
                 {
                     // Editions of eight or more characters are read as yyyyMMdd and shown with
                     // dashes: "20190315" becomes "2019-03-15"; shorter values print as they are.
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(publication.Edition.Length < 8 ? publication.Edition : publication.Edition.Substring(0, 4) + "-" + publication.Edition.Substring(4, 2) + "-" + publication.Edition.Substring(6, 2)))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(publication.Edition.Length < 8 ? publication.Edition : publication.Edition.Substring(0, 4) + "-" + publication.Edition.Substring(4, 2) + "-" + publication.Edition.Substring(6, 2)))));
                 }
-                groupTitle.Rows.Add(rowTitle1);
+                groupTitle.Rows.Add(dataRow);
             }
 
             table.RowGroups.Add(groupTitle);
@@ -197,10 +197,10 @@ namespace Chartplanner.Manager
 
             foreach (NtmCorrection ntmCorrection in _ntmCorrections)
             {
-                TableRow rowTitle1 = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont) };
-                rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Publication.PublicationName))));
-                rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.WeekYearText))));
-                rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Notice))));
+                TableRow dataRow = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont) };
+                dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Publication.PublicationName))));
+                dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.WeekYearText))));
+                dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Notice))));
                 // A cancelled publication takes precedence over the notice's own status in the
                 // last column.
                 if (ntmCorrection.Publication.Cancelled)
@@ -210,7 +210,7 @@ namespace Chartplanner.Manager
                     {
                         canceledText += " and replaced by " + ntmCorrection.Publication.ReplacedByString;
                     }
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(canceledText))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(canceledText))));
                 }
                 else if (ntmCorrection.Inforce)
                 {
@@ -250,17 +250,17 @@ namespace Chartplanner.Manager
                     {
                         graphicInfo = graphicInfo.Remove(graphicInfo.Length - 1);
                     }
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(graphicInfo))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(graphicInfo))));
                 }
                 else if (!ntmCorrection.CancelledYear.HasValue)
                 {
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Inforce ? "" : "Notice is canceled"))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Inforce ? "" : "Notice is canceled"))));
                 }
                 else
                 {
-                    rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Inforce ? "" :"Notice is canceled week " + ntmCorrection.CancelledWeekYear))));
+                    dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrection.Inforce ? "" :"Notice is canceled week " + ntmCorrection.CancelledWeekYear))));
                 }
-                groupTitle.Rows.Add(rowTitle1);
+                groupTitle.Rows.Add(dataRow);
             }
 
             table.RowGroups.Add(groupTitle);
@@ -310,21 +310,21 @@ namespace Chartplanner.Manager
                 {
                     for (int i = 0; i < ntmCorrections.Count(); i++)
                     {
-                        TableRow rowTitle1 = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont)  };
+                        TableRow dataRow = new TableRow { FontSize = 12, FontFamily = new FontFamily(usedFont)  };
                         // The week is printed only on the first row of each week's group, with
                         // extra space above to separate groups.
                         if (i == 0)
                         {
-                            rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].WeekYearText))) { Padding = new Thickness(0, 5, 0, 0) });
+                            dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].WeekYearText))) { Padding = new Thickness(0, 5, 0, 0) });
                         }
                         else
                         {
-                            rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(""))));
+                            dataRow.Cells.Add(new TableCell(new Paragraph(new Run(""))));
                         }
-                        rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Notice))));
-                        rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Publication.PublicationName))));
-                        rowTitle1.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Inforce ? "" : "Canceled"))));
-                        groupTitle.Rows.Add(rowTitle1);
+                        dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Notice))));
+                        dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Publication.PublicationName))));
+                        dataRow.Cells.Add(new TableCell(new Paragraph(new Run(ntmCorrections[i].Inforce ? "" : "Canceled"))));
+                        groupTitle.Rows.Add(dataRow);
                     }
                 }
 
@@ -347,8 +347,7 @@ namespace Chartplanner.Manager
             // prints the same pages.
             XpsPrintPreview.ShowDialog(new DocumentPaginatorWrapper(((IDocumentPaginatorSource)FlowDocument).DocumentPaginator, new Size(FlowDocument.PageWidth, FlowDocument.PageHeight), new Size(0, 0)), document =>
             {
-                WindowDocumentViewer documentViewer = new WindowDocumentViewer { DataContext = document };
-                return documentViewer;
+                return new WindowDocumentViewer { DataContext = document };
             });
 
         }

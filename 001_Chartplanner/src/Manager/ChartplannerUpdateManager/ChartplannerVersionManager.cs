@@ -35,13 +35,13 @@ namespace Chartplanner.Manager.ChartplannerUpdateManager
 
         public string GetUpdateInformation()
         {
-            string updateSourceUpdateInformation = GlobalSettingsManager.GetSetting(s => s.ChartplannerUpdateUrl);
+            string updateUrl = GlobalSettingsManager.GetSetting(s => s.ChartplannerUpdateUrl);
             string updateInformation = string.Empty;
 
             try
             {
                 // The update source is the URL from the global settings.
-                using (var mgr = new UpdateManager(updateSourceUpdateInformation))
+                using (var mgr = new UpdateManager(updateUrl))
                 {
                     // Blocks on the task result; on the UI thread this freezes it until the check
                     // ends.
@@ -293,9 +293,9 @@ namespace Chartplanner.Manager.ChartplannerUpdateManager
         {
             // The lock name must be computed the same way Squirrel does, or the wait never sees
             // it.
-            var shouldUseDefaultAppDir = Path.Combine(GetFolderPath(SpecialFolder.LocalApplicationData), "Dalmefen-Chartplanner");
+            var squirrelAppDirectory = Path.Combine(GetFolderPath(SpecialFolder.LocalApplicationData), "Dalmefen-Chartplanner");
             // determine SHA1 hash
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(shouldUseDefaultAppDir)))
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(squirrelAppDirectory)))
             {
                 using (var hasher = SHA1.Create())
                 {

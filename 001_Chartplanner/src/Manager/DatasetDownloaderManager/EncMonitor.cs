@@ -116,9 +116,9 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
         /// Loops until cancelled. A failed check waits a full interval before trying again, unless
         /// the exception is one that is not caught here and ends the task.
         /// </summary>
-        void DatasetCheckLoop(CancellationToken c, PauseToken pt, IProgressReader p)
+        void DatasetCheckLoop(CancellationToken cancellationToken, PauseToken pauseToken, IProgressReader progressReader)
         {
-            while (!c.IsCancellationRequested)
+            while (!cancellationToken.IsCancellationRequested)
             {
                 bool autoUpdateEncData = GlobalSettingsManager.GetSetting<bool>(s => s.AutoUpdateEncData);
                 // Picks the largest unit above 1. For example, 5400 s gives "1.5 hr" and exactly
@@ -133,19 +133,19 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
                     // update is off, but still waits the interval.
                     if (LicenseFactory.Manager.IsLicensed && !LicenseFactory.Manager.IsImpersonationActive && autoUpdateEncData)
                     {
-                        p.SetMessage("Checking");
+                        progressReader.SetMessage("Checking");
                         string baseUrl = GlobalSettingsManager.GetSetting<string>(s => s.DatemadirectWcfRestService);
                         int shipId = LicenseFactory.Manager.CurrentLicense.ShipId;
                         // autoUpdateEncData is always true inside this branch, so the note is
                         // always filled in.
                         string note = autoUpdateEncData ? "Note: if you do reply No, the download will be retried automatically in approximately " + waitTimeString + "." : string.Empty;
-                        new DatasetManagerFactory(p, baseUrl, c, pt).Controllers.DatasetDownloader.DownloadDataSubscriptionsList(shipId, note);
+                        new DatasetManagerFactory(progressReader, baseUrl, cancellationToken, pauseToken).Controllers.DatasetDownloader.DownloadDataSubscriptionsList(shipId, note);
                         MaybeStartAutomaticDownloadEncData();
                     }
                 }
                 catch (DownloadLargeDatasetsNotAllowedException)
                 {
-                    p.SetMessage("Cannot perform automatic download new week");
+                    progressReader.SetMessage("Cannot perform automatic download new week");
                     string note = autoUpdateEncData ? "Note: Chartplanner will retry automatically in approximately " + waitTimeString + "." : string.Empty;
                     var message = "Downloading large datasets is not allowed for your vessel." + Environment.NewLine +
                               "Contact digital@vendor.example if you require this service." + Environment.NewLine + note;
@@ -160,12 +160,12 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
                     // We're already taking care of showing an AskUser dialog box if needed, and nothing else should happen below
                     // Therefore, don't let exceptions pass that are thrown because retries are not allowed
                 }
-                p.SetMessage("Next check: " + (DateTime.Now + _datasetCheckerWaitTime).ToString("yyyy-MM-dd HH:mm"));
+                progressReader.SetMessage("Next check: " + (DateTime.Now + _datasetCheckerWaitTime).ToString("yyyy-MM-dd HH:mm"));
                 // Cancelling during the delay throws OperationCanceledException, which ends the
                 // loop task.
-                Task.Delay(_datasetCheckerWaitTime,c).Wait(c);
-                c.ThrowIfCancellationRequested();
-                pt.WaitWhilePausedAsync().Wait(c);
+                Task.Delay(_datasetCheckerWaitTime,cancellationToken).Wait(cancellationToken);
+                cancellationToken.ThrowIfCancellationRequested();
+                pauseToken.WaitWhilePausedAsync().Wait(cancellationToken);
             }
         }
 

@@ -55,7 +55,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
             factory.ProgressReporter?.SetMessage("Creating directories");
             factory.ProgressReporter?.SetPercentageCompleted(0);
             var previousDirName = string.Empty;
-            int numOfCreatedDirs = 0;
+            int numOfFilesProcessed = 0;
             foreach (var file in files)
             {
                 // Directories are compared with the previous file only, so files grouped by
@@ -68,10 +68,10 @@ namespace Chartplanner.Manager.DatasetDownloaderManager
 
                 previousDirName = thisDirName;
 
-                numOfCreatedDirs += 1;
+                numOfFilesProcessed += 1;
                 // Integer percentage, for example 3 of 8 files gives 37. An empty queue never
                 // enters the loop, so this never divides by zero.
-                factory.ProgressReporter?.SetPercentageCompleted(100 * numOfCreatedDirs / files.Count);
+                factory.ProgressReporter?.SetPercentageCompleted(100 * numOfFilesProcessed / files.Count);
                 OnPauseCancel();
             }
         }

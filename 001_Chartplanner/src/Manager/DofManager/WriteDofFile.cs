@@ -269,8 +269,7 @@ namespace Chartplanner.Manager.DofManager
                 // IndexOf returns -1 and Remove throws.
                 var openBracketIndex = dofFileContent.IndexOf("<?");
                 var closeBracketIndex = dofFileContent.IndexOf("?>");
-                var replace = dofFileContent.Remove(openBracketIndex, closeBracketIndex - openBracketIndex + 2);
-                return replace;
+                return dofFileContent.Remove(openBracketIndex, closeBracketIndex - openBracketIndex + 2);
             }
         }
 

@@ -38,16 +38,16 @@ namespace Chartplanner.Manager.RegisteryManager
 
         private static void SetFileTypeRegisteryKey(string applicationName, string type, string filepath)
         {
-            RegistryKey key1 = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + type);
+            RegistryKey extensionKey = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + type);
             // The extension key points to the program id that holds the open command.
-            key1.SetValue(null, applicationName ?? "");
+            extensionKey.SetValue(null, applicationName ?? "");
 
-            RegistryKey key2 = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + applicationName);
-            key2.SetValue(null, "Chartplanner");
+            RegistryKey progIdKey = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + applicationName);
+            progIdKey.SetValue(null, "Chartplanner");
 
-            RegistryKey key3 = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + applicationName + @"\shell\open\command");
+            RegistryKey openCommandKey = Registry.CurrentUser.CreateSubKey(@"Software\Classes\" + applicationName + @"\shell\open\command");
             // Quotes both paths so paths containing spaces pass through whole.
-            key3.SetValue(null, "\"" + filepath + "\" \"%1\" ");
+            openCommandKey.SetValue(null, "\"" + filepath + "\" \"%1\" ");
         }
 
         public static void DeleteFileTypeRegisteryKeyIfExists(string type)

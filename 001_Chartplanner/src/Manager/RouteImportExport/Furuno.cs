@@ -83,25 +83,25 @@ namespace Chartplanner.Manager.RouteImportExport
 
         private string Convert(double value, string degreesFormat, char neg, char pos, CultureInfo info)
         {
-            var u = pos;
+            var hemisphere = pos;
             if (value < 0)
             {
                 value = -value;
-                u = neg;
+                hemisphere = neg;
             }
 
-            int sec;
+            int thousandths;
             // Rounds to thousandths of a minute, then splits the result into whole minutes and the
             // thousandths; 52.5083 gives 3150500 and so 3150 min and 500.
-            int m = Math.DivRem((int) Math.Round(value*60*1000, MidpointRounding.AwayFromZero), 1000, out sec);
+            int m = Math.DivRem((int) Math.Round(value*60*1000, MidpointRounding.AwayFromZero), 1000, out thousandths);
 
             // Splits the whole minutes into degrees and minutes, so 3150 gives 52° 30'. A value
             // just below a whole minute rounds up into the next minute or degree.
             int deg = Math.DivRem(m, 60, out m);
 
             return deg.ToString(degreesFormat)
-                   + " " + m.ToString("00") + info.NumberFormat.NumberDecimalSeparator + sec.ToString("000")
-                   + " " + u;
+                   + " " + m.ToString("00") + info.NumberFormat.NumberDecimalSeparator + thousandths.ToString("000")
+                   + " " + hemisphere;
         }
     }
 }

@@ -89,7 +89,7 @@ namespace Chartplanner.Manager.RouteImportExport
             sw.WriteLine("ROUTE HEADER INFORMATION:");
 
             var now = DateTime.UtcNow;
-            const double sog = 10, siz = 0.1;
+            const double sog = 10, circleSize = 0.1;
             sw.Write("Route name: "); sw.WriteLine(Path.GetFileNameWithoutExtension(fileName));
             sw.Write("Route date: "); sw.WriteLine(now.ToString("d", CultureInfo.InvariantCulture));
             sw.Write("Route time: "); sw.Write(now.ToString("T", CultureInfo.InvariantCulture)); sw.WriteLine("(+00)");
@@ -107,18 +107,18 @@ namespace Chartplanner.Manager.RouteImportExport
             var wayPointsCount = waypoints.Count - 1;
             sw.Write("Number of waypoints: "); sw.WriteLine(wayPointsCount);
             sw.WriteLine();
-            byte nd = 1;
-            // nd is the number of digits used to zero-pad waypoint names; with a count of 150 it
+            byte numberOfDigits = 1;
+            // numberOfDigits is the number of digits used to zero-pad waypoint names; with a count of 150 it
             // is 3, so the names run W000, W001 and so on.
-            for (int p = 10; p < wayPointsCount; p *= 10) nd++;
-            string nf = "0000000000".Substring(0, nd);
+            for (int p = 10; p < wayPointsCount; p *= 10) numberOfDigits++;
+            string pattern = "0000000000".Substring(0, numberOfDigits);
             double dist = 0.0;
             // n only counts down through the waypoints, while i, which increases at the end of the
             // body, is the index that gets written.
             for (int i = 0, n = waypoints.Count; n > 0; n--)
             {
                 sw.Write("WAYPOINT: "); sw.WriteLine(i);
-                sw.Write("Name: W"); sw.WriteLine(i.ToString(nf));
+                sw.Write("Name: W"); sw.WriteLine(i.ToString(pattern));
                 sw.WriteLine("Type: 0");
                 sw.WriteLine("Activate: 0");
                 var wp = waypoints[i];
@@ -147,7 +147,7 @@ namespace Chartplanner.Manager.RouteImportExport
                 sw.WriteLine("Name display flag: 1");
                 sw.WriteLine("Description display flag: 1");
                 sw.WriteLine("Pilot WP sign: 0");
-                sw.Write("Circles: "); sw.Write(i == 0 ? "0.000000e+000" : "1.909859e+001"); sw.WriteLine(" 0.000000e+000 " + siz.ToString("e", CultureInfo.InvariantCulture) + " 0.000000e+000 " + siz.ToString("e", CultureInfo.InvariantCulture));
+                sw.Write("Circles: "); sw.Write(i == 0 ? "0.000000e+000" : "1.909859e+001"); sw.WriteLine(" 0.000000e+000 " + circleSize.ToString("e", CultureInfo.InvariantCulture) + " 0.000000e+000 " + circleSize.ToString("e", CultureInfo.InvariantCulture));
                 // The reverse of the import mapping: rhumb line is written as '1' and great circle
                 // as '2'.
                 sw.Write("Leg type: "); sw.WriteLine(wp.LegType == LegType.RhumbLine ? '1' : '2');

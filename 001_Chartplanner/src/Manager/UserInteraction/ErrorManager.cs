@@ -61,10 +61,10 @@ namespace Chartplanner.Manager.UserInteraction
                 };
                 wError.ShowDialog();
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
                 new LoggingFactory().Controller.CpLogger.Log("ErrorManager could not show because of: " +
-                                                             e1.ExceptionToString());
+                                                             ex.ExceptionToString());
             }
             finally
             {

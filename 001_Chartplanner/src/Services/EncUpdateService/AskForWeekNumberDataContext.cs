@@ -21,8 +21,8 @@ namespace Chartplanner.Services.EncUpdateService
 		{
 			// A stored week of 0 means no update CD week has been saved yet, so the previous
 			// ISO-style week and its year are used.
-			bool shipWeekNumber = VesselSettingsManager.GetSetting<bool>(x => x.UpdateCdWeek == 0);
-			if (shipWeekNumber)
+			bool noUpdateCdWeekStored = VesselSettingsManager.GetSetting<bool>(x => x.UpdateCdWeek == 0);
+			if (noUpdateCdWeekStored)
 			{
 				// Request from last week; the Thursday of that week decides its ISO week and year.
 				DateTime lastWeek = DateTime.Now.AddDays(-7);
@@ -47,7 +47,7 @@ namespace Chartplanner.Services.EncUpdateService
 			List<int> years = new List<int>();
 
 			// 2015 is the earliest selectable year and matches the base set start year used below.
-			int firstYear = new DateTime(2015, 1, 1).Year;
+			int firstYear = 2015;
 			for (int i = firstYear; i <= DateTime.Now.Year; i++)
 			{ years.Add(i); }
 

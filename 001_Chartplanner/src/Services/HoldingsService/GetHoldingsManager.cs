@@ -35,10 +35,10 @@ namespace Chartplanner.Services.HoldingsService
 
                // Holdings are applied on the UI thread when a WPF application exists, and directly
                // otherwise.
-               var dispatcher = Application.Current;
-               if (dispatcher?.Dispatcher != null)
+               var application = Application.Current;
+               if (application?.Dispatcher != null)
                {
-                  dispatcher.Dispatcher.Invoke(() =>
+                  application.Dispatcher.Invoke(() =>
                   {
                      ApplyHoldingsMethod(holdingsFromOnline, askToAddExpiredPermits);
                   });

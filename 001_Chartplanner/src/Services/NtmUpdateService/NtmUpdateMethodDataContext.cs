@@ -56,9 +56,9 @@ namespace Chartplanner.Services.NtmUpdateService
         {
             get
             {
-                var YearWeek = new NtmFactory().Repository.AvailableNtmWeeks.GetLastAvailableNtmYearWeekFromDiskInSync();
-                var year = (YearWeek) / 100;
-                var week = (YearWeek) - (year * 100);
+                var yearWeek = new NtmFactory().Repository.AvailableNtmWeeks.GetLastAvailableNtmYearWeekFromDiskInSync();
+                var year = (yearWeek) / 100;
+                var week = (yearWeek) - (year * 100);
                 return $@"Notice To Mariners(NtM) is updated till week {week} of {year}";
             }
         }

@@ -69,13 +69,13 @@ namespace Chartplanner.Services.NtmUpdateService
         {
             var destinationFile = Path.Combine(destinationDir, sourceFileName.Replace(sourceDir, String.Empty).TrimStart(Path.DirectorySeparatorChar));
 
-            var fileHelper =new FileInUseHelper(new UserInteractionFactory().AskUser);
-            fileHelper.Do(() => { destinationFile.DeleteIfExists(); });
+            var deleteHelper =new FileInUseHelper(new UserInteractionFactory().AskUser);
+            deleteHelper.Do(() => { destinationFile.DeleteIfExists(); });
 
             Directory.CreateDirectory(Path.GetDirectoryName(destinationFile));
 
-            var fileHelper1 = new FileInUseHelper(new UserInteractionFactory().AskUser);
-            fileHelper1.Do(() => File.Move(sourceFileName, destinationFile));
+            var moveHelper = new FileInUseHelper(new UserInteractionFactory().AskUser);
+            moveHelper.Do(() => File.Move(sourceFileName, destinationFile));
 
         }
     }

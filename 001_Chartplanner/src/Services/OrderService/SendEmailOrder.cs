@@ -41,8 +41,8 @@ namespace Chartplanner.Services.OrderService
         {
             // Counts distinct type names: exactly one returns that name, more than one returns
             // "Misc", and an empty list returns "".
-            var chartType = request.Publications.Select(s => s.TypeName).Distinct().Count();
-            switch (chartType)
+            var distinctTypeCount = request.Publications.Select(s => s.TypeName).Distinct().Count();
+            switch (distinctTypeCount)
             {
                 case 1:
                     return request.Publications.Select(s => s.TypeName).First();

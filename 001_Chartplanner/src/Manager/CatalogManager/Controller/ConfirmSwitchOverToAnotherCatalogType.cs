@@ -9,9 +9,9 @@ namespace Chartplanner.Manager.CatalogManager.Controller
         /// </summary>
         public bool Confirm(string message)
         {
-            var result = new UserInteractionFactory().AskUser;
-            var ok = result.Question("Confirm", message, false, false);
-            return ok == DialogResultEnum.Yes;
+            var askUser = new UserInteractionFactory().AskUser;
+            var answer = askUser.Question("Confirm", message, false, false);
+            return answer == DialogResultEnum.Yes;
         }
     }
 }

@@ -194,8 +194,7 @@ namespace Chartplanner.Manager.CatalogManager.Controller
             _progressReporter?.SetMessage("Deserializing the update");
 
             using var memoryStream = catalogUpdate.ToMemoryStream();
-            var updateData = ReadJson(memoryStream);
-            return updateData;
+            return ReadJson(memoryStream);
         }
 
         private void ExtractCatalogUpdate(

@@ -9,6 +9,6 @@ namespace Chartplanner.Manager.CatalogManager.Repository
         /// switchingToOtherSupplier tells the update that the publications come from a different
         /// supplier than before.
         /// </summary>
-        void Update(Publication[] publications, bool switchingToOtherSupplier, IProgressReader pr = null);
+        void Update(Publication[] publications, bool switchingToOtherSupplier, IProgressReader progressReporter = null);
     }
 }

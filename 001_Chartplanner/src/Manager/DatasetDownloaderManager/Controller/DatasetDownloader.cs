@@ -208,8 +208,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Controller
         {
             var subscribedDatasets = GetSubscribedDatasetNames(encOnlineId);
             var upToDateDatasets = GetUpToDateDatasetNames(encOnlineId);
-            var incompleteDatasets = subscribedDatasets.Except(upToDateDatasets).ToList();
-            return incompleteDatasets;
+            return subscribedDatasets.Except(upToDateDatasets).ToList();
         }
 
         public List<string> GetSubscribedDatasetNames(int encOnlineId)

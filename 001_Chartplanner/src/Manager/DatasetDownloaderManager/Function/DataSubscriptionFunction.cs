@@ -82,8 +82,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
                 var data = serializer.Deserialize<Dictionary<string, string>>(json);
                 var list = data.ToList();
                 // Timestamps must match "yyyy-MM-dd HH:mm:ss" exactly, or ParseExact throws.
-                var dataDictionary = list.ToDictionary(c => c.Key, c => DateTime.ParseExact(c.Value, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
-                return dataDictionary;
+                return list.ToDictionary(c => c.Key, c => DateTime.ParseExact(c.Value, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
             }
             catch (Exception e) when (e.Message.Contains("Invalid object passed in"))
             {

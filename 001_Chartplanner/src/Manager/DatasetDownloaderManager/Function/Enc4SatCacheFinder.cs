@@ -63,31 +63,31 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
                 }
 
 
-                var ap =
+                var alternativeStoragePath =
                     configFile.Descendants("setting")
                         .Where(s => s.Attribute("name").Value == "AlternativeStoragePath")
                         .FirstOrDefault()?.Descendants("value")
                         .FirstOrDefault()?.Value;
 
 
-                if (!string.IsNullOrWhiteSpace(ap))
+                if (!string.IsNullOrWhiteSpace(alternativeStoragePath))
                 {
-                    Log("alternativeStoragePath " + ap + " in " + configFilePath);
+                    Log("alternativeStoragePath " + alternativeStoragePath + " in " + configFilePath);
 
-                    yield return Path.Combine(ap, "Cache");
+                    yield return Path.Combine(alternativeStoragePath, "Cache");
                 }
 
-                var au =
+                var alternativeUncPath =
                     configFile.Descendants("setting")
                         .Where(s => s.Attribute("name").Value == "AlternativeUncPath")
                         .FirstOrDefault()?.Descendants("value")
                         .FirstOrDefault()?.Value;
 
 
-                if (!string.IsNullOrWhiteSpace(au))
+                if (!string.IsNullOrWhiteSpace(alternativeUncPath))
                 {
-                    Log("alternativeUncPath " + au + " in " + configFilePath);
-                    yield return Path.Combine(au, "Cache");
+                    Log("alternativeUncPath " + alternativeUncPath + " in " + configFilePath);
+                    yield return Path.Combine(alternativeUncPath, "Cache");
                 }
             }
         }

@@ -13,6 +13,6 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
         void DoExportWithProperLocks(string datasetName, Action export);
         void DoImportWithProperLocks(string datasetName, Action import);
         void DoMergeWithProperLocks(string datasetName, Action merge);
-        void DoRecoverWithProperLocks(string datasetName, Action merge );
+        void DoRecoverWithProperLocks(string datasetName, Action recover );
     }
 }

@@ -8,6 +8,6 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
         /// <summary>
         /// The first argument is the dataset name.
         /// </summary>
-        void Install(string datasetstartHidden, bool startHidden);
+        void Install(string dataset, bool startHidden);
     }
 }

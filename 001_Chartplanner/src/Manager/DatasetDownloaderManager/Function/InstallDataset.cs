@@ -12,9 +12,9 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
 
         public void Install(string dataset, bool startHidden)
         {
-            var zip = factory.Functions.GetPathTo.ExtractDir(dataset);
+            var extractDir = factory.Functions.GetPathTo.ExtractDir(dataset);
 
-            var fileName = Path.Combine(zip, "cpexecute.bat");
+            var fileName = Path.Combine(extractDir, "cpexecute.bat");
             if (File.Exists(fileName))
             {
                 Process.Start(new ProcessStartInfo(fileName)
@@ -23,7 +23,7 @@ namespace Chartplanner.Manager.DatasetDownloaderManager.Function
                 }).WaitForExit();
             }
 
-            fileName = Path.Combine(zip, "runas-cpexecute.bat");
+            fileName = Path.Combine(extractDir, "runas-cpexecute.bat");
             if (File.Exists(fileName))
             {
                 var processStartInfo = new ProcessStartInfo(fileName)

@@ -115,14 +115,12 @@ namespace Chartplanner.Manager.FileManager.RouteFileManager
                 else if (IsLegLine(line) && lat != null)
                 {
                     var rhumbOrGreatCircle = GetWaypointLineParts(line)[2];
-                    var legT = rhumbOrGreatCircle switch
+                    legType = rhumbOrGreatCircle switch
                     {
                         "RHUMB" => LegType.RhumbLine,  
                         "GREAT CIRCLE" => LegType.GreatCircle,
                         _ => throw new Exception($"Unknown course type '{rhumbOrGreatCircle}'")
                     };
-
-                    legType = legT;
                 }
             }
 

@@ -22,8 +22,8 @@ namespace Chartplanner.Manager.UsbManager.Controller
         /// </summary>
         public void ExportToUsbStick(string dataset, char driveLetter, int encOnlineId, IProgressReader progress, CancellationToken cancellationToken, PauseToken pauseToken)
         {
-            var cruiseManagementServicesUri = GlobalSettingsManager.GetSetting(s => s.DatemadirectWcfRestService);
-            var datasetFactory = new DatasetManagerFactory(progress, cruiseManagementServicesUri, cancellationToken, pauseToken);
+            var baseUrl = GlobalSettingsManager.GetSetting(s => s.DatemadirectWcfRestService);
+            var datasetFactory = new DatasetManagerFactory(progress, baseUrl, cancellationToken, pauseToken);
             datasetFactory.Controllers.DatasetDownloader.ExportToUsbStick(dataset, driveLetter, encOnlineId);
             
             AddPermits(dataset, driveLetter, encOnlineId, progress);

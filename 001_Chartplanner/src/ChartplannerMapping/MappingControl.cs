@@ -608,10 +608,10 @@ namespace ChartplannerMapping
         /// and update, and layout transformations must occur, and all visuals re-drawn. 
         /// </summary>
         [Category("Layout"), Description("maximum zoom level")]
-        public Double MaxZoomLevel => 17;
+        public Double MaxZoomLevel => Chartplanner.Mapping.ZoomLevel.MAX_ZOOM_LEVEL;
 
         [Category("Layout"), Description("minimum zoom level")]
-        public Double MinZoomLevel => 2.3;
+        public Double MinZoomLevel => Chartplanner.Mapping.ZoomLevel.MIN_ZOOM_LEVEL;
 
         [Category("Layout")]
         public Double ZoomLevel

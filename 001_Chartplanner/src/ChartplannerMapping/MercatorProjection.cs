@@ -67,23 +67,23 @@ namespace ChartplannerMapping
         {
             // Latitudes beyond the web Mercator limit are clamped, because the log term grows
             // without bound toward the poles and is infinite at ±90.
-            if (latitude > 85.05112877980659)
+            if (latitude > MaximumLatitude)
             {
-                latitude = 85.05112877980659;
+                latitude = MaximumLatitude;
             }
-            else if (latitude < -85.05112877980659)
+            else if (latitude < -MaximumLatitude)
             {
-                latitude = -85.05112877980659;
+                latitude = -MaximumLatitude;
             }
 
             // Normalised x in 0..1: longitude -180 maps to 0, 0 to 0.5, and 180 to 1. Longitudes
             // outside ±180 are not wrapped and land outside that range.
-            double num = longitude / 360.0 + 0.5;
-            double num2 = Math.Sin(latitude * Math.PI / 180.0);
+            double x = longitude / 360.0 + 0.5;
+            double sinLatitude = Math.Sin(latitude * Math.PI / 180.0);
             // The constant is 1/(4π), so y = 0.5 - ln((1+sinφ)/(1-sinφ))/(4π). The equator gives
             // 0.5, the north limit about 0, and the south limit about 1, so y grows southward.
-            double num3 = 0.5 - 0.07957747154594767 * Math.Log((1.0 + num2) / (1.0 - num2));
-            return new Point(num, num3);
+            double y = 0.5 - 0.07957747154594767 * Math.Log((1.0 + sinLatitude) / (1.0 - sinLatitude));
+            return new Point(x, y);
         }
 
         //
@@ -186,8 +186,8 @@ namespace ChartplannerMapping
             if (geometry is GeometryGroup geometryGroup)
             {
                 // Each child is projected and frozen in place; the return value is not needed.
-                foreach (Geometry geometry1 in geometryGroup.Children)
-                    Project(geometry1);
+                foreach (Geometry childGeometry in geometryGroup.Children)
+                    Project(childGeometry);
             }
             else if (geometry is RectangleGeometry rectangleGeometry)
             {

@@ -96,28 +96,26 @@ namespace Chartplanner.DbModel
                         _sortValue = Regex.Replace(PublicationName, "([(].[)])", string.Empty).PadLeft(5);
                         return _sortValue;
                     }
-                    var asd = Regex.Replace(PublicationName, "([(].[)])", string.Empty);
-                    if (asd.StartsWith("AUS"))
+                    var nameWithoutTags = Regex.Replace(PublicationName, "([(].[)])", string.Empty);
+                    if (nameWithoutTags.StartsWith("AUS"))
                     {
                         // AUS, JP and NZ names get a leading digit so those series stay grouped
                         // after the letters are stripped, e.g. "AUS12" becomes "1" +
                         // "0000000AUS12" and then "1000000012".
-                        asd = "1" + asd.PadLeft(12, '0');
-                    }else if (asd.StartsWith("JP"))
+                        nameWithoutTags = "1" + nameWithoutTags.PadLeft(12, '0');
+                    }else if (nameWithoutTags.StartsWith("JP"))
                     {
-                        asd = "2" + asd.PadLeft(12, '0');
-                    }else if (asd.StartsWith("NZ"))
+                        nameWithoutTags = "2" + nameWithoutTags.PadLeft(12, '0');
+                    }else if (nameWithoutTags.StartsWith("NZ"))
                     {
-                        asd = "3" + asd.PadLeft(12, '0');
+                        nameWithoutTags = "3" + nameWithoutTags.PadLeft(12, '0');
                     }
 
                     // Only ASCII letters are removed, so digits and punctuation remain and the
                     // value is compared as a string, right-aligned to width 10.
-                    var puns = Regex.Replace(asd, "[a-z]|[A-Z]", string.Empty);
+                    var nameWithoutLetters = Regex.Replace(nameWithoutTags, "[a-z]|[A-Z]", string.Empty);
 
-                    var najn = puns.PadLeft(10);
-
-                    _sortValue = najn;
+                    _sortValue = nameWithoutLetters.PadLeft(10);
                 }
                 return _sortValue;
             }
@@ -200,14 +198,14 @@ namespace Chartplanner.DbModel
                     {
                         // T&P view keeps only in-force corrections of types 2 and 3.
                         notice = FilterTandPNotices
-                            ? NtmCorrection.Where(p => p.NtmCorrectionType == 2 || p.NtmCorrectionType == 3).Where(p => p.Inforce == true).OrderByDescending(p => p.YearWeek).ToList()
+                            ? NtmCorrection.Where(p => p.NtmCorrectionType == (int)NTM.NtmCorrectionType.Preliminary || p.NtmCorrectionType == (int)NTM.NtmCorrectionType.Temporary).Where(p => p.Inforce == true).OrderByDescending(p => p.YearWeek).ToList()
                             : NtmCorrection.OrderByDescending(p => p.YearWeek).ToList();
                     }
                     else
                     {
                         // The regular filter takes precedence over the T&P filter when both are
                         // set.
-                        notice = NtmCorrection.Where(p => p.NtmCorrectionType == 1).OrderByDescending(p => p.YearWeek).ToList();
+                        notice = NtmCorrection.Where(p => p.NtmCorrectionType == (int)NTM.NtmCorrectionType.ChartUpdate).OrderByDescending(p => p.YearWeek).ToList();
                     }
                 }
                 else

@@ -23,9 +23,9 @@ namespace Chartplanner.Model
         /// </summary>
         public override void Do(IMainModel model)
         {
-            var dummy = _waypoint.Position;
+            var previousPosition = _waypoint.Position;
             _waypoint.Position = _position;
-            _position = dummy;
+            _position = previousPosition;
         }
 
         /// <summary>
@@ -34,10 +34,10 @@ namespace Chartplanner.Model
         /// </summary>
         public override bool Merge(UndoableAction action)
         {
-            var this_ = action as ChangePositionUndoableAction;
-            if (this_ != null)
+            var newerAction = action as ChangePositionUndoableAction;
+            if (newerAction != null)
             {
-                _waypoint.Position = this_._position;
+                _waypoint.Position = newerAction._position;
                 return true;
             }
             return false;

@@ -25,9 +25,9 @@ namespace Chartplanner.Model
         /// </summary>
         public override void Do(IMainModel model)
         {
-            IRoute dummy = model.Route;
+            IRoute previousRoute = model.Route;
             model.Route = _route;
-            _route = dummy;
+            _route = previousRoute;
         }
     }
 }

@@ -272,15 +272,15 @@ namespace Chartplanner.Model
                 layers.Add(new PublicationLayer("Harbour", encType, "H", PublicationLayerTier.Harbour));
                 layers.Add(new PublicationLayer("Berthing", encType, "B", PublicationLayerTier.Berthing));
 
-                var arcsType = new List<PublicationLayer>();
-                var arcs = new PublicationType("ARCS", arcsType);
+                var arcsLayers = new List<PublicationLayer>();
+                var arcs = new PublicationType("ARCS", arcsLayers);
                 types.Add(arcs);
-                arcsType.Add(new PublicationLayer("Overview", arcs, "O", PublicationLayerTier.Overview));
-                arcsType.Add(new PublicationLayer("General", arcs, "G", PublicationLayerTier.General));
-                arcsType.Add(new PublicationLayer("Coastal", arcs, "C", PublicationLayerTier.Coastal));
-                arcsType.Add(new PublicationLayer("Approach", arcs, "A", PublicationLayerTier.Approach));
-                arcsType.Add(new PublicationLayer("Harbour", arcs, "H", PublicationLayerTier.Harbour));
-                arcsType.Add(new PublicationLayer("Berthing", arcs, "B", PublicationLayerTier.Berthing));
+                arcsLayers.Add(new PublicationLayer("Overview", arcs, "O", PublicationLayerTier.Overview));
+                arcsLayers.Add(new PublicationLayer("General", arcs, "G", PublicationLayerTier.General));
+                arcsLayers.Add(new PublicationLayer("Coastal", arcs, "C", PublicationLayerTier.Coastal));
+                arcsLayers.Add(new PublicationLayer("Approach", arcs, "A", PublicationLayerTier.Approach));
+                arcsLayers.Add(new PublicationLayer("Harbour", arcs, "H", PublicationLayerTier.Harbour));
+                arcsLayers.Add(new PublicationLayer("Berthing", arcs, "B", PublicationLayerTier.Berthing));
 
                 var adpLayers = new List<PublicationLayer>();
                 var adp = new PublicationType("ADP", adpLayers);
@@ -301,29 +301,29 @@ namespace Chartplanner.Model
                 npLayers.Add(new PublicationLayer("Radiosignals vol.6", np, "RS6", PublicationLayerTier.Harbour));
                 npLayers.Add(new PublicationLayer("Tide tables", np, "TT", PublicationLayerTier.Berthing));
 
-                var paperType = new List<PublicationLayer>();
-                var paper = new PublicationType("PAPER", paperType);
+                var paperLayers = new List<PublicationLayer>();
+                var paper = new PublicationType("PAPER", paperLayers);
                 types.Add(paper);
-                paperType.Add(new PublicationLayer("Overview", paper, "O", PublicationLayerTier.Overview));
-                paperType.Add(new PublicationLayer("General", paper, "G", PublicationLayerTier.General));
-                paperType.Add(new PublicationLayer("Coastal", paper, "C", PublicationLayerTier.Coastal));
-                paperType.Add(new PublicationLayer("Approach", paper, "A", PublicationLayerTier.Approach));
-                paperType.Add(new PublicationLayer("Harbour", paper, "H", PublicationLayerTier.Harbour));
-                paperType.Add(new PublicationLayer("Berthing", paper, "B", PublicationLayerTier.Berthing));
+                paperLayers.Add(new PublicationLayer("Overview", paper, "O", PublicationLayerTier.Overview));
+                paperLayers.Add(new PublicationLayer("General", paper, "G", PublicationLayerTier.General));
+                paperLayers.Add(new PublicationLayer("Coastal", paper, "C", PublicationLayerTier.Coastal));
+                paperLayers.Add(new PublicationLayer("Approach", paper, "A", PublicationLayerTier.Approach));
+                paperLayers.Add(new PublicationLayer("Harbour", paper, "H", PublicationLayerTier.Harbour));
+                paperLayers.Add(new PublicationLayer("Berthing", paper, "B", PublicationLayerTier.Berthing));
 
-                var enpType = new List<PublicationLayer>();
-                var enp = new PublicationType("eNP", enpType);
+                var enpLayers = new List<PublicationLayer>();
+                var enp = new PublicationType("eNP", enpLayers);
                 types.Add(enp);
-                enpType.Add(new PublicationLayer("ePilots", enp, "eNP", PublicationLayerTier.Overview));
+                enpLayers.Add(new PublicationLayer("ePilots", enp, "eNP", PublicationLayerTier.Overview));
 
 
                 // MISC and eBook have no layers, so their publications never get any coverage.
-                var miscType = new List<PublicationLayer>();
-                var misc = new PublicationType("MISC", miscType);
+                var miscLayers = new List<PublicationLayer>();
+                var misc = new PublicationType("MISC", miscLayers);
                 types.Add(misc);
 
-                var ebookType = new List<PublicationLayer>();
-                var ebook = new PublicationType("eBook", ebookType);
+                var ebookLayers = new List<PublicationLayer>();
+                var ebook = new PublicationType("eBook", ebookLayers);
                 types.Add(ebook);
 
                 _publicationTypesCache = new ReadOnlyCollection<PublicationType>(types);

@@ -37,24 +37,24 @@ namespace Chartplanner.Model
             {
                 // Removes one-character parenthesised suffixes such as "(A)" before building the
                 // sort id.
-                var ustring = Regex.Replace(Name, @"([(].[)])", string.Empty);
-                if (ustring.StartsWith("AUS"))
+                var nameWithoutTags = Regex.Replace(Name, @"([(].[)])", string.Empty);
+                if (nameWithoutTags.StartsWith("AUS"))
                 {
                     // AUS, JP and NZ names get a leading digit and zero padding so they sort as
                     // blocks after plain numbers once letters are removed.
-                    ustring = "1" + ustring.PadLeft(12, '0');
+                    nameWithoutTags = "1" + nameWithoutTags.PadLeft(12, '0');
                 }
-                if (ustring.StartsWith("JP"))
+                if (nameWithoutTags.StartsWith("JP"))
                 {
-                    ustring = "2" + ustring.PadLeft(12, '0');
+                    nameWithoutTags = "2" + nameWithoutTags.PadLeft(12, '0');
                 }
-                if (ustring.StartsWith("NZ"))
+                if (nameWithoutTags.StartsWith("NZ"))
                 {
-                    ustring = "3" + ustring.PadLeft(12, '0');
+                    nameWithoutTags = "3" + nameWithoutTags.PadLeft(12, '0');
                 }
                 // Letters are dropped and the rest right-aligned to 10 characters so string order
                 // follows numeric order.
-                SortId = Regex.Replace(ustring, @"[a-z]|[A-Z]", string.Empty).PadLeft(10);
+                SortId = Regex.Replace(nameWithoutTags, @"[a-z]|[A-Z]", string.Empty).PadLeft(10);
                 ScaleOrUsageBandSort = ScaleOrUsageBand.Replace("1 :", "").Replace(" ", "");
                 if (Int32.TryParse(ScaleOrUsageBandSort, out int value))
                 {

@@ -36,7 +36,7 @@ namespace Chartplanner.NTM
         private bool _ukhoAccepted;
         private NtmMode _ntmMode;     
         private bool _ntmDetailedList;
-        private bool _shopOpenCorrections;        
+        private bool _showOpenCorrections;        
         private bool _invalidPassword;
         private IMainModel _mainModel;
         private List<NtmWeekDataContext> _availableNtmWeeks;
@@ -237,12 +237,12 @@ namespace Chartplanner.NTM
                
         public bool ShowOpenCorrections
         {
-            get { return _shopOpenCorrections; }
+            get { return _showOpenCorrections; }
             set
             {
-                if (_shopOpenCorrections != value)
+                if (_showOpenCorrections != value)
                 {
-                    _shopOpenCorrections = value;
+                    _showOpenCorrections = value;
                     RaisePropertyChanged("ShowOpenCorrections");
                 }
             }
@@ -324,7 +324,7 @@ namespace Chartplanner.NTM
         public KeyValuePair<string, string> SelectedNtmSection { set {
             if (value.Key != null)
             {
-                LoadNtmSectionForWeek((string)value.Key);
+                LoadNtmSectionForWeek(value.Key);
             }
         } }
         
@@ -464,9 +464,9 @@ namespace Chartplanner.NTM
                 new LoggingFactory().Controller.CpLogger.Log("CP-853 NtmDataContext Initialize 9");
                 // These values are read and thrown away; only reading the two properties has an
                 // effect here.
-                var xyz = Outfit.CurrentOutfit;
+                _ = Outfit.CurrentOutfit;
                 new LoggingFactory().Controller.CpLogger.Log("CP-853 NtmDataContext Initialize 10");
-                var xyz2 = Outfit.CurrentOutfitTandPCorrections;
+                _ = Outfit.CurrentOutfitTandPCorrections;
                 _isInitialized = true;
                 new LoggingFactory().Controller.CpLogger.Log("CP-853 NtmDataContext Initialize end");
         }

@@ -110,7 +110,7 @@ namespace Chartplanner.NTM
                             return
                                 _ntmCorrections.Where(
                                     p =>
-                                        (p.NtmCorrectionType == 3 || p.NtmCorrectionType == 2) &&
+                                        (p.NtmCorrectionType == (int)NtmCorrectionType.Temporary || p.NtmCorrectionType == (int)NtmCorrectionType.Preliminary) &&
                                         (p.Inforce))
                                     .OrderBy(p => p.Publication.SortValue)
                                     .ThenBy(p => p.Notice)
@@ -128,8 +128,8 @@ namespace Chartplanner.NTM
                         return
                             _ntmCorrections.Where(
                                 p =>
-                                    p.NtmCorrectionType == 1 || p.NtmCorrectionType == 4 || p.NtmCorrectionType == 5 ||
-                                    p.NtmCorrectionType == 6)
+                                    p.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate || p.NtmCorrectionType == (int)NtmCorrectionType.NewEdition || p.NtmCorrectionType == (int)NtmCorrectionType.NewPublication ||
+                                    p.NtmCorrectionType == (int)NtmCorrectionType.Withdrawn)
                                 .OrderBy(p => p.Publication.SortValue)
                                 .ThenBy(p => p.Notice)
                                 .ToList();
@@ -247,7 +247,7 @@ namespace Chartplanner.NTM
         {
             _outstandingCorrections = null;
             // Reads the property so the count is filled before the change notification is raised.
-            var valw = OutstandingCorrections;
+            _ = OutstandingCorrections;
             RaisePropertyChanged(nameof(OutstandingCorrections));
         }
 

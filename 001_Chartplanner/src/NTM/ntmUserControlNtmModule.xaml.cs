@@ -121,7 +121,7 @@ namespace Chartplanner.NTM
             var findDialog = new FindDialog {Owner = Application.Current?.MainWindow};
             ExtensibilityManager.RegisterFindDialog(findDialog);
             
-            ((NtmDataContext)ntmView).NtmProviderChanged += LoadRelevantNtmForChoosenWeek;
+            ntmView.NtmProviderChanged += LoadRelevantNtmForChoosenWeek;
             // Registering with the theme manager makes it call UpdateTheme on later mode changes;
             // the call below sets the initial opacity.
             AppThemeControlManager.Register(this);

@@ -139,27 +139,27 @@ namespace ChartplannerMapping.Visuals
                 brushes = _brushes[Coverage.Layer];
                 pens = _pens[Coverage.Layer];
             }
-            var visualState1 = Chartplanner.Mapping.Functions.VisualState.Normal;
-            var visualState2 = Chartplanner.Mapping.Functions.VisualState.Normal;
+            var penState = Chartplanner.Mapping.Functions.VisualState.Normal;
+            var brushState = Chartplanner.Mapping.Functions.VisualState.Normal;
             // The state level is picked separately from the colour set: attention overrides
             // highlighted, which overrides selected.
             if (State.HasFlag(VisualState.Selected))
             {
-                visualState1 = Chartplanner.Mapping.Functions.VisualState.Selected;
-                visualState2 = Chartplanner.Mapping.Functions.VisualState.Selected;
+                penState = Chartplanner.Mapping.Functions.VisualState.Selected;
+                brushState = Chartplanner.Mapping.Functions.VisualState.Selected;
             }
             if (State.HasFlag(VisualState.Highlighted))
             {
-                visualState1 = Chartplanner.Mapping.Functions.VisualState.Highlighted;
-                visualState2 = Chartplanner.Mapping.Functions.VisualState.Highlighted;
+                penState = Chartplanner.Mapping.Functions.VisualState.Highlighted;
+                brushState = Chartplanner.Mapping.Functions.VisualState.Highlighted;
             }
             if (State.HasFlag(VisualState.Attention))
             {
-                visualState1 = Chartplanner.Mapping.Functions.VisualState.Attention;
-                visualState2 = Chartplanner.Mapping.Functions.VisualState.Attention;
+                penState = Chartplanner.Mapping.Functions.VisualState.Attention;
+                brushState = Chartplanner.Mapping.Functions.VisualState.Attention;
             }
-            brush = brushes.Get(visualState2);
-            pen = pens.Get(visualState1);
+            brush = brushes.Get(brushState);
+            pen = pens.Get(penState);
         }
 
         private void Render(DrawingContext context, Brush brush, Pen pen, IList<Geometry> geometries)

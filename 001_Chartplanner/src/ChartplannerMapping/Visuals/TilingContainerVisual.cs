@@ -52,15 +52,15 @@ namespace ChartplannerMapping.Visuals
             UpdateImageVisuals(offset, _mapView.ZoomLevel.Value, _mapView.ViewBounds);
         }
 
-        private void UpdateImageVisuals(Vector vector, double mapSize, Rect viewBounds)
+        private void UpdateImageVisuals(Vector vector, double zoomLevel, Rect viewBounds)
         {
-            SetZoomLevelAndViewBounds(vector, mapSize, viewBounds);
+            SetZoomLevelAndViewBounds(vector, zoomLevel, viewBounds);
             foreach (Visual visual in Children)
             {
                 // Only tile visuals and nested tiling containers are expected as children; any
                 // other visual type throws.
                 if (visual is TilingContainerVisual visuals)
-                    visuals.UpdateImageVisuals(vector, mapSize, viewBounds);
+                    visuals.UpdateImageVisuals(vector, zoomLevel, viewBounds);
                 else if (!(visual is TileVisual))
                     throw new NotImplementedException();
             }
@@ -146,7 +146,7 @@ namespace ChartplannerMapping.Visuals
                     var x = newBounds.X;
                     for (var c = newBounds.Width; c > 0; c--)
                     {
-                        DrawingVisual re_use_target = null;
+                        DrawingVisual reuseTarget = null;
                         // After a theme switch no visual is reused, so every cell gets a new tile
                         // with a freshly fetched image.
                         if (!forceUpdateAfterSwitchTheme)
@@ -161,14 +161,14 @@ namespace ChartplannerMapping.Visuals
                                     // width is moved rather than recreated.
                                     if (tile.ZoomLevel == _tilingZoomLevel && tile.i == i && tile.j == j)
                                     {
-                                        re_use_target = reusing[k];
+                                        reuseTarget = reusing[k];
                                         reusing[k] = null;
                                         break;
                                     }
                                 }
                             }
                         }
-                        if (re_use_target == null)
+                        if (reuseTarget == null)
                         {
                             var tile = new Tile(_tilingZoomLevel, i, j, x, TileProvider.TileSize, null);
                             newTiles.Add(tile);
@@ -177,7 +177,7 @@ namespace ChartplannerMapping.Visuals
                         {
                             // A reused visual is repositioned to its possibly different unwrapped
                             // column.
-                            re_use_target.Offset = new Vector(x * TileProvider.TileSize.Width, j * TileProvider.TileSize.Height);
+                            reuseTarget.Offset = new Vector(x * TileProvider.TileSize.Width, j * TileProvider.TileSize.Height);
                         }
                         // Columns past the east edge wrap back to 0, mirroring the west rollover
                         // above.
@@ -193,11 +193,11 @@ namespace ChartplannerMapping.Visuals
                     // Images are requested only after the grid walk, so reuse matching is finished
                     // before any provider calls.
                     tile.ImageSource = TileProvider.GetTile(_tilingZoomLevel, tile.i, tile.j);
-                    var tileVisaul = new TileVisual(tile);
-                    Children.Add(tileVisaul);
+                    var tileVisual = new TileVisual(tile);
+                    Children.Add(tileVisual);
                     // Placement uses the unwrapped column c, so wrapped copies of the world appear
                     // side by side.
-                    tileVisaul.Offset = new Vector(tile.c * TileProvider.TileSize.Width, tile.j * TileProvider.TileSize.Height);
+                    tileVisual.Offset = new Vector(tile.c * TileProvider.TileSize.Width, tile.j * TileProvider.TileSize.Height);
                 }
 
                 // Leftover pool entries are visuals no longer visible. Null entries are ones that

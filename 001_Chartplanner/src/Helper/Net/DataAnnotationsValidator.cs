@@ -86,7 +86,7 @@ namespace Chartplanner.Helper.Net
 
                         var itemResults = new List<ValidationResult>();
 
-                        if (!TryValidateObjectRecursive((object)item, itemResults, validatedObjects, validationContextItems))
+                        if (!TryValidateObjectRecursive(item, itemResults, validatedObjects, validationContextItems))
                         {
                             result = false;
 
@@ -106,7 +106,7 @@ namespace Chartplanner.Helper.Net
                 {
 
                     var nestedResults = new List<ValidationResult>();
-                    if (!TryValidateObjectRecursive((object)value, nestedResults, validatedObjects, validationContextItems))
+                    if (!TryValidateObjectRecursive(value, nestedResults, validatedObjects, validationContextItems))
                     {
                         result = false;
 

@@ -14,12 +14,12 @@ namespace Chartplanner.Helper.Net
         public static string ExceptionMessagesToString(this Exception ex)
         {
             var innerExeptions = "";
-            var aggregateExceptio = ex as AggregateException;
+            var aggregateException = ex as AggregateException;
 
-            if (aggregateExceptio != null)
+            if (aggregateException != null)
             {
                 innerExeptions += string.Join(Environment.NewLine,
-                    aggregateExceptio.InnerExceptions.Select(e => e.ExceptionMessagesToString()));
+                    aggregateException.InnerExceptions.Select(e => e.ExceptionMessagesToString()));
             }
             else if (ex.InnerException != null)
             {
@@ -62,15 +62,15 @@ namespace Chartplanner.Helper.Net
         public static string ExceptionToString(this Exception ex)
         {
             var innerExeptions = "";
-            var aggregateExceptio = ex as AggregateException;
+            var aggregateException = ex as AggregateException;
 
-            if (aggregateExceptio != null)
+            if (aggregateException != null)
             {
                 var count = 0;
                 // count is captured by the lambda and bumped as string.Join enumerates, giving
                 // "[1]", "[2]", ... in order.
                 innerExeptions += string.Join(Environment.NewLine,
-                    aggregateExceptio.InnerExceptions.Select(e => string.Format("[{0}] of aggregate: {1}", ++count, e.ExceptionToString())));
+                    aggregateException.InnerExceptions.Select(e => string.Format("[{0}] of aggregate: {1}", ++count, e.ExceptionToString())));
             }
             else if (ex.InnerException != null)
             {

@@ -59,13 +59,13 @@ namespace Chartplanner.Mapping.Calculators
 			// x = (c * e - b * f) / (a * e - b * d)
 			// y = (a * f - c * d) / (a * e - b * d)
 
-			double slopeDiff = (line2.YIntercept - line1.YIntercept) ?? 0;
+			double interceptDifference = (line2.YIntercept - line1.YIntercept) ?? 0;
 			// Both slopes are known to be non-null here, so the zero fallback is never used.
 			// Example: y = 2x + 1 and y = -x + 4 give x = (4 - 1) / (2 + 1) = 1, y = 3.
-			double paramDiff = (line1.Slope - line2.Slope) ?? 0;
+			double slopeDifference = (line1.Slope - line2.Slope) ?? 0;
 
 			// It is not possible for the x parameter to be a null value because slopes are guaranteed to be unequal
-			x = slopeDiff / paramDiff;
+			x = interceptDifference / slopeDifference;
 			y = line1.CalculateY((double)x);
 			return new Point((double)x, (double)y);
 		}

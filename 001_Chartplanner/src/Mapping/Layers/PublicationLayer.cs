@@ -150,13 +150,13 @@ namespace Chartplanner.Mapping.Layers
         /// </summary>
         private void SetHightlightedPublications()
         {
-            const int pointsToCheckSize = 2;
+            const int maxHitsListedByName = 2;
 
             // Min(1, count) is 0 for an empty set and 1 otherwise; only exactly two hits raise it
             // to 2.
             var numberToDraw = Math.Min(1, PublicationHitList.Count);
-            if (PublicationHitList.Count == pointsToCheckSize)
-                numberToDraw = pointsToCheckSize;
+            if (PublicationHitList.Count == maxHitsListedByName)
+                numberToDraw = maxHitsListedByName;
 
             // Hits without a name are skipped here, and the loop below runs over this filtered
             // list only.
@@ -172,11 +172,11 @@ namespace Chartplanner.Mapping.Layers
                 HighlightedPublications.Add(new PublicationInfo(publication,edition, expiredDate));
             }
 
-            if (PublicationHitList.Count > pointsToCheckSize)
+            if (PublicationHitList.Count > maxHitsListedByName)
             {
                 // One publication is already listed, so the rest is count - 1; with 3 hits this
                 // gives "and 2 more".
-                var number = PublicationHitList.Count - pointsToCheckSize +1; 
+                var number = PublicationHitList.Count - maxHitsListedByName +1; 
                 var publicationInfo = new PublicationInfo($"and {number} more", null, null);
                 HighlightedPublications.Add(publicationInfo);
             }

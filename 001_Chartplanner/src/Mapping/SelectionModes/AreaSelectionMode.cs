@@ -21,7 +21,7 @@ namespace Chartplanner.Mapping.SelectionModes
             _mappingEventManager = mappingEventManager;
         }
 
-        public void OnDragging(Point mousePosition, Point projectedMousePosition, bool a)
+        public void OnDragging(Point mousePosition, Point projectedMousePosition, bool wasPreviouslyDragging)
         {
             // The rectangle spans the drag start and the current mouse position in either order,
             // because Rect normalises them.

@@ -27,7 +27,7 @@ namespace Chartplanner.Mapping.SelectionModes
             _mappingEventManager = mappingEventManager;
         }
 
-        public void OnDragging(Point mousePosition, Point projectedMousePosition, bool a)
+        public void OnDragging(Point mousePosition, Point projectedMousePosition, bool wasPreviouslyDragging)
         {
             // Pans by the mouse delta since the previous move event.
             _mapView.DragMap(mousePosition - _mouseData.LastMousePosition);

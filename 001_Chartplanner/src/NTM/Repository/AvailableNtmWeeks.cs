@@ -60,7 +60,7 @@ namespace Chartplanner.NTM.Repository
                             {
                                 // A week counts only when both its weekly.xml exists and the
                                 // database holds at least one type 1 correction for it.
-                                if (DatabaseConnectionManager.Entities.NtmCorrection.Where(x => x.NtmCorrectionType == 1).Where(x => x.Year == year).Where(x => x.Week == week).FirstOrDefault() != null)
+                                if (DatabaseConnectionManager.Entities.NtmCorrection.Where(x => x.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate).Where(x => x.Year == year).Where(x => x.Week == week).FirstOrDefault() != null)
                                 {
                                     availableWeeks.Add(new NtmWeekDataContext { Year = year, Week = week });
                                 }
@@ -78,7 +78,7 @@ namespace Chartplanner.NTM.Repository
 
         public int GetLastAvailableNtmCorrectionYearWeekFromDb()
         {
-            var lastest = DatabaseConnectionManager.Entities.NtmCorrection.OrderByDescending(p => p.Year).ThenByDescending(p => p.Week).FirstOrDefault(p => p.NtmCorrectionType == 1);
+            var lastest = DatabaseConnectionManager.Entities.NtmCorrection.OrderByDescending(p => p.Year).ThenByDescending(p => p.Week).FirstOrDefault(p => p.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate);
 
             // Zero means no type 1 correction is stored.
             if (lastest == null)

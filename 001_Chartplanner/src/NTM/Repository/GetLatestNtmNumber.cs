@@ -12,7 +12,7 @@ namespace Chartplanner.NTM.Repository
             Check.Argument.IsNotEmpty(publication, "publication");
 
             var inforceCorrections = DatabaseConnectionManager.Entities.NtmCorrection
-                .Where(p => p.Publication.PublicationName == publication && p.Inforce && p.NtmCorrectionType == 1).ToList();
+                .Where(p => p.Publication.PublicationName == publication && p.Inforce && p.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate).ToList();
 
             if (!inforceCorrections.Any())
                 return null;
@@ -33,7 +33,7 @@ namespace Chartplanner.NTM.Repository
             Check.Argument.IsNotOutOfRange(yearWeek, 200001, 250000, "yearWeek");
 
             var inforceCorrections = DatabaseConnectionManager.Entities.NtmCorrection
-                .Where(p => (p.Year * 100 + p.Week) == yearWeek && p.Inforce && p.NtmCorrectionType == 1).ToList();
+                .Where(p => (p.Year * 100 + p.Week) == yearWeek && p.Inforce && p.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate).ToList();
 
             if (!inforceCorrections.Any())
                 return null;

@@ -20,8 +20,8 @@ namespace Chartplanner.NTM.Repository
                 //Used SelectMany, so that it does not include publication in the list 
                 SelectMany(o => o.NtmCorrection).
                 Where(c => (c.Year == year && c.Week == week || c.CancelledYear == year && c.CancelledWeek == week)).
-                Where(c => !(c.NtmCorrectionType == 1 && !c.Inforce)). //exclude not inforce
-                Where(c => !(c.NtmCorrectionType == 0)).
+                Where(c => !(c.NtmCorrectionType == (int)NtmCorrectionType.ChartUpdate && !c.Inforce)). //exclude not inforce
+                Where(c => !(c.NtmCorrectionType == (int)NtmCorrectionType.Unknown)).
                 OrderBy(c => c.Publication.SortValue).ToList();
         }
     }

@@ -211,7 +211,7 @@ namespace Chartplanner.Rtz.Common
                     {
                         // Each list goes through both the value checks and the waypoint reference
                         // checks.
-                        var manualElementsList = manualElements.Cast<IScheduleElement>().ToList();
+                        var manualElementsList = manualElements.ToList();
                         RtzValidationHelper.ValidateScheduleElements(manualElementsList);
                         
                         if (waypoints != null)
@@ -224,7 +224,7 @@ namespace Chartplanner.Rtz.Common
                     var calculatedElements = GetCalculatedScheduleElements(schedule);
                     if (calculatedElements != null)
                     {
-                        var calculatedElementsList = calculatedElements.Cast<IScheduleElement>().ToList();
+                        var calculatedElementsList = calculatedElements.ToList();
                         RtzValidationHelper.ValidateScheduleElements(calculatedElementsList);
                         
                         if (waypoints != null)

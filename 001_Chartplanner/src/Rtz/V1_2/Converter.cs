@@ -126,7 +126,7 @@ namespace Chartplanner.Rtz.V1_2
             {
                 // Extensions are compatible between versions, just copy them
                 v1_2Extensions.ExtensionList = new System.Collections.Generic.List<Models.Extension>(
-                    sourceExt.ExtensionList.Cast<Models.Extension>());
+                    sourceExt.ExtensionList);
             }
 
             return v1_2Extensions;

@@ -141,7 +141,7 @@ namespace Chartplanner.Mapping.Calculators.Models
 			Point possibleCenter1 = new Point(midpoint.X + distance * turnVector.X, midpoint.Y + distance * turnVector.Y); // Add to the midpoint
 			// The sign of the cross product of the chord direction and the vector to this center
 			// tells which side of the chord the center is on.
-			Vector possibleTurnDirection1 = new Vector((double)(possibleCenter1.X - turnStart.X), (double)(possibleCenter1.Y - turnStart.Y));
+			Vector possibleTurnDirection1 = new Vector(possibleCenter1.X - turnStart.X, possibleCenter1.Y - turnStart.Y);
 
 			// Calculate the chirality and check if it matches the turn direction
 			bool isCenterLeftFromMidpoint = midpointVector.X * possibleTurnDirection1.Y - midpointVector.Y * possibleTurnDirection1.X < 0; // The circle's center being to the left of the half chord is the same thing as left turn

@@ -405,7 +405,7 @@ namespace Chartplanner
       var childNodes = xml.DocumentElement.ChildNodes;
       // The index i counts every child node, not just menuitem elements, so plugin panel tags can
       // skip numbers.
-      for (int child = childNodes.Count, i = 0; i < child; i++)
+      for (int childCount = childNodes.Count, i = 0; i < childCount; i++)
       {
         XmlNode childNode = childNodes[i];
         if (childNode.Name.ToLower() == "menuitem")
@@ -424,7 +424,7 @@ namespace Chartplanner
       ret.Template = (ControlTemplate)FindResource("MenuItemStyle");
       var stackPanel = new StackPanel { Tag = index };
       var childNodes = childNode.ChildNodes;
-      for (int child = childNodes.Count, i = 0; i < child; i++)
+      for (int childCount = childNodes.Count, i = 0; i < childCount; i++)
       {
         XmlNode childNode2 = childNodes[i];
         switch (childNode2.Name.ToLower())
@@ -459,7 +459,7 @@ namespace Chartplanner
       };
       ret.Click += OnInformationLayerButtonClick;
       var childNodes = childNode.ChildNodes;
-      for (int child = childNodes.Count, i = 0; i < child; i++)
+      for (int childCount = childNodes.Count, i = 0; i < childCount; i++)
       {
         XmlNode childNode2 = childNodes[i];
         switch (childNode2.Name.ToLower())
@@ -508,9 +508,9 @@ namespace Chartplanner
       {
         // A request is made first so that a missing document is reported in a message rather than
         // as an empty browser window.
-        using (WebResponse webRequest = WebRequest.Create(uri).GetResponse())
+        using (WebResponse webResponse = WebRequest.Create(uri).GetResponse())
         {
-          if (webRequest is HttpWebResponse httpResponse)
+          if (webResponse is HttpWebResponse httpResponse)
             if (httpResponse.StatusCode != HttpStatusCode.OK)
             {
               throw new WebException();
@@ -604,12 +604,12 @@ namespace Chartplanner
       if (DigitalBooksLayersStackPanel.Opacity == 1 && menuItem.Name != DigitalPilotsButton.Name)
         DigitalBooksLayersStackPanel.BeginStoryboard(OpacityAnimation(DigitalBooksLayersStackPanel, 0, 300, ret));
 
-      var animation2 = new ThicknessAnimation();
+      var marginAnimation = new ThicknessAnimation();
       double height = 0;
-      var point1 = menuItem.TransformToAncestor(this).Transform(new Point(0, 0));
+      var menuItemPosition = menuItem.TransformToAncestor(this).Transform(new Point(0, 0));
       // The layer grid is centred horizontally under the menu item. Example: an item at x=200 that
       // is 80 wide, with a grid 160 wide, gives a left margin of 160.
-      animation2.To = new Thickness(point1.X - 0.5 * (LayersGrid.ActualWidth - menuItem.ActualWidth), 0, 85, 0);
+      marginAnimation.To = new Thickness(menuItemPosition.X - 0.5 * (LayersGrid.ActualWidth - menuItem.ActualWidth), 0, 85, 0);
       if (menuItem.Name == EncButton.Name)
       {
         EncLayersStackPanel.BeginStoryboard(OpacityAnimation(EncLayersStackPanel, 1, 300, ret));
@@ -649,19 +649,19 @@ namespace Chartplanner
         // A plugin menu item has a name that matches no panel, so the grid height animates to 0.
         height = 155;
       }
-      animation2.Duration = new Duration(TimeSpan.FromMilliseconds(300));
-      Storyboard.SetTargetName(animation2, LayersGrid.Name);
-      Storyboard.SetTargetProperty(animation2, new PropertyPath(MarginProperty));
-      ret.Children.Add(animation2);
+      marginAnimation.Duration = new Duration(TimeSpan.FromMilliseconds(300));
+      Storyboard.SetTargetName(marginAnimation, LayersGrid.Name);
+      Storyboard.SetTargetProperty(marginAnimation, new PropertyPath(MarginProperty));
+      ret.Children.Add(marginAnimation);
 
-      var animation3 = new DoubleAnimation
+      var heightAnimation = new DoubleAnimation
       {
         To = height,
         Duration = new Duration(TimeSpan.FromMilliseconds(300))
       };
-      Storyboard.SetTargetName(animation3, LayersGrid.Name);
-      Storyboard.SetTargetProperty(animation3, new PropertyPath(HeightProperty));
-      ret.Children.Add(animation3);
+      Storyboard.SetTargetName(heightAnimation, LayersGrid.Name);
+      Storyboard.SetTargetProperty(heightAnimation, new PropertyPath(HeightProperty));
+      ret.Children.Add(heightAnimation);
 
       return ret;
     }
@@ -824,9 +824,9 @@ namespace Chartplanner
       var publicationList = new Publication[WorkingFolioGrid.SelectedItems.Count];
       WorkingFolioGrid.SelectedItems.CopyTo(publicationList, 0);
 
-      var deselected = new List<Publication>();
-      var removed = new List<Publication>();
-      var selected = new List<Publication>();
+      var toRemove = new List<Publication>();
+      var toDeselect = new List<Publication>();
+      var unselected = new List<Publication>();
 
       // Rows are split three ways: unselected rows are counted but not acted on, selected rows
       // with no permit are removed from the working set, and selected rows with a permit are only
@@ -834,25 +834,25 @@ namespace Chartplanner
       foreach (var p in publicationList)
       {
         if (!p.IsSelected)
-          selected.Add(p);
+          unselected.Add(p);
         else if (p.Permit == null && p.IsSelected)
         {
-          deselected.Add(p);
+          toRemove.Add(p);
         }
         else
-          removed.Add(p);
+          toDeselect.Add(p);
       }
       // Removal and deselection run under one VisualActionsSuspender so that the map and grid
       // refresh once at the end, not once per change.
       using (new VisualActionsSuspender())
       {
-        if (deselected.Count > 0)
+        if (toRemove.Count > 0)
         {
-          MainModel.RemovePublications(deselected);
+          MainModel.RemovePublications(toRemove);
         }
-        if (removed.Count > 0)
+        if (toDeselect.Count > 0)
         {
-          MainModel.ToggleIsSelected(removed);
+          MainModel.ToggleIsSelected(toDeselect);
         }
       }
     }
@@ -862,36 +862,36 @@ namespace Chartplanner
       var publicationList = new Publication[WorkingFolioGrid.SelectedItems.Count];
       WorkingFolioGrid.SelectedItems.CopyTo(publicationList, 0);
 
-      var deselected = new List<Publication>();
-      var removed = new List<Publication>();
-      var selected = new List<Publication>();
+      var toRemove = new List<Publication>();
+      var toDeselect = new List<Publication>();
+      var toSelect = new List<Publication>();
 
       foreach (var p in publicationList)
       {
         if (!p.IsSelected)
-          selected.Add(p);
+          toSelect.Add(p);
         else if (p.Permit == null && p.IsSelected)
         {
-          deselected.Add(p);
+          toRemove.Add(p);
         }
         else
-          removed.Add(p);
+          toDeselect.Add(p);
       }
       using (new VisualActionsSuspender())
       {
-        if (deselected.Count > 0)
+        if (toRemove.Count > 0)
         {
-          MainModel.RemovePublications(deselected);
+          MainModel.RemovePublications(toRemove);
         }
-        if (removed.Count > 0)
+        if (toDeselect.Count > 0)
         {
-          MainModel.ToggleIsSelected(removed);
+          MainModel.ToggleIsSelected(toDeselect);
         }
         // Unlike Delete, the selection box also selects the rows that were unselected, so one
         // click flips every highlighted row.
-        if (selected.Count > 0)
+        if (toSelect.Count > 0)
         {
-          MainModel.ToggleIsSelected(selected);
+          MainModel.ToggleIsSelected(toSelect);
         }
       }
     }
@@ -994,8 +994,8 @@ namespace Chartplanner
       {
         // Publications are written in SortId order, so a saved file has the same order as the
         // printed list.
-        var publications = MainModel.WorkingSet.Select(p => p).OrderBy(p => p.SortId).ToList();
-        var waypoints = MainModel.Route.Waypoints.Select(p => p).ToList();
+        var publications = MainModel.WorkingSet.OrderBy(p => p.SortId).ToList();
+        var waypoints = MainModel.Route.Waypoints.ToList();
 
         if (Path.GetExtension(response.ChoosenFileName).ToLower() == ".dof")
         {
@@ -1172,7 +1172,7 @@ namespace Chartplanner
         MappingControl.InvokeRemoveHighlight();
         MappingControl.RemoveAttention();
         // invoke
-        MappingControl.AddAttention((Publication)WorkingFolioGrid.SelectedItem);
+        MappingControl.AddAttention(publication);
         // Actual select
         if (TabControlMain.SelectedItem != ChartsTab)
         {
@@ -1250,20 +1250,20 @@ namespace Chartplanner
     {
       var oldCursor = Mouse.OverrideCursor;
       Mouse.OverrideCursor = Cursors.Wait;
-      PageMediaSize pageRange;
+      PageMediaSize pageSize;
       // LocalPrintServer needs a local print spooler. Without a default queue an A4 size is used;
       // this landscape fallback has the width 1122.5 and height 793.7 device-independent units
       // (297 x 210 mm at 96 per inch).
-      using (var printQeue = new LocalPrintServer().DefaultPrintQueue)
+      using (var printQueue = new LocalPrintServer().DefaultPrintQueue)
       {
-        pageRange = printQeue != null ? printQeue.DefaultPrintTicket.PageMediaSize : new PageMediaSize(PageMediaSizeName.ISOA4, 1122.51968503937, 793.700787401575);
+        pageSize = printQueue != null ? printQueue.DefaultPrintTicket.PageMediaSize : new PageMediaSize(PageMediaSizeName.ISOA4, 1122.51968503937, 793.700787401575);
       }
 
       // The template's last block must be a Table with at least one row group; rows are appended
       // to its first group.
       var flowDocument = (FlowDocument)XamlReader.Load(System.Windows.Application.GetResourceStream(new Uri("Templates/PublicationSelection.xaml", UriKind.Relative)).Stream);
-      flowDocument.PageHeight = (double)pageRange.Height;
-      flowDocument.PageWidth = (double)pageRange.Width;
+      flowDocument.PageHeight = (double)pageSize.Height;
+      flowDocument.PageWidth = (double)pageSize.Width;
       flowDocument.PagePadding = new Thickness(48, 48, 48, 48);
 
       var rows = ((Table)flowDocument.Blocks.LastBlock).RowGroups[0].Rows;
@@ -1320,17 +1320,17 @@ namespace Chartplanner
     {
       var oldCursor = Mouse.OverrideCursor;
 
-      PageMediaSize pageRange;
+      PageMediaSize pageSize;
       using (var printQueue = new LocalPrintServer().DefaultPrintQueue)
       {
         // Route printing falls back to portrait A4, with width 793.7 and height 1122.5 units, the
         // opposite orientation to the selection printout.
-        pageRange = printQueue != null ? printQueue.DefaultPrintTicket.PageMediaSize : new PageMediaSize(PageMediaSizeName.ISOA4, 793.700787401575, 1122.51968503937);
+        pageSize = printQueue != null ? printQueue.DefaultPrintTicket.PageMediaSize : new PageMediaSize(PageMediaSizeName.ISOA4, 793.700787401575, 1122.51968503937);
       }
 
       var flowDocument = (FlowDocument)XamlReader.Load(System.Windows.Application.GetResourceStream(new Uri("Templates/Route.xaml", UriKind.Relative)).Stream);
-      flowDocument.PageHeight = (double)pageRange.Height;
-      flowDocument.PageWidth = (double)pageRange.Width;
+      flowDocument.PageHeight = (double)pageSize.Height;
+      flowDocument.PageWidth = (double)pageSize.Width;
       flowDocument.PagePadding = new Thickness(48, 48, 48, 48);
 
       var rows = ((Table)flowDocument.Blocks.LastBlock).RowGroups[0].Rows;
@@ -1554,8 +1554,7 @@ namespace Chartplanner
 
     private void ImportTextFromCleanUp(object sender, RoutedEventArgs e)
     {
-      string resultSet = null;
-      resultSet = ImportText.Import(ImportTextBox.Text, (IMainModel)DataContext);
+      string resultSet = ImportText.Import(ImportTextBox.Text, (IMainModel)DataContext);
       if (!string.IsNullOrEmpty(resultSet.Trim()))
       {
         new UserInteractionFactory().InformUser.Inform(

@@ -177,9 +177,9 @@ namespace Chartplanner.BackgroundTasks
 				// Record the average milliseconds per percent completed
 				double averageMillisecondsPerUnit = (currentTimeUtc - StartTimeUtc).TotalMilliseconds / _percentageCompleted;
 				// Based on the percentage left, determine the milliseconds remaining
-				var ticksRemaining = (100 - _percentageCompleted) * averageMillisecondsPerUnit;
+				var millisecondsRemaining = (100 - _percentageCompleted) * averageMillisecondsPerUnit;
 
-				return currentTimeUtc.AddMilliseconds(ticksRemaining);
+				return currentTimeUtc.AddMilliseconds(millisecondsRemaining);
 			}
 		}
 

@@ -125,8 +125,8 @@ public partial class SearchWindow : INotifyPropertyChanged
                                                                                                                                                                                                                                                    SortId      = port.Name,
                                                                                                                                                                                                                                                    Rang        = port.Name.Length - searchText.Length,
                                                                                                                                                                                                                                                    Type        = MatchType.Port,
-                                                                                                                                                                                                                                                   ID          = DeCapitalizeString(port.Name),
-                                                                                                                                                                                                                                                   Description = DeCapitalizeString(port.Region),
+                                                                                                                                                                                                                                                   ID          = ToTitleCaseWords(port.Name),
+                                                                                                                                                                                                                                                   Description = ToTitleCaseWords(port.Region),
                                                                                                                                                                                                                                                    Object      = port,
                                                                                                                                                                                                                                                    MainModel   = IMainModel
                                                                                                                                                                                                                                                }));
@@ -222,7 +222,7 @@ public partial class SearchWindow : INotifyPropertyChanged
 
         var selected = (Match)ListView.SelectedItem;
 
-        if ((Match)ListView.SelectedItem == null)
+        if (selected == null)
         {
             return;
         }
@@ -237,7 +237,7 @@ public partial class SearchWindow : INotifyPropertyChanged
     /// Title-cases each word and joins them with a trailing space, for example "NEW  YORK" gives
     /// "New York ". Throws on an empty string.
     /// </summary>
-    private string DeCapitalizeString(string text)
+    private string ToTitleCaseWords(string text)
     {
         text = text.ToLower();
         text = text[0].ToString().ToUpper()+text.Substring(1, text.Length-1);

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Chartplanner.Manager.Logmanager;
 using Chartplanner.WpfUtils;
-using DataForms = System.Windows.Forms;
+using WinForms = System.Windows.Forms;
 
 namespace Chartplanner.Windows
 {
@@ -44,7 +44,7 @@ namespace Chartplanner.Windows
     /// Keeps the message window 200 pixels shorter than the primary screen's working area, e.g. 880
     /// for a 1080-pixel work area.
     /// </summary>
-    public double MaxHeight => DataForms.Screen.PrimaryScreen.WorkingArea.Height - 200;
+    public double MaxHeight => WinForms.Screen.PrimaryScreen.WorkingArea.Height - 200;
 
 
     public WindowMessageDataContext(Window window, string title, string message, string details)

@@ -152,9 +152,7 @@ namespace Chartplanner.WpfConverters
             // A DateTime value is converted directly. Anything else is parsed from its string form
             // with the current culture, so an unparsable value throws. ToLocalTime treats a value
             // of Unspecified kind as UTC.
-            var datetime = (value as DateTime?)?.ToLocalTime() ?? DateTime.Parse(value?.ToString()).ToLocalTime();
-
-            return datetime;
+            return (value as DateTime?)?.ToLocalTime() ?? DateTime.Parse(value?.ToString()).ToLocalTime();
          }
          else
          {
@@ -494,7 +492,7 @@ namespace Chartplanner.WpfConverters
             }
             else
             {
-               return (string)value;
+               return editionDate;
             }
          }
          else

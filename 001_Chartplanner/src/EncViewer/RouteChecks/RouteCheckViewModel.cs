@@ -162,10 +162,10 @@ namespace Chartplanner.EncViewer.RouteChecks
 
         private void OnCloseWindowRequested(object sender, EventArgs e)
         {
-            var routeCheckProvider = (RouteCheckProgressViewModel)sender;
+            var progressViewModel = (RouteCheckProgressViewModel)sender;
             // The handler is detached first, so a repeated close request from the same progress
             // view model is not handled twice.
-            routeCheckProvider.CloseWindowRequested -= OnCloseWindowRequested;
+            progressViewModel.CloseWindowRequested -= OnCloseWindowRequested;
 
             CloseWindow();
             return;

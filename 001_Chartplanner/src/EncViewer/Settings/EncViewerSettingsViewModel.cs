@@ -222,14 +222,14 @@ namespace Chartplanner.EncViewer.Settings
 		public bool ShowText
 		{
 			// True only when every Text layer is checked; with no Text layers, All returns true.
-			get => _displaySettings.Cast<DisplaySettingViewModel>().Where(x => x.Preset == Preset.Text).All(x => x.IsChecked == true);
+			get => _displaySettings.Where(x => x.Preset == Preset.Text).All(x => x.IsChecked == true);
 			set => UpdateProperty(() => SetLayer(Preset.Text, value));
 		}
 
 		public bool ShowAio
 		{
 			// First throws if no Aio layer was loaded from the settings file.
-			get => _displaySettings.Cast<DisplaySettingViewModel>().First(x => x.Preset == Preset.Aio).IsChecked == true;
+			get => _displaySettings.First(x => x.Preset == Preset.Aio).IsChecked == true;
 			set => UpdateProperty(() => SetLayer(Preset.Aio, value));
 		}
 
@@ -300,7 +300,7 @@ namespace Chartplanner.EncViewer.Settings
 		/// </summary>
 		private void SetPreset(Preset preset)
 		{
-			foreach (var displaySetting in _displaySettings.Cast<DisplaySettingViewModel>().Where(x => x.Preset <= Preset.Full).ToList())
+			foreach (var displaySetting in _displaySettings.Where(x => x.Preset <= Preset.Full).ToList())
 			{
 				displaySetting.ForceSetIsChecked(displaySetting.Preset <= preset);
 			}
@@ -311,7 +311,6 @@ namespace Chartplanner.EncViewer.Settings
 		private void SetLayer(Preset preset, bool value)
 		{
 			foreach (var displaySetting in _displaySettings
-						.Cast<DisplaySettingViewModel>()
 						.Where(x => x.Preset == preset)
 						.ToList())
 			{

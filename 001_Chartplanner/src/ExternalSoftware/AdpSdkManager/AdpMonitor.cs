@@ -312,8 +312,7 @@ namespace Chartplanner.ExternalSoftware.AdpSdkManager
         /// </summary>
         private void DoCheck()
         {
-            var sdkHelper = _adpSdkHelper;
-            var installedAdpSwVersion = sdkHelper.GetAdpAppVersion();
+            var installedAdpSwVersion = _adpSdkHelper.GetAdpAppVersion();
             var isAdpInstalled = installedAdpSwVersion != null;
             // The latest version comes from global settings, not from the SDK; it may be null when
             // unknown.
@@ -324,7 +323,7 @@ namespace Chartplanner.ExternalSoftware.AdpSdkManager
 
             var oldestInstalledAdpContent = !isAdpInstalled
                 ? null
-                : sdkHelper.GetAdpDataVersion();
+                : _adpSdkHelper.GetAdpDataVersion();
 
             var newAdpContentHealth = CalculateAdpContentHealth(isAdpInstalled, oldestInstalledAdpContent);
 

@@ -102,9 +102,7 @@ namespace Chartplanner.Modules.Chartplanner
             var encViewerStatus = GetEncViewerStatusText();
             
             // Three lines separated by newlines. The software and viewer lines may be empty.
-            var statusText = $"{softwareStatus}{Environment.NewLine}{catalogStatus}{Environment.NewLine}{encViewerStatus}";
-
-            return statusText;
+            return $"{softwareStatus}{Environment.NewLine}{catalogStatus}{Environment.NewLine}{encViewerStatus}";
         }
 
         private string GetSoftwareUpdateStatusText()

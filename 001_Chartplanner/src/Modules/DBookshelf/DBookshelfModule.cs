@@ -95,17 +95,15 @@ namespace Chartplanner.Modules.DBookshelf
         {
             // The stored D-Bookshelf version setting is compared with the installed version to
             // build the software line.
-            Version installedDBookShelfSwVersion = GlobalSettingsManager.GetSetting(s => s.DBookShelfSwVersion);
+            Version latestDBookshelfSwVersion = GlobalSettingsManager.GetSetting(s => s.DBookShelfSwVersion);
 
-            string softwareStatus = GetVersionStatusText(_dBookshelfSoftwareDetails.IsInstalled, this.Version, installedDBookShelfSwVersion);
+            string softwareStatus = GetVersionStatusText(_dBookshelfSoftwareDetails.IsInstalled, this.Version, latestDBookshelfSwVersion);
 
             string catalogStatus = GetCatalogStatusText();
 
             // The software line and the catalog line are joined by a newline. The catalog line may
             // be empty.
-            string statusText = softwareStatus + Environment.NewLine + catalogStatus;
-
-            return statusText;
+            return softwareStatus + Environment.NewLine + catalogStatus;
         }
 
         private string GetCatalogStatusText()

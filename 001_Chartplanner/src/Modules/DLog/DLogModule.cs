@@ -102,11 +102,9 @@ namespace Chartplanner.Modules.DLog
         {
             // The stored D-Log version setting is compared with the installed version to build the
             // status text.
-            Version installedDLogSwVersion = GlobalSettingsManager.GetSetting(s => s.DLogSwVersion);
+            Version latestDLogSwVersion = GlobalSettingsManager.GetSetting(s => s.DLogSwVersion);
 
-            string statusText = GetVersionStatusText(_dLogSoftwareDetails.IsInstalled, this.Version, installedDLogSwVersion);
-
-            return statusText;
+            return GetVersionStatusText(_dLogSoftwareDetails.IsInstalled, this.Version, latestDLogSwVersion);
         }
 
         #endregion

@@ -103,8 +103,8 @@ namespace Chartplanner.Windows.StartTab
 
         private void OpenManual()
         {
-            var shipDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            var path = shipDir + "\\ChartplannerManual.pdf";
+            var exeDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            var path = exeDir + "\\ChartplannerManual.pdf";
             // A missing manual is silently ignored.
             if (File.Exists(path))
             {
@@ -121,8 +121,8 @@ namespace Chartplanner.Windows.StartTab
 
         private void StartTeamviewer()
         {
-            var shipDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            Process.Start(shipDir + "\\TeamViewerQS-idcqghsz92.exe");
+            var exeDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            Process.Start(exeDir + "\\TeamViewerQS-idcqghsz92.exe");
         }
 
         /// <summary>

@@ -83,6 +83,9 @@ namespace Chartplanner.UserControls.PassagePlanningTab
         {
             if (e.OldItems != null)
                 UnRegisterWaypointEvents(e.OldItems.Cast<IWaypoint>().ToList());
+            // A reset (the route cleared) carries no old items.
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+                UnRegisterWaypointEvents(_registeredWaypoints.ToList());
 
             RaisePropertyChanged(nameof(Waypoints));
             RaisePropertyChanged(nameof(IsRouteEmpty));
@@ -91,10 +94,13 @@ namespace Chartplanner.UserControls.PassagePlanningTab
                 RegisterWaypointEvents(e.NewItems.Cast<IWaypoint>().ToList());
         }
 
+        private readonly List<IWaypoint> _registeredWaypoints = new List<IWaypoint>();
+
         private void RegisterWaypointEvents(ICollection<IWaypoint> waypoints)
         {
             foreach (IWaypoint waypoint in waypoints)
             {
+                _registeredWaypoints.Add(waypoint);
                 waypoint.OnPositionChanged += OnWaypointChanged;
                 waypoint.OnLegTypeChanged += OnWaypointChanged;
                 waypoint.OnSpeedChanged += OnWaypointChanged;
@@ -106,6 +112,7 @@ namespace Chartplanner.UserControls.PassagePlanningTab
         {
             foreach (IWaypoint waypoint in waypoints)
             {
+                _registeredWaypoints.Remove(waypoint);
                 waypoint.OnPositionChanged -= OnWaypointChanged;
                 waypoint.OnLegTypeChanged -= OnWaypointChanged;
                 waypoint.OnSpeedChanged -= OnWaypointChanged;

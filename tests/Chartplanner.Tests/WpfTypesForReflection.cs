@@ -21,6 +21,11 @@ namespace Chartplanner.Tests
     {
         private static bool _installed;
 
+        // Before any test: Mono remembers a referenced assembly that it once failed to find, so a
+        // test that touched a WPF type before Install would leave every later one without it.
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void InstallWhenLoaded() => Install();
+
         public static void Install()
         {
             if (_installed || Type.GetType("Mono.Runtime") == null)
@@ -73,5 +78,14 @@ namespace Chartplanner.Tests
                     Array.Copy(with, 0, bytes, i, with.Length);
             }
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    // Not in .NET Framework 4.8; the compiler needs only its name.
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

@@ -18,7 +18,6 @@ namespace Chartplanner.Tests
     {
         static DatabaseTestBase()
         {
-            WpfTypesForReflection.Install();
             EntityFrameworkUnderMono.Patch();
             // The runner shadow-copies the managed assemblies only; System.Data.SQLite looks for its
             // native engine beside its own copy.

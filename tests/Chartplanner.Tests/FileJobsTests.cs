@@ -35,16 +35,11 @@ namespace Chartplanner.Tests
         private static readonly List<IDisposable> Models = new List<IDisposable>();
         private readonly IMainModel _model;
 
-        static FileJobsTests()
-        {
-            WpfTypesForReflection.Install();
-            Patch();
-        }
+        static FileJobsTests() => Patch();
 
         // Test plumbing for Mono, no WPF application: under the test runner there is no entry
         // assembly (Mono does not let a test set it), so the window title takes the program's
         // version; and there is no Application whose theme gives the publication layers' brushes.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void Patch()
         {
             var harmony = new Harmony("Chartplanner.Tests.FileJobsTests");
@@ -100,8 +95,6 @@ namespace Chartplanner.Tests
             DatabaseConnectionManager.Entities.SaveChanges();
         }
 
-        // Not inlined: MainModel's WPF-typed fields load only once WpfTypesForReflection is installed.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static IMainModel NewModel()
         {
             new DataManagerFactory().DataManager.ClearCache();
@@ -293,11 +286,6 @@ namespace Chartplanner.Tests
     /// </summary>
     public class FileProcessorChoiceTests
     {
-        public FileProcessorChoiceTests()
-        {
-            WpfTypesForReflection.Install();
-        }
-
         [Theory]
         [InlineData("C:\\Orders\\PERMIT.TXT", "PmtFileProcessor")]
         [InlineData("C:\\Orders\\charts.txt", "TxtFileProcessor")]
@@ -312,8 +300,6 @@ namespace Chartplanner.Tests
             Assert.Equal(processor, Choose(path)?.GetType().Name);
         }
 
-        // Not inlined: the factory takes a WPF grid, whose type loads once WpfTypesForReflection is installed.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static IFileProcessor Choose(string path) => new FileProcessorFactory(null, null, null).GetFileProcessor(path);
     }
 }

@@ -19,8 +19,6 @@ namespace Chartplanner.Tests
 {
     public class MappingTests
     {
-        static MappingTests() => WpfTypesForReflection.Install();
-
         // A leg's distance and courses follow its start waypoint's leg type (the shorter way
         // across the date line), and its sailing time (the next ETA) follows the start speed.
         [Theory]
@@ -126,8 +124,7 @@ namespace Chartplanner.Tests
 
         // WPF's BitmapDecoder is not in Mono: GetTileInternal's call to it is pointed at
         // System.Drawing (libpng, which checks each chunk's CRC), which decodes the PNG that the
-        // provider built and gives back its size. The signature names no WPF type, as xunit reads
-        // it before WpfTypesForReflection is installed.
+        // provider built and gives back its size.
         private class TileDecoded : Exception
         {
             public TileDecoded(System.Drawing.Size size) => Size = size;

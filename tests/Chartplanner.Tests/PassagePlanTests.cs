@@ -22,14 +22,11 @@ namespace Chartplanner.Tests
 
         public PassagePlanTests()
         {
-            WpfTypesForReflection.Install();
             IO.OverrideStorageRootForTest();
             LicenseFactory.Manager.RevertToUnlicensed();
             _route = SampleRoute();
         }
 
-        // Not inlined: Waypoint's WPF-typed field loads only once WpfTypesForReflection is installed.
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static IRoute SampleRoute()
         {
             var route = Route.Create();

@@ -16,7 +16,6 @@ namespace Chartplanner.Tests
     {
         public RouteFormatTests()
         {
-            WpfTypesForReflection.Install();
             IO.OverrideStorageRootForTest();
             LicenseFactory.Manager.RevertToUnlicensed();
         }

@@ -18,7 +18,6 @@ namespace Chartplanner.Tests
     {
         public RtzTests()
         {
-            WpfTypesForReflection.Install();
             IO.OverrideStorageRootForTest();
             LicenseFactory.Manager.RevertToUnlicensed();
         }

@@ -83,8 +83,6 @@ namespace Chartplanner.Tests
     {
         private readonly LocalServices _services = new LocalServices();
 
-        static ServicesTests() => WpfTypesForReflection.Install();
-
         // The program logs into its data folder.
         public ServicesTests() => IO.OverrideStorageRootForTest();
 
@@ -298,8 +296,6 @@ namespace Chartplanner.Tests
     {
         private readonly LocalServices _services = new LocalServices();
         private readonly ErrorSpy _errors = new ErrorSpy();
-
-        static ServicesDatabaseTests() => WpfTypesForReflection.Install();
 
         public ServicesDatabaseTests()
         {

@@ -19,18 +19,14 @@ namespace Chartplanner.Tests
     /// </summary>
     public static class WpfTypesForReflection
     {
-        private static bool _installed;
-
-        // Before any test: Mono remembers a referenced assembly that it once failed to find, so a
-        // test that touched a WPF type before Install would leave every later one without it.
+        // Runs as the test assembly loads, before any test: Mono remembers a referenced assembly
+        // that it once failed to find, so a test that touched a WPF type first would leave every
+        // later one without it.
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void InstallWhenLoaded() => Install();
-
-        public static void Install()
+        internal static void Install()
         {
-            if (_installed || Type.GetType("Mono.Runtime") == null)
+            if (Type.GetType("Mono.Runtime") == null)
                 return;
-            _installed = true;
 
             var packages = Environment.GetEnvironmentVariable("NUGET_PACKAGES")
                 ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".nuget", "packages");

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Chartplanner.Mapping.Calculators;
 using Chartplanner.Mapping.Validators;
 using Chartplanner.Model;
+using Chartplanner.CpModel.Undoable;
 using Chartplanner.Mapping.Windows;
 using Chartplanner.Storage;
 using System.IO;
@@ -63,6 +64,51 @@ namespace Chartplanner.Tests
                 Helper.Utils.BaseFactory.RegisterInstance<IMainModel>(null, true);
                 IO.CleanupStorageRootForTest();
             }
+        }
+
+        // On the starting waypoint the window edits the route's ETD: a date edit counts as a
+        // change of the waypoint, and undo gives back the ETD and name it had.
+        [Fact]
+        public void StartingWaypointEtdEditIsTrackedAndUndone()
+        {
+            IO.OverrideStorageRootForTest();
+            Helper.Utils.BaseFactory.RegisterInstance(new ModulesTests.MainModelWithoutNtm().Model, true);
+            try
+            {
+                var route = Route.Create();
+                var start = new Waypoint(new Point(0, 50), LegType.RhumbLine, 12) { Name = "Start" };
+                route.Waypoints.Add(start);
+                var etd = route.ETD;
+                var revision = start.Revision;
+                var eventManager = new MappingEventManager();
+
+                new WaypointViewModel(start, route, new LegsManager(eventManager, new MapView(false)), eventManager) { Date = etd.Date.AddDays(1) };
+                Assert.Equal(revision + 1, start.Revision);
+
+                var action = new LegAndWaypointEditUndoableAction(null, start, route);
+                action.DoAction((leg, waypoint, r) => { r.ETD = etd.AddDays(2); waypoint.Name = "Other"; });
+                action.Undo(null);
+
+                Assert.Equal(etd.Date.AddDays(1), route.ETD.Date);
+                Assert.Equal("Start", start.Name);
+            }
+            finally
+            {
+                Helper.Utils.BaseFactory.RegisterInstance<IMainModel>(null, true);
+                IO.CleanupStorageRootForTest();
+            }
+        }
+
+        // A leg's route check result is cached for the safety contour it was checked with; a
+        // check with another contour does not find it.
+        [Fact]
+        public void RouteCheckCacheKeepsResultsPerSafetyContour()
+        {
+            var leg = new Leg(new Waypoint(new Point(3.25, 51.5), LegType.RhumbLine, 12), new Waypoint(new Point(3.75, 51.5), LegType.RhumbLine, 12));
+            EncViewer.RouteChecks.RouteCheckCache.AddToCache(leg, 10, new EncViewer.RouteChecks.Models.RouteCheckResult());
+
+            Assert.True(EncViewer.RouteChecks.RouteCheckCache.TryGetFromCache(leg, 10, out _));
+            Assert.False(EncViewer.RouteChecks.RouteCheckCache.TryGetFromCache(leg, 20, out _));
         }
 
         // A turn whose radius needs more room than its legs give is reported for its waypoint;

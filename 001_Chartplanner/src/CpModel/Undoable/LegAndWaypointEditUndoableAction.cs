@@ -19,7 +19,14 @@ namespace Chartplanner.CpModel.Undoable
             _leg = leg;
             _waypoint = waypoint;
             _route = route;
-            // Nothing is snapshotted when the leg is null. Undo then has no old values to restore.
+            // The ETD, name and turn radius are saved because edits may change them, also on the
+            // starting waypoint, which has no leg. Leg values are snapshotted only when there is a leg.
+            _oldEtd = _route.ETD;
+            _oldWaypoint = new Waypoint(_waypoint.Position, _leg?.From.LegType ?? LegType.GreatCircle, _leg?.From.Speed ?? 0)
+                           {
+                               Name = _waypoint.Name,
+                               TurnRadius = _waypoint.TurnRadius
+                           };
             if (_leg != null)
             {
                 _oldLeg = new Leg(_leg.From, _leg.To)
@@ -37,18 +44,6 @@ namespace Chartplanner.CpModel.Undoable
                               LegNote1 = _leg.LegNote1,
                               LegNote2 = _leg.LegNote2
                           };
-
-                // The ETD is saved because edits may change it. Undo restores it together with the
-                // leg values.
-                _oldEtd = _route.ETD;
-
-                // Leg type and speed are taken from the leg's From waypoint. Undo writes them back
-                // there, not to _waypoint.
-                _oldWaypoint = new Waypoint(_waypoint.Position, _leg.From.LegType, _leg.From.Speed)
-                               {
-                                   Name = _waypoint.Name,
-                                   TurnRadius = _waypoint.TurnRadius
-                               };
             }
         }
 
@@ -68,16 +63,19 @@ namespace Chartplanner.CpModel.Undoable
 
         public override void Undo(IMainModel model)
         {
-            // Without a leg nothing was snapshotted, so there is nothing to restore.
+            _route.ETD = _oldEtd;
+
+            _waypoint.Name = _oldWaypoint.Name;
+            _waypoint.TurnRadius = _oldWaypoint.TurnRadius;
+
+            // Without a leg no leg values were snapshotted, so there are none to restore.
             if (_leg == null)
             {
                 return;
             }
 
-            _route.ETD = _oldEtd;
-
-            _waypoint.Name = _oldWaypoint.Name;
-            _waypoint.TurnRadius = _oldWaypoint.TurnRadius;
+            // Leg type and speed were taken from the leg's From waypoint, so they go back there,
+            // not to _waypoint.
             _leg.From.LegType = _oldWaypoint.LegType;
             _leg.From.Speed = _oldWaypoint.Speed;
 

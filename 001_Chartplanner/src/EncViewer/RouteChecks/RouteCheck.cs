@@ -109,7 +109,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 
 			// A miss followed by a check can run twice for the same key; the second add throws,
 			// and that is caught below.
-			if (!RouteCheckCache.TryGetFromCache(leg, out var legRouteCheckResult))
+			if (!RouteCheckCache.TryGetFromCache(leg, settings.SafetyContourMetres, out var legRouteCheckResult))
 			{
 				Log($"{GetLegIdentifierForLog(leg)} not found in cache. Starting route check with ENCX.");
 				
@@ -117,7 +117,7 @@ namespace Chartplanner.EncViewer.RouteChecks
 
 				try
 				{
-					RouteCheckCache.AddToCache(leg, legRouteCheckResult);
+					RouteCheckCache.AddToCache(leg, settings.SafetyContourMetres, legRouteCheckResult);
 				}
 				catch (RouteCheckCacheException)
 				{

@@ -14,20 +14,20 @@ namespace Chartplanner.EncViewer.RouteChecks
 		private static readonly Dictionary<string, RouteCheckResult> _cache = new Dictionary<string, RouteCheckResult>();
 		private static readonly object _lockObject = new object();
 
-		public static bool TryGetFromCache(ILeg leg, out RouteCheckResult result)
+		public static bool TryGetFromCache(ILeg leg, double safetyContourMetres, out RouteCheckResult result)
 		{
 			lock(_lockObject)
 			{
-				var key = GetKey(leg);
+				var key = GetKey(leg, safetyContourMetres);
 				return _cache.TryGetValue(key, out result);
 			}
 		}
 
-		public static void AddToCache(ILeg leg, RouteCheckResult result)
+		public static void AddToCache(ILeg leg, double safetyContourMetres, RouteCheckResult result)
 		{
 			lock (_lockObject)
 			{
-				var key = GetKey(leg);
+				var key = GetKey(leg, safetyContourMetres);
 				if (_cache.ContainsKey(key))
 				{
 					throw new RouteCheckCacheException("There is already an item in the cache for this leg configuration.");
@@ -37,16 +37,16 @@ namespace Chartplanner.EncViewer.RouteChecks
 			}
 		}
 
-		private static string GetKey(ILeg leg)
+		private static string GetKey(ILeg leg, double safetyContourMetres)
 		{
-			// The key holds both endpoints, the start type and both XTDs, so any edit to these
-			// gives a new key. The safety contour is not part of it, so a changed setting still
-			// finds the old results.
+			// The key holds both endpoints, the start type, both XTDs and the safety contour, so
+			// any edit to these gives a new key.
 			return $"({leg.From.Position.X},{leg.From.Position.Y})" +
 				$"-({leg.To.Position.X},{leg.To.Position.Y})" +
 				$"-{leg.From.LegType}" +
 				$"-{leg.PortsideXtd}" +
-				$"-{leg.StarboardXtd}";
+				$"-{leg.StarboardXtd}" +
+				$"-{safetyContourMetres}";
 		}
 	}
 }

@@ -493,9 +493,8 @@ namespace Chartplanner.Mapping.Windows
                     // one-way, or this throws.
                     throw new NotSupportedException("Cannot set the ETA/ETD other than Route.ETD");
                 }
-                // Unlike Time, no change notification is raised here, so the revision bump is
-                // triggered only by Time edits.
                 UpdateRouteEtd(date: value);
+                RaisePropertyChanged("Date");
             }
         }
 

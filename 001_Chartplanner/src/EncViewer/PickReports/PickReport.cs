@@ -12,16 +12,17 @@ namespace Chartplanner.EncViewer.PickReports
   /// </summary>
   internal class PickReport
   {
-    public PickReport(Point worldPosition)
+    public PickReport(Point worldPosition, Point pixelPosition)
     {
       var point2PosConverter = new PointToPositionConverter();
       PositionCoordinates = point2PosConverter.Convert(worldPosition, typeof(string), null, CultureInfo.CurrentCulture).ToString();
       var s57Draw = EncViewerLibrary.GetS57Draw();
-      // ENCX takes single-precision coordinates, so the double values are narrowed.
+      // ENCX finds features at a pixel of the drawn chart, which fills the map, and takes
+      // single-precision coordinates, so the double values are narrowed.
       var pixelPoint = new PixelPoint
       {
-        X = (float) worldPosition.X,
-        Y = (float) worldPosition.Y
+        X = (float) pixelPosition.X,
+        Y = (float) pixelPosition.Y
       };
       var featuresAtPoint = s57Draw.FeaturesAtPoint(pixelPoint);
 

@@ -31,7 +31,7 @@ namespace Chartplanner.Mapping.SelectionModes
 
             var projectedMousePosition = _mapView.CalculateProjectedPosition(mousePosition);
 
-            var pickReport = new Chartplanner.EncViewer.PickReports.PickReport(_mapView.GetWorldPosition(projectedMousePosition));
+            var pickReport = new Chartplanner.EncViewer.PickReports.PickReport(_mapView.GetWorldPosition(projectedMousePosition), mousePosition);
 
             var pickReportViewModel = new Chartplanner.EncViewer.PickReports.PickReportViewModel(pickReport);
 

@@ -356,8 +356,8 @@ namespace ChartplannerMapping
             _layerContainer.CanSelectFromRouteChanged += OnCanSelectFromRouteChanged;
             _layerContainer.CanDoRouteCheckChanged += OnCanDoRouteCheckChanged;
 
-            // These are static events, so this instance stays referenced by them; Dispose does not
-            // unsubscribe them.
+            // These are static events, so this instance stays referenced by them until Dispose
+            // unsubscribes them.
             VisualActionsSuspender.SuspendVisualActions += OnSuspendVisualActions;
             VisualActionsSuspender.ResumeVisualActions += OnResumeVisualActions;
 
@@ -975,7 +975,7 @@ namespace ChartplannerMapping
         /// <summary>
         /// Throws if no main model was ever set, because _mainModel is dereferenced. Static
         /// VisualActionsSuspender handlers, MappingEventManager handlers and ENC manager handlers
-        /// stay attached.
+        /// are detached too, so a disposed control no longer reacts to them.
         /// </summary>
         public void Dispose()
         {
@@ -984,6 +984,14 @@ namespace ChartplannerMapping
             _mainModel.Route.Waypoints.CollectionChanged -= OnRouteChanged;
             DataContextChanged -= OnDataContextChanged;
             SizeChanged -= OnSizeChanged;
+            _mainModel.PropertyChanged -= OnMainModelPropertyChanged;
+            MappingEventManager.PublicationsHighlightedChanged -= OnPublicationsHighlightedChanged;
+            MappingEventManager.TurnValidationErrorsChanged -= OnTurnValidationErrorsChanged;
+            VisualActionsSuspender.SuspendVisualActions -= OnSuspendVisualActions;
+            VisualActionsSuspender.ResumeVisualActions -= OnResumeVisualActions;
+            var sencManager = EncViewerLibrary.GetSencManager();
+            sencManager.EncsInstalled -= OnEncsInstalled;
+            sencManager.PermitsInstalled -= OnPermitsInstalled;
 
             // Model handlers are detached before DataContext is nulled. OnDataContextChanged
             // ignores the null value, so no rebinding happens.

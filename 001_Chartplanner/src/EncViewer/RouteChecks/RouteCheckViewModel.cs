@@ -183,9 +183,10 @@ namespace Chartplanner.EncViewer.RouteChecks
         private void OnRouteCheckDone(object sender, EventArgs e)
         {
             var routeCheck = (RouteCheck)sender;
-            // The handler is unsubscribed before showing results, so one check opens at most one
-            // result window.
+            // The handlers are unsubscribed before showing results, so one check opens at most one
+            // result window and a check dispatched later by a route edit opens none.
             routeCheck.RouteCheckDone -= OnRouteCheckDone;
+            _mainModel.RouteCheckDispatcher.RouteCheckDispatched -= _routeCheckDispatchedEventHandler;
             ShowRouteCheckResult(routeCheck);
         }
 

@@ -76,13 +76,10 @@ namespace Chartplanner.Helper.Utils
             {
                 if (trafficColorBadge.HealthStatus != eventArgs.HealthStatus)
                 {
-                    // Status cannot change in place, so a new badge with the new status is created
-                    // and the old one is removed from the layer.
+                    // Status cannot change in place, so a new badge with the new status is created,
+                    // which Create binds, and the old one is removed from the layer.
                     var updatedTaffic = Create(AdornerTypeEnum.TrafficColor, eventArgs.AdornedElement, eventArgs.HealthStatus);
                     Remove(eventArgs.AdornedElement, eventArgs.Adorner);
-                    // Create already called Bind, so this subscribes Update a second time on the
-                    // new badge.
-                    Bind(updatedTaffic);                    
                 }
             }
 

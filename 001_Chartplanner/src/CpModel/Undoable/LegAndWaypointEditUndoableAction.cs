@@ -20,7 +20,7 @@ namespace Chartplanner.CpModel.Undoable
             _waypoint = waypoint;
             _route = route;
             // The ETD, name and turn radius are saved because edits may change them, also on the
-            // starting waypoint, which has no leg. Leg values are snapshotted only when there is a leg.
+            // starting waypoint, which has no leg. Leg values are snapshotted only with a leg.
             _oldEtd = _route.ETD;
             _oldWaypoint = new Waypoint(_waypoint.Position, _leg?.From.LegType ?? LegType.GreatCircle, _leg?.From.Speed ?? 0)
                            {
